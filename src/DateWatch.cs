@@ -1,0 +1,103 @@
+using UnityEngine;
+
+/// <summary>
+/// In-game clock: Now is the set start date plus elapsed milliseconds since SetDate.
+/// </summary>
+public class DateWatch : MonoBehaviour {
+	
+	private const string DateFormat = "yyyy-MM-dd HH:mm:ss";
+	
+	public enum TimeMode
+	{
+		DeltaTime,
+		SmoothDeltaTime,
+		DeltaTimeWithSuspend
+	}
+	
+	protected long oldMilliSecond;
+	protected double deltaTime;
+	
+	public TimeMode timeMode = TimeMode.DeltaTimeWithSuspend;
+	protected System.DateTime _startDate = System.DateTime.Now;
+	public System.DateTime Now
+	{
+		get{
+			return _startDate.AddMilliseconds(deltaTime);
+		}
+	}
+
+	public bool isTicks{
+		get;
+		private set;
+	}
+
+	public void SetDate(System.DateTime startDate, bool autoStart = true)
+	{
+		_startDate = new System.DateTime(startDate.Ticks);
+		// The baseline is the start date's ticks, so the first suspend-mode update adds the gap
+		// between that date and DateUtil.Now.
+		oldMilliSecond = _startDate.Ticks;
+		deltaTime = 0;
+		if(autoStart){
+			OnStart();
+		}
+	}
+	
+	public void OnStart(){
+		isTicks = true;
+	}
+	
+	public void OnStop(){
+		isTicks = false;
+	}
+	
+	void Update ()
+	{
+		if(!isTicks) return;
+
+		switch(timeMode)
+		{
+		case TimeMode.DeltaTime:
+			// Adds seconds to a millisecond total, so these modes run the clock 1000 times slower
+			// than suspend mode.
+			deltaTime += Time.deltaTime;
+		break;
+		case TimeMode.SmoothDeltaTime:
+			deltaTime += Time.smoothDeltaTime;
+		break;
+		case TimeMode.DeltaTimeWithSuspend:
+			
+			long nowMilliSecond = Obnedor.DateUtil.Now.Ticks;
+			// Ticks to milliseconds: e.g. 20,000 ticks / 10,000 = 2 ms.
+			deltaTime += (nowMilliSecond - oldMilliSecond) / (double) System.TimeSpan.TicksPerMillisecond;
+			oldMilliSecond = nowMilliSecond;
+			break;
+		}
+	}
+	
+	
+	public System.DateTime GetToday(){
+		return ConvertToday(Now);
+	}
+	
+	public System.DateTime GetTodayForHour(int hour){
+		return GetToday().AddHours(hour);
+	}
+	
+	public System.DateTime GetYesterday(){
+		return GetToday().AddDays(-1);
+	}
+	
+	public static System.DateTime ConvertToday(System.DateTime date)
+	{
+		// Drops the time of day; Kind is not kept.
+		return new System.DateTime( 
+		                           date.Year,
+		                           date.Month,
+		                           date.Day
+		                           ,0
+		                           ,0
+		                           ,0
+		                           );
+	}
+}

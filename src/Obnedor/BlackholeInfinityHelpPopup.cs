@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Obnedor
+{
+/// <summary>
+/// ブラックホール無限の注意ポップアップ
+/// </summary>
+public class BlackholeInfinityHelpPopup : SimplePopup
+{
+}
+}

@@ -1,0 +1,102 @@
+using UnityEngine;
+
+
+namespace Obnedor{
+	/// <summary>
+	/// Repeating count-up timer: onComplete fires each time countUp passes another multiple of the
+	/// interval captured at TimerStart.
+	/// </summary>
+	public class CountUpTimer : MonoBehaviour {
+
+		public enum TimeMode{
+			DeltaTime,
+			SmoothDeltaTime,
+			DeltaTimeWithSuspend
+		}
+
+		public delegate void CountUpTimerEvent(CountUpTimer timer);
+		public TimeMode timeMode;
+		//スタートの時間
+		public float startTime;
+		//タイマーが呼ばれる時間
+		public float callTime;
+		//セーブしたコールタイム
+		private float SaveTime;
+		public CountUpTimerEvent onComplete;
+		public CountUpTimerEvent onUpdate;
+
+		private long oldMilliSecond;
+
+		public float countUp{
+			get;
+			private set;
+		}
+
+		public bool isTimer{
+			get;
+			private set;
+		}
+
+		void Start(){
+			Reset();
+		}
+
+		void Update () {
+			if(isTimer){
+				switch(timeMode){
+				case TimeMode.DeltaTime:
+					countUp += Time.deltaTime;
+					break;
+				case TimeMode.SmoothDeltaTime:
+					countUp += Time.smoothDeltaTime;
+					break;
+				case TimeMode.DeltaTimeWithSuspend:
+					long nowMilliSecond = System.DateTime.Now.Ticks;
+					long deltaMilliSecond = nowMilliSecond - oldMilliSecond;
+					countUp += deltaMilliSecond / (float) System.TimeSpan.TicksPerSecond;
+					oldMilliSecond = nowMilliSecond;
+					break;
+				}
+				
+				if(onUpdate != null) onUpdate(this);
+				if(countUp >= callTime){
+					// Advances by the interval saved at TimerStart; if callTime was zero this
+					// fires every frame.
+					callTime += SaveTime;
+					if(onComplete != null) onComplete(this);
+				}
+			}
+		}
+
+		public void Reset(){
+			countUp = startTime;
+			oldMilliSecond = System.DateTime.Now.Ticks;
+		}
+
+		public void TimerStart(){
+			// Captures the interval once; changing callTime later shifts only the next trigger.
+			SaveTime = callTime;
+			countUp = startTime;
+			oldMilliSecond = System.DateTime.Now.Ticks;
+			isTimer = true;
+		}
+
+		public void TimerStop(bool callOnComplete = false){
+			isTimer = false;
+			
+			if(callOnComplete && onComplete != null) onComplete(this);
+		}
+		
+		public void Replay(){
+			// Resumes without resetting the baseline, so in suspend mode the paused time is
+			// counted.
+			isTimer = true;
+		}
+
+		void OnDestroy()
+		{
+			onUpdate = null;
+			onComplete = null;
+		}
+	}
+}

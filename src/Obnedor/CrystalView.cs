@@ -1,0 +1,72 @@
+using System;
+using UnityEngine;
+
+namespace Obnedor
+{
+    public class CrystalView : MonoBehaviour
+    {
+        [SerializeField]
+        UILabel crystalCountLabel;
+
+        [SerializeField]
+        int stretchWidthCrystalFrame;
+
+        [SerializeField]
+        BoxCollider buttonCollider;
+
+        private int defaultCrystalFrameWidth;
+
+
+        public int CrystalCount
+        {
+            set
+            {
+                UpdateView(value);
+            }
+        }
+
+        public Action OnClickPlusButtonEvent { get; set; }
+        private void UpdateView(int crystalCount)
+        {
+            this.crystalCountLabel.text = crystalCount.ToString();
+
+            //更新して桁数を調べる
+            int strLength = crystalCount.ToString().Length;
+
+            // The frame width is set on every update, 1 digit included; unlike CrystalPieceView
+            // there is no digit threshold.
+            AdjustCristalFrameWidth(strLength);
+        }
+
+        private void AdjustCristalFrameWidth(int digit)
+        {
+            UISprite crystalFrameSprite = transform.FindChild("CristalFrame").GetComponent<UISprite>();
+
+            //もし初期値ないなら
+            if (this.defaultCrystalFrameWidth == 0)
+            {
+                this.defaultCrystalFrameWidth = crystalFrameSprite.width;
+            }
+
+            //拡張する
+            crystalFrameSprite.width = defaultCrystalFrameWidth + this.stretchWidthCrystalFrame * digit;
+
+            if (this.buttonCollider != null && digit >= 2)
+            {
+                //当たり判定も付随して拡張させる
+                //拡張される幅は右側だけだから、半分しかチェンジしません。原点の座標もズレがちなのでこれもズラさないと、スプライト枠の右にまで
+                float addCristalSize = stretchWidthCrystalFrame * (digit - 1);
+                // Growth adds to the current collider size, so it builds up over repeated updates.
+                this.buttonCollider.size = new Vector3(buttonCollider.size.x + addCristalSize, buttonCollider.size.y, buttonCollider.size.z);
+                this.buttonCollider.center = new Vector3(buttonCollider.center.x + (addCristalSize * 0.5f), buttonCollider.center.y, buttonCollider.center.z);
+            }
+        }
+
+        private void OnClickPlusButton()
+        {
+            // There is no null check here, so the event must be set before the button can be
+            // clicked.
+            OnClickPlusButtonEvent();
+        }
+    }
+}

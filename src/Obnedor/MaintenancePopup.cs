@@ -1,0 +1,22 @@
+using UnityEngine;
+
+using Network.MF.api;
+using Network.MF;
+
+namespace Obnedor
+{
+/// <summary>
+	/// メンテナンスポップアップ.
+	/// </summary>
+	public class MaintenancePopup : SimplePopup
+	{
+		/// <summary>
+		/// お知らせボタン.
+		/// </summary>
+		private void OnShowInfo()
+		{
+			// Opens the maintenance notice page.
+			OpenWebPage.MaintenanceInfo();
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace Obnedor
+{
+    /// <summary>
+    /// プレゼント一覧確認
+    /// </summary>
+    public class PresentListConfirmationPopup : SimpleTwoButtonPopup
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Obnedor
+{
+    /// <summary>
+    /// 再送確認ポップアップ
+    /// </summary>
+    public class ResendPopup : SimpleTwoButtonPopup
+    {
+    }
+}

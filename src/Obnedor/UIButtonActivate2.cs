@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace Obnedor
+{
+	[AddComponentMenu("Obnedor/UIButton Activate2")]
+	public class UIButtonActivate2 : MonoBehaviour
+	{
+		public GameObject[] target;
+		public bool state = true;
+		
+		void OnClick ()
+		{
+			// Every target gets the same state, so this button only shows or only hides.
+			foreach(GameObject hoge in target){
+				NGUITools.SetActive(hoge, state);
+			}
+		}
+	}
+}
