@@ -62,3 +62,10 @@ namespace UnityEngine.Serialization
 		public FormerlySerializedAsAttribute(string oldName) { }
 	}
 }
+
+namespace UnityEngine.Scripting
+{
+	// Keeps code from being stripped in a Unity build; nothing to do here.
+	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Method | AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Constructor)]
+	public sealed class PreserveAttribute : Attribute { }
+}

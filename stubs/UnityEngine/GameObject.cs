@@ -12,6 +12,7 @@ namespace UnityEngine
 
 		internal readonly List<Component> components = new List<Component>();
 		internal bool dontDestroyOnLoad;
+		internal bool isAsset;
 		bool active = true;
 
 		public GameObject() : this("New Game Object") { }
@@ -34,6 +35,15 @@ namespace UnityEngine
 			return go;
 		}
 
+		// A prefab read by Resources: outside the scene, never active, no messages.
+		internal static GameObject CreateAsset(string name)
+		{
+			var go = new GameObject(name);
+			All.Remove(go);
+			go.isAsset = true;
+			return go;
+		}
+
 		public Transform transform { get { return (Transform)components[0]; } }
 
 		public GameObject gameObject { get { return this; } }
@@ -48,7 +58,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (destroyed || !active) return false;
+				if (destroyed || !active || isAsset) return false;
 				var p = transform.parent;
 				return p == null || p.gameObject.activeInHierarchy;
 			}

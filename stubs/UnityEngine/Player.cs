@@ -1,6 +1,13 @@
 // Stand-in for the Unity player's loop. The host (the example program or a test) calls
-// Player.RunFrame for each frame; it runs Start, Update, coroutines, Invoke, LateUpdate and the
-// end-of-frame destruction in Unity's order. Nothing else in the game calls this class.
+// Player.RunFrame for each frame; it runs pending scene loads, Start, Update, coroutines, Invoke,
+// LateUpdate and the end-of-frame destruction in Unity's order. Nothing else in the game calls
+// this class. Host entries:
+//   RunFrame(dt), Reset()                    drive the loop; start a fresh world
+//   RegisterScene(buildIndex, name, build)   a scene's content: build() creates its objects
+//   lastSceneWithoutBuilder                  the last scene loaded (single) that had no builder
+//   Pause(bool)                              sends OnApplicationPause(paused) to every object
+//   SetTouches(touches)                      what Input reports until the next call
+//   quitRequested, openedURLs                Application.Quit was called; what OpenURL was given
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,10 +29,30 @@ namespace UnityEngine
 		// True once Application.Quit was called; the host stops its loop.
 		public static bool quitRequested { get; internal set; }
 
+		// Every address given to Application.OpenURL, in order.
+		public static readonly List<string> openedURLs = new List<string>();
+
+		// The name (or, for an unknown build index, the index) of the last single scene load
+		// that found no builder; null if none.
+		public static string lastSceneWithoutBuilder { get; internal set; }
+
+		// Registers the builder of a scene: a load by name or index runs build() to create it.
+		public static void RegisterScene(int buildIndex, string name, Action build)
+		{
+			SceneManagement.SceneManager.builders[buildIndex] = (name, build);
+		}
+
+		// The application goes to the background (true) or comes back (false).
+		public static void Pause(bool paused) { SendToAll("OnApplicationPause", paused); }
+
+		// The touches Input reports from now on (none for an empty call).
+		public static void SetTouches(params Touch[] touches) { Input.touches = touches ?? new Touch[0]; }
+
 		// Runs one frame that lasts deltaTime seconds of real time.
 		public static void RunFrame(float deltaTime)
 		{
 			Time.Advance(deltaTime);
+			SceneManagement.SceneManager.RunPendingLoads();
 			ResumeCoroutines(CoroutineWait.FixedUpdate);
 			RunPendingStarts();
 			ForEachBehaviour("Update");
@@ -55,7 +82,16 @@ namespace UnityEngine
 			invokes.Clear();
 			destroys.Clear();
 			quitRequested = false;
+			openedURLs.Clear();
+			lastSceneWithoutBuilder = null;
+			Input.touches = new Touch[0];
 			Time.Reset();
+			Random.Reset();
+			SceneManagement.SceneManager.Reset();
+			ResourceReader.Reset();
+			PlayerPrefs.Reset();
+			DataFolder.Reset();
+			Application.targetFrameRate = -1;
 		}
 
 		// ---- object life ----
@@ -263,6 +299,7 @@ namespace UnityEngine
 				case WaitForEndOfFrame _: return true;
 				case WaitForFixedUpdate _: return co.frame < Time.frameCount;
 				case Coroutine c: return c.done;
+				case AsyncOperation a: return a.isDone;
 				case CustomYieldInstruction c: return !c.keepWaiting;
 				default: return co.frame < Time.frameCount;
 			}
