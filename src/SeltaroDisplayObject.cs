@@ -1,5 +1,3 @@
-using DocumentProject.Util;
-using MJGameCore;
 using ShanghaiLib;
 using System;
 using System.Collections;

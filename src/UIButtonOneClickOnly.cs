@@ -1,5 +1,4 @@
 using UnityEngine;
-using AnijaSound;
 using Obnedor;
 
 public class UIButtonOneClickOnly : MonoBehaviour {

@@ -1,6 +1,4 @@
 using UnityEngine;
-using UnchainCollections;
-using miniJSON;
 
 
 namespace Obnedor

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnchainCollections;
-using miniJSON;
 
 namespace Obnedor
 {

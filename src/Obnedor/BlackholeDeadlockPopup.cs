@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnchainCollections;
 
 namespace Obnedor
 {

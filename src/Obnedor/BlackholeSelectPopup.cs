@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Renvotor.DebugTool;
-using NgMagicBox.UserData.Network;
 
 namespace Obnedor
 {

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using NgMagicBox.UserData.Network;
 
 namespace Obnedor
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Renvotor.DebugTool;
 using UnityEngine;
-using NgMagicBox.UserData.Network;
 
 namespace Obnedor
 {

@@ -3,7 +3,6 @@ namespace Obnedor
     using System;
     using Obnedor.UniLib;
     using UnityEngine;
-    using SunNetwork;
     using Object = UnityEngine.Object;
 
     public sealed class BlackholeUtil

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using FyberPlugin;
-using Tapjoy;
 using Renvotor.DebugTool;
 
 namespace Obnedor { 

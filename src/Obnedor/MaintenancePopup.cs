@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using Network.MF.api;
-using Network.MF;
 
 namespace Obnedor
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Obnedor;
 using ShanghaiLib;
-using MFiOSPlugin;
 
 namespace Obnedor
 {

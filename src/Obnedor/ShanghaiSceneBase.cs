@@ -4,10 +4,7 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using ShanghaiLib;
-using Obnedor.UIManager.Iphone;
-using Obnedor.UIManager.Special;
 using Debug = UnityEngine.Debug;
-using Network.App.Cs;
 
 #pragma warning disable 0067
 

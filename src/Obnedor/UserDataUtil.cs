@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Text.RegularExpressions;
 using ShanghaiLib;
-using FUELLib;
 
 using Obnedor.UniLib;
 

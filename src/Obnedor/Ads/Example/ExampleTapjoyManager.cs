@@ -3,7 +3,6 @@ using System;
 
 using Obnedor.Ads;
 
-using Obnedor.LocalPushNotification;
 
 namespace Obnedor.Ads.Example
 {
