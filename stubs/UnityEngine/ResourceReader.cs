@@ -192,11 +192,12 @@ namespace UnityEngine
 		static Type Search(string name)
 		{
 			var assemblies = AppDomain.CurrentDomain.GetAssemblies();
-			foreach (var asm in assemblies)
-			{
-				var t = asm.GetType(name);
-				if (t != null) return t;
-			}
+			foreach (var full in new[] { name, "UnityEngine." + name })
+				foreach (var asm in assemblies)
+				{
+					var t = asm.GetType(full);
+					if (t != null) return t;
+				}
 			foreach (var asm in assemblies)
 			{
 				Type[] all;
