@@ -104,6 +104,8 @@ namespace UnityEngine
 
 		public void StopCoroutine(string methodName) { Player.StopCoroutine(this, methodName); }
 
+		public void StopAllCoroutines() { Player.StopAll(this); }
+
 		// ---- invoke ----
 
 		public void Invoke(string methodName, float time) { Player.AddInvoke(this, methodName, time); }

@@ -241,7 +241,7 @@ namespace UnityEngine
 			foreach (var co in coroutines.ToArray()) if (co.owner == (object)owner && co.methodName == methodName) StopCoroutine(co);
 		}
 
-		static void StopAll(MonoBehaviour owner)
+		internal static void StopAll(MonoBehaviour owner)
 		{
 			foreach (var co in coroutines.ToArray()) if (co.owner == (object)owner) co.done = true;
 		}

@@ -14,12 +14,8 @@ namespace UnityEngine
 
 		public static Object Load(string path, Type systemTypeInstance) { return ResourceReader.Load(path, systemTypeInstance); }
 
-		// Loaded assets are forgotten; objects that still hold one keep it.
-		public static AsyncOperation UnloadUnusedAssets()
-		{
-			ResourceReader.Reset();
-			return AsyncOperation.Done();
-		}
+		// Loaded assets stay loaded (memory is no concern here), so a later Load gives the same object.
+		public static AsyncOperation UnloadUnusedAssets() { return AsyncOperation.Done(); }
 	}
 
 	// A file's contents; text is read as UTF-8.
