@@ -1,0 +1,10 @@
+namespace Obnedor
+{
+	/// <summary>
+	/// チュートリアルの段階 (ShStatus.highestTutorialStepCleared).
+	/// </summary>
+	public enum TutorialStep
+	{
+		CLEARED,
+	}
+}
