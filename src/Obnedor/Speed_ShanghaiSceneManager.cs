@@ -1,0 +1,533 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Obnedor.UniLib;
+using ShanghaiLib;
+using UnityEngine;
+
+namespace Obnedor
+{
+	/// <summary>
+	/// タイムアタックのシーン管理.
+	/// その日の配置を1面、クリアまでの時間を競う。
+	/// </summary>
+	public class Speed_ShanghaiSceneManager : ShanghaiSceneBase
+	{
+		private const string PLAY_DATE_FORMAT = "yyyy-MM-dd HH:mm:ss";
+
+		[SerializeField]
+		private GameObject touchBlocker;
+
+		[SerializeField]
+		private UICustomFontLabel gameTime;
+
+		[SerializeField]
+		private AudioClip[] gameSE;
+
+		[SerializeField]
+		private AudioClip selectSeltaroSnd;
+
+		private Event2Data eventData;
+
+		/// <summary>
+		/// 日付ごとの配置番号
+		/// </summary>
+		private int stageDataIndex;
+
+		/// <summary>
+		/// 牌の数（72, 108, 144）
+		/// </summary>
+		private int tilesNum;
+
+		private DateTime playDate;
+
+		private bool isCleared;
+
+		/// <summary>
+		/// この牌数のタイムアタックの状態（リザルト送信後に更新される）
+		/// </summary>
+		public Event2StatusDataTimeAttack StatusData { get; set; }
+
+		/// <summary>
+		/// 牌の数の並び（EVENT_TIME_ATTACK_TILES_NUM）の中の番号
+		/// </summary>
+		private int tileIndex
+		{
+			get { return Array.IndexOf(Consts.EVENT_TIME_ATTACK_TILES_NUM, this.tilesNum); }
+		}
+
+		private GameParameterSpeed gp
+		{
+			get { return this.gameParameter as GameParameterSpeed; }
+		}
+
+		protected override IEnumerator Start()
+		{
+			Debug.Log("Speed_ShanghaiSceneManager.Start()");
+			yield return base.StartCoroutine(base.Start());
+
+			EnableTouchBlocker(true);
+
+			this.hdoList = new List<SeltaroDisplayObject>();
+			this.sm = new ShanghaiManager(0);
+			this.sm.hint.SetHintSettingData(this.dataManager.HintSettingData);
+			commonManager.TouchEffectManager.IsManual = true;
+
+			this.eventData = commonManager.GetNextSceneParam<Event2Data>(NextSceneParamKey.EventData, true);
+			this.StatusData = commonManager.GetNextSceneParam<Event2StatusDataTimeAttack>(NextSceneParamKey.EventStatus, true);
+			this.stageDataIndex = ObnedorTools.ToInt(commonManager.GetNextSceneParam(NextSceneParamKey.SpeedShanghaiStageDataIndex, true), 0);
+			this.tilesNum = ObnedorTools.ToInt(commonManager.GetNextSceneParam(NextSceneParamKey.SpeedShanghaiStageDataTilesNum, true), Consts.EVENT_TIME_ATTACK_TILES_NUM[0]);
+			object date = commonManager.GetNextSceneParam(NextSceneParamKey.SpeedShanghaiPlayDate, true);
+			this.playDate = date is DateTime ? (DateTime)date : commonManager.watch.Now;
+
+			if (this.dataManager.ContinueSpeedJson != null)
+			{
+				ResumeContinueData();
+			}
+			else
+			{
+				SetStageData();
+			}
+			if (this.StatusData == null)
+			{
+				this.StatusData = this.dataManager.EventStatus.GetStatusTimeAttack(this.tilesNum);
+			}
+
+			yield return StartCoroutine(FadeIn());
+			// On a fresh start this opens the help popup, whose close calls NewStage.
+			yield return this.LoadModelBG();
+
+			if (this.isContinue)
+			{
+				RoundTimerOnUpdate(this.roundTimer);
+				PlayBGM(false);
+				CheckStatus();
+			}
+
+			EnableTouchBlocker(false);
+		}
+
+		/// <summary>
+		/// 牌の数が番号で渡されても数に直してから配置を選ぶ
+		/// </summary>
+		private void SetStageData()
+		{
+			if (this.tileIndex < 0)
+			{
+				this.tilesNum = Consts.EVENT_TIME_ATTACK_TILES_NUM[this.tilesNum];
+			}
+			this.stageData = this.dataManager.GetSpeedSHStageData(this.tileIndex, this.stageDataIndex);
+		}
+
+		public override bool CreateSeltaroView(int rand)
+		{
+			this.datFile = this.stageData.DatFile.bytes;
+			this.SeltaroKazu = ShanghaiManager.getSeltaroNumFromDatFile(this.datFile);
+			this.sm.SetRandomSeed(rand);
+
+			if (!LoadNewMat(this.datFile, this.stageData.Set24Rate, this.stageData.StackingCount, false))
+			{
+				return false;
+			}
+
+			FittingSeltaroPanel.Fitting(this.targetPanel, this.seltaroAreaSize, false, !this.isFit);
+			return true;
+		}
+
+		protected override void RoundTimerOnUpdate(CountUpTimer2 timer)
+		{
+			if (this.gameTime != null)
+			{
+				this.gameTime.text = BlackholeUtil.FormatTimeAttackTime(timer.timeCount);
+			}
+		}
+
+		public void OpenSpeedHelpPopup()
+		{
+			if (ShanghaiTools.FindObject<SpeedHelpPopup>() != null)
+			{
+				return;
+			}
+			PopupUtil.CreatePopup<SpeedHelpPopup>(true, true);
+		}
+
+		/// <summary>
+		/// ヘルプを閉じたら面を作って計測を始める
+		/// </summary>
+		public override IEnumerator NewStage(Action callback = null)
+		{
+			EnableTouchBlocker(true);
+			UpdateCurrentScore(0);
+			if (!RoundStart(true))
+			{
+				EnableTouchBlocker(false);
+				var popup = PopupUtil.CreatePopup<ConfirmCreateSeltaroPopup>(true, true);
+				popup.OnLeftButtonCloseFinish = () => { StartCoroutine(NewStage(callback)); };
+				popup.OnCloseFinish = () => { GiveUp(); };
+				yield break;
+			}
+
+			this.roundTimer.Reset();
+			RoundTimerOnUpdate(this.roundTimer);
+			yield return StartCoroutine(ShowSeltaroView(true));
+
+			RefreshQuestionHais();
+			this.roundTimer.TimerStart(0f, 0f);
+			PlayBGM(false);
+			EnableTouchBlocker(false);
+
+			if (callback != null) callback();
+		}
+
+		/// <summary>
+		/// 同じ配置でやり直す（リトライポップアップで支払ったあと）
+		/// </summary>
+		private IEnumerator RetrySame()
+		{
+			RoundStart(false);
+			UpdateCurrentScore(0);
+			this.hdoList.ForEach(obj => { obj.OnQuestionReset(); });
+			RefreshQuestionHais();
+
+			this.roundTimer.Reset();
+			RoundTimerOnUpdate(this.roundTimer);
+			yield return StartCoroutine(ShowSeltaroView(false));
+			this.roundTimer.TimerStart(0f, 0f);
+			PlayBGM(false);
+		}
+
+		public override void AllActivate()
+		{
+			this.hdoList.ForEach(x => { x.SetSelect(false); x.Respone(); x.isHint = false; });
+			this.sm.updateSelectable();
+		}
+
+		/// <summary>
+		/// 取れる牌になった？牌を表に返す
+		/// </summary>
+		private void RefreshQuestionHais()
+		{
+			foreach (var hdo in this.hdoList)
+			{
+				if (hdo.seltaroObject.isAlive && hdo.seltaroObject.isSelectable)
+				{
+					hdo.OnQuestionFree();
+				}
+			}
+		}
+
+		public void EnableTouchBlocker(bool isEnabled)
+		{
+			if (this.touchBlocker != null)
+			{
+				this.touchBlocker.SetActive(isEnabled);
+			}
+		}
+
+		/// <summary>
+		/// 3D背景の切り替え（ヘルプポップアップのスイッチ）
+		/// </summary>
+		public void SetEnable3d(bool enable)
+		{
+			var gcSpeed = this.gcLoadModelBGBase as GameControllerLoadModelBGSpeed;
+			gcSpeed.BackgroundController.gameObject.SetActive(!enable);
+			if (this.modelBg != null)
+			{
+				this.modelBg.gameObject.SetActive(enable);
+			}
+			// Load what this view lacks; the help popup it may reopen is already open.
+			if (this.modelBg == null || !enable)
+			{
+				StartCoroutine(LoadModelBG());
+			}
+		}
+
+		/// <summary>
+		/// クリア演出で揺らすもの（3Dならカメラ、2Dなら背景）
+		/// </summary>
+		public GameObject GetShakedObject()
+		{
+			return this.gp.ShakedObject;
+		}
+
+		public override bool OnSelectSeltaro(SeltaroDisplayObject seltaro)
+		{
+			if (!this.isRoundStarted || !this.isSeltaroSelectable || this.isShowPopup)
+			{
+				return false;
+			}
+
+			this.OnAnyUserAction();
+			SEManager se = commonManager.GetOptionManager<SEManager>();
+
+			if (this.selectedSeltaroObject == null)
+			{
+				this.selectedSeltaroObject = seltaro;
+				seltaro.SetSelect(true);
+				se.PlayOneShot(this.selectSeltaroSnd);
+				seltaro.SelectScalAnimation(this.scoreRoot, true);
+				return true;
+			}
+
+			var first = this.selectedSeltaroObject;
+			if (first != seltaro && first.seltaroObject.type.ID == seltaro.seltaroObject.type.ID)
+			{
+				this.undoBuffer.Push(new SeltaroDisplayObjectPair(first, seltaro));
+				first.Kill(false);
+				seltaro.Kill(false);
+				this.selectedSeltaroObject = null;
+				this.sm.updateSelectable();
+				SeltaroPanelUpdate();
+				this.hdoList.ForEach(obj => { obj.CheckShadowFlag(); });
+
+				this.gcSeltaroDisappearanceEffect.CalcPatternIndex();
+				this.gcSeltaroDisappearanceEffect.Show(first.gameObject);
+				this.gcSeltaroDisappearanceEffect.Show(seltaro.gameObject);
+				se.PlayOneShot(this.gameSE[this.gcSeltaroDisappearanceEffect.CurrentPatternIndex]);
+				first.SelectScalAnimation(this.scoreRoot, false);
+				seltaro.SelectScalAnimation(this.scoreRoot, false);
+
+				int score = this.gcScore.CalclateAndPushScore(first.seltaroObject);
+				this.gcScore.ShowScoreAndUpdateBar(score, first, seltaro);
+
+				RefreshQuestionHais();
+				CheckStatus();
+				return true;
+			}
+
+			first.SetSelect(false);
+			this.selectedSeltaroObject = seltaro;
+			seltaro.SetSelect(true);
+			seltaro.SelectScalAnimation(this.scoreRoot, true);
+			se.PlayOneShot(this.selectSeltaroSnd);
+			return false;
+		}
+
+		private void CheckStatus()
+		{
+			if (this.sm.getAliveSeltaroCount() <= 0)
+			{
+				ShowStageClearWindow();
+				return;
+			}
+
+			var list = this.sm.getSelectableSeltaroList(true);
+			bool isDeadlock = list.Length <= 1 || list.Select(x => x.type.ID).Distinct().Count() >= list.Length;
+			if (isDeadlock)
+			{
+				this.IsDeadlocked = true;
+				StartCoroutine(DelayRetry());
+			}
+		}
+
+		/// <summary>
+		/// 手詰まり：リトライ（ハート）するか、あきらめるか
+		/// </summary>
+		private IEnumerator DelayRetry()
+		{
+			EnableTouchBlocker(true);
+			this.isSeltaroSelectable = false;
+			this.roundTimer.TimerStop(false);
+			this.GameOverFadeOut.alpha = 0;
+			this.GameOverFadeOut.gameObject.SetActive(true);
+			TweenAlpha.Begin(this.GameOverFadeOut.gameObject, 0.9f, 0.5f);
+
+			yield return new WaitForSeconds(1.1f);
+			this.bgmManager.StopBGM(false);
+			this.bgmManager.StartBGM(BGMManager.BGMType.Tezumari, false, false);
+
+			// The popup lifts the touch blocker when it has opened.
+			RetryTimeAttackPopup popup = PopupUtil.CreatePopup<RetryTimeAttackPopup>(true, true);
+			popup.OnLeftButtonCloseFinish = () => { StartCoroutine(RetrySame()); };
+			popup.OnCloseFinish = () => { GiveUp(); };
+		}
+
+		private void GiveUp()
+		{
+			this.isCleared = true;
+			this.isRoundStarted = false;
+			this.dataManager.ContinueSpeedJson = null;
+			this.dataManager.DeleteContinueSpeedFile();
+			commonManager.AddNextSceneParam(NextSceneParamKey.BlackholeSelectShowPopup, "time_attack", true);
+			SceneChange("BlackholeSelect");
+		}
+
+		/// <summary>
+		/// クリア：時間を100分の1秒に直してランクを決め、リザルトへ
+		/// </summary>
+		private void ShowStageClearWindow()
+		{
+			this.isCleared = true;
+			this.isRoundStarted = false;
+			this.isSeltaroSelectable = false;
+			this.roundTimer.TimerStop(false);
+
+			int time = BlackholeUtil.ConvertTimeAttackPlayTimeFromGame(this.roundTimer.timeCount);
+			int prevBestTime = this.StatusData != null ? this.StatusData.best_time : int.MaxValue;
+			STAGE_RANK prevRank = (STAGE_RANK)BlackholeUtil.GetStageRank(this.tileIndex, prevBestTime);
+			STAGE_RANK rank = (STAGE_RANK)BlackholeUtil.GetStageRank(this.tileIndex, time);
+			int score = this.ScoreTotal;
+			int totalScore = (this.StatusData != null ? this.StatusData.total_score : 0) + score;
+			// Pieces only for the rank steps climbed, as for a stage clear.
+			int crystal = UserDataUtil.CalcGetCrystalPiece(prevRank, rank);
+
+			this.bgmManager.StopBGM(false);
+			this.bgmManager.StartBGM(BGMManager.BGMType.ClearStage, false, false);
+
+			TimeAttackStageClearResultPopup popup = PopupUtil.CreatePopup<TimeAttackStageClearResultPopup>(true, true);
+			popup.Init(this, this.eventData, this.tilesNum, time, Mathf.Min(prevBestTime, time), score, totalScore,
+				this.playDate.ToString(PLAY_DATE_FORMAT), rank, time < prevBestTime, crystal);
+		}
+
+		private void OnClickExitButton()
+		{
+			if (this.isShowPopup)
+			{
+				return;
+			}
+			this.isShowPopup = true;
+
+			SimpleTwoButtonPopup popup = PopupUtil.CreatePopup<SimpleTwoButtonPopup>(true, true);
+			popup.Title = Localization.Get("popup_give_up_title_1");
+			popup.Body = Localization.Get("popup_side_story_giveup_body");
+			popup.OnLeftButtonCloseFinish = () =>
+			{
+				SaveContinueData();
+				commonManager.AddNextSceneParam(NextSceneParamKey.BlackholeSelectShowPopup, "time_attack", true);
+				SceneChange("BlackholeSelect");
+			};
+		}
+
+		private void OutSideClick()
+		{
+			if (this.selectedSeltaroObject != null)
+			{
+				this.selectedSeltaroObject.SetSelect(false);
+				this.selectedSeltaroObject = null;
+			}
+		}
+
+		public override void PlayBGM(bool checkPlaying = false)
+		{
+			if (this.IsDeadlocked)
+			{
+				return;
+			}
+			if (!checkPlaying || !this.bgmManager.IsPlaying(BGMManager.BGMType.Game_noarml))
+			{
+				this.bgmManager.StartBGM(BGMManager.BGMType.Game_noarml, true, true);
+			}
+		}
+
+		protected override void OnApplicationPause(bool pause)
+		{
+			base.OnApplicationPause(pause);
+			if (pause)
+			{
+				SaveContinueData();
+			}
+		}
+
+		/// <summary>
+		/// 計測中の面を continue_speed に保存する
+		/// </summary>
+		public override void SaveContinueData()
+		{
+			if (this.isCleared || !this.isRoundStarted || this.eventData == null)
+			{
+				return;
+			}
+
+			var dic = new Dictionary<string, object>();
+			dic.Add("event_id", this.eventData.id);
+			dic.Add("event_type", this.eventData.type);
+			dic.Add("stage_index", this.stageDataIndex);
+			dic.Add("tiles_num", this.tilesNum);
+			dic.Add("play_date", this.playDate.ToString(PLAY_DATE_FORMAT));
+			dic.Add("random_seed", this.SaveRandSeed);
+			dic.Add("timer", this.roundTimer.timeCount);
+			dic.Add("score", this.ScoreTotal);
+			dic.Add("seltaro_combo", this.ScoreSeltaroCount);
+			dic.Add("is_deadlocked", this.IsDeadlocked);
+			dic.Add("undoList", this.undoBuffer.Select(p => new List<int> { p.seltaro1.seltaroObject.id, p.seltaro2.seltaroObject.id }).ToList());
+			dic.Add("get_score_history", string.Join(",", this.getScoreHistory.Reverse()));
+			dic.Add("prev_category", string.Join(",", this.prevCategory.Reverse()));
+			dic.Add("prev_score_seltaro_type", string.Join(",", this.prevScoreSeltaroType.Reverse()));
+
+			this.dataManager.ContinueSpeedJson = ShanghaiTools.NormalizeDictionaryForMiniJSON(dic);
+			this.dataManager.WriteSaveDataSpeedContinueData();
+		}
+
+		/// <summary>
+		/// continue_speed から面と経過時間を戻す
+		/// </summary>
+		public override void ResumeContinueData()
+		{
+			var dict = this.dataManager.ContinueSpeedJson;
+			this.stageDataIndex = ObnedorTools.ToInt(dict["stage_index"], 0);
+			this.tilesNum = ObnedorTools.ToInt(dict["tiles_num"], 0);
+			this.playDate = DateUtil.Parse(dict["play_date"].ToString());
+			SetStageData();
+
+			this.SaveRandSeed = ObnedorTools.ToInt(dict["random_seed"], 0);
+			this.isContinue = CreateSeltaroView(this.SaveRandSeed);
+			this.dataManager.ContinueSpeedJson = null;
+			if (!this.isContinue)
+			{
+				return;
+			}
+
+			var pairs = ShanghaiTools.ToList<List<object>>(dict["undoList"]);
+			pairs.Reverse();
+			foreach (var ids in pairs)
+			{
+				var hdo1 = this.hdoList.Find(x => x.seltaroObject.id == ObnedorTools.ToInt(ids[0], 0));
+				var hdo2 = this.hdoList.Find(x => x.seltaroObject.id == ObnedorTools.ToInt(ids[1], 0));
+				hdo1.Kill(false);
+				hdo2.Kill(false);
+				this.undoBuffer.Push(new SeltaroDisplayObjectPair(hdo1, hdo2));
+			}
+			foreach (var s in SplitValues(dict["get_score_history"])) this.getScoreHistory.Push(s);
+			foreach (var s in SplitValues(dict["prev_category"])) this.prevCategory.Push((ushort)s);
+			foreach (var s in SplitValues(dict["prev_score_seltaro_type"])) this.prevScoreSeltaroType.Push((uint)s);
+			this.ScoreSeltaroCount = ObnedorTools.ToInt(dict["seltaro_combo"], 0);
+			if (this.prevCategory.Count > 0) this.ScoreCategory = this.prevCategory.Peek();
+			if (this.prevScoreSeltaroType.Count > 0) this.ScoreSeltaroType = this.prevScoreSeltaroType.Peek();
+
+			this.sm.updateSelectable();
+			UpdateCurrentScore(ObnedorTools.ToInt(dict["score"], 0));
+			RefreshQuestionHais();
+			this.gcShowSeltaroView.SetColliderEnabled(false);
+			this.isSeltaroSelectable = true;
+			this.isRoundStarted = true;
+			this.roundTimer.TimerStart(ObnedorTools.ToFloat(dict["timer"]), 0f);
+		}
+
+		private static IEnumerable<int> SplitValues(object text)
+		{
+			return text.ToString().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => ObnedorTools.ToInt(s, 0));
+		}
+
+		void Update()
+		{
+			if (!this.isRoundStarted)
+			{
+				return;
+			}
+			// The clock stands still while any popup is open.
+			if (commonManager.popupRoot.transform.childCount > 0)
+			{
+				this.roundTimer.TimerStop(false);
+			}
+			else
+			{
+				this.isShowPopup = false;
+				if (!this.roundTimer.isTimer)
+				{
+					this.roundTimer.TimerReStart();
+				}
+			}
+		}
+	}
+}

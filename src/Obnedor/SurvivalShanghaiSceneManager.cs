@@ -1,0 +1,759 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Obnedor.UniLib;
+using ShanghaiLib;
+using UnityEngine;
+
+namespace Obnedor
+{
+	/// <summary>
+	/// サバイバル（塔）のシーン管理.
+	/// 15階を1ラウンド1階ずつ上がる。スコアは回を通して積み上がる。
+	/// </summary>
+	public class SurvivalShanghaiSceneManager : ShanghaiSceneBase
+	{
+		/// <summary>
+		/// 塔の階数。残り階数が0になったら勝ち（最高記録の初期値も15）
+		/// </summary>
+		private const int MAX_FLOOR = 15;
+
+		[SerializeField]
+		private GameObject touchBlocker;
+
+		[SerializeField]
+		private AudioClip[] gameSE;
+
+		[SerializeField]
+		private AudioClip selectSeltaroSnd;
+
+		private Event2Data eventData;
+
+		/// <summary>
+		/// 回を始めた日時（スコア送信用）
+		/// </summary>
+		private string playDate;
+
+		private bool isGameOver;
+
+		/// <summary>
+		/// サバイバルのイベント状態（リザルト送信後に更新される）
+		/// </summary>
+		public Event2StatusDataSurvival eventStatus { get; set; }
+
+		/// <summary>
+		/// クリアしたラウンド数（0から始まる）
+		/// </summary>
+		public int Round { get; private set; }
+
+		/// <summary>
+		/// 頂上までの残り階数
+		/// </summary>
+		private int Floor
+		{
+			get { return MAX_FLOOR - this.Round; }
+		}
+
+		private ModelBgSurvivalScene tower
+		{
+			get { return this.modelBg as ModelBgSurvivalScene; }
+		}
+
+		protected override IEnumerator Start()
+		{
+			Debug.Log("SurvivalShanghaiSceneManager.Start()");
+			yield return base.StartCoroutine(base.Start());
+
+			EnableTouchBlocker(true);
+
+			this.hdoList = new List<SeltaroDisplayObject>();
+			this.sm = new ShanghaiManager(0);
+			this.sm.hint.SetHintSettingData(this.dataManager.HintSettingData);
+			if (this.hintUI != null)
+			{
+				this.hintUI.Init(this, this.dataManager.FriendInfo);
+			}
+			commonManager.TouchEffectManager.IsManual = true;
+
+			this.eventData = commonManager.GetNextSceneParam<Event2Data>(NextSceneParamKey.EventData, true);
+			this.eventStatus = commonManager.GetNextSceneParam<Event2StatusDataSurvival>(NextSceneParamKey.EventStatus, true);
+			commonManager.RemoveNextSceneParam(NextSceneParamKey.StageLevelParam);
+			if (this.eventStatus == null)
+			{
+				this.eventStatus = this.dataManager.EventStatus.GetStatusSurvival();
+			}
+
+			if (this.dataManager.ContinueSurvivalJson != null)
+			{
+				ResumeContinueData();
+			}
+			else
+			{
+				ResetParam();
+			}
+			UpdateButtonLabel();
+
+			yield return StartCoroutine(FadeIn());
+			// The tower model is placed at the current round here; in 3D it also opens the help.
+			yield return this.LoadModelBG();
+
+			if (this.isContinue)
+			{
+				PlayBGM(false);
+				CheckStatus();
+			}
+			else if (!this.isEnable3d)
+			{
+				OpenSurvivalHelpPopup();
+			}
+
+			EnableTouchBlocker(false);
+		}
+
+		public override bool CreateSeltaroView(int rand)
+		{
+			this.datFile = this.stageData.DatFile.bytes;
+			this.SeltaroKazu = ShanghaiManager.getSeltaroNumFromDatFile(this.datFile);
+			this.sm.SetRandomSeed(rand);
+
+			if (!LoadNewMat(this.datFile, this.stageData.Set24Rate, this.stageData.StackingCount, true))
+			{
+				return false;
+			}
+
+			FittingSeltaroPanel.Fitting(this.targetPanel, this.seltaroAreaSize, false, !this.isFit);
+			return true;
+		}
+
+		/// <summary>
+		/// ラウンドの牌配置。現在のエリアのステージを順に使う。
+		/// </summary>
+		private StageDataColumn CreateRoundStageData(int round)
+		{
+			List<StageDataColumn> list = this.dataManager.GetCurrentZodiacStageDataList(false);
+			StageDataColumn data = list[round % list.Count].Clone() as StageDataColumn;
+			data.Mode = 0;
+			return data;
+		}
+
+		/// <summary>
+		/// 説明ポップアップを開く（閉じるとゲーム開始）
+		/// </summary>
+		public void OpenSurvivalHelpPopup()
+		{
+			if (ShanghaiTools.FindObject<SurvivalExplainPopup>() != null)
+			{
+				return;
+			}
+			PopupUtil.CreatePopup<SurvivalExplainPopup>(true, true);
+		}
+
+		/// <summary>
+		/// 説明ポップアップを閉じたら最初のラウンドを始める
+		/// </summary>
+		public void BeginGame()
+		{
+			if (this.isRoundStarted)
+			{
+				return;
+			}
+			if (this.tower != null)
+			{
+				// A run resumed between rounds starts on the floor it had reached.
+				this.tower.SetSceneState(ModelBgSurvivalScene.SurvivalSceneState.QuickMove, this.Round);
+			}
+			StartCoroutine(NewStage(null));
+		}
+
+		public override IEnumerator NewStage(Action callback = null)
+		{
+			EnableTouchBlocker(true);
+			this.stageData = CreateRoundStageData(this.Round);
+			if (!RoundStart(true))
+			{
+				EnableTouchBlocker(false);
+				var popup = PopupUtil.CreatePopup<ConfirmCreateSeltaroPopup>(true, true);
+				popup.OnLeftButtonCloseFinish = () => { StartCoroutine(NewStage(callback)); };
+				popup.OnCloseFinish = () => { ExitOnTheWay(); };
+				yield break;
+			}
+
+			if (this.tower != null)
+			{
+				this.tower.SetSceneState(ModelBgSurvivalScene.SurvivalSceneState.Idle, this.Round);
+			}
+
+			this.roundTimer.Reset();
+			yield return StartCoroutine(ShowSeltaroView(true));
+
+			RefreshFuseHais();
+			GetPriorHintData();
+			UpdateButtonLabel();
+			this.roundTimer.TimerStart(0f, 0f);
+			PlayBGM(false);
+			EnableTouchBlocker(false);
+
+			if (callback != null) callback();
+		}
+
+		/// <summary>
+		/// 3D背景の切り替え（説明ポップアップのスイッチ）
+		/// </summary>
+		public void SetEnable3d(bool enable)
+		{
+			if (this.gcLoadModelBGBase.Background != null)
+			{
+				this.gcLoadModelBGBase.Background.gameObject.SetActive(!enable);
+			}
+			if (this.modelBg != null)
+			{
+				this.modelBg.gameObject.SetActive(enable);
+			}
+			else if (enable)
+			{
+				StartCoroutine(LoadModelBG());
+			}
+		}
+
+		public override bool OnSelectSeltaro(SeltaroDisplayObject seltaro)
+		{
+			if (!this.isRoundStarted || !this.isSeltaroSelectable || this.isShowPopup)
+			{
+				return false;
+			}
+
+			this.OnAnyUserAction();
+			SEManager se = commonManager.GetOptionManager<SEManager>();
+
+			if (this.selectedSeltaroObject == null)
+			{
+				this.selectedSeltaroObject = seltaro;
+				seltaro.SetSelect(true);
+				se.PlayOneShot(this.selectSeltaroSnd);
+				seltaro.SelectScalAnimation(this.scoreRoot, true);
+				return true;
+			}
+
+			var first = this.selectedSeltaroObject;
+			if (first != seltaro && first.seltaroObject.type.ID == seltaro.seltaroObject.type.ID)
+			{
+				this.undoBuffer.Push(new SeltaroDisplayObjectPair(first, seltaro));
+				first.Kill(false);
+				seltaro.Kill(false);
+				this.selectedSeltaroObject = null;
+				ClearHint();
+				this.sm.updateSelectable();
+				SeltaroPanelUpdate();
+				this.hdoList.ForEach(obj => { obj.CheckShadowFlag(); });
+
+				this.gcSeltaroDisappearanceEffect.CalcPatternIndex();
+				this.gcSeltaroDisappearanceEffect.Show(first.gameObject);
+				this.gcSeltaroDisappearanceEffect.Show(seltaro.gameObject);
+				se.PlayOneShot(this.gameSE[this.gcSeltaroDisappearanceEffect.CurrentPatternIndex]);
+				first.SelectScalAnimation(this.scoreRoot, false);
+				seltaro.SelectScalAnimation(this.scoreRoot, false);
+
+				int score = this.gcScore.CalclateAndPushScore(first.seltaroObject);
+				this.gcScore.ShowScoreAndUpdateBar(score, first, seltaro);
+
+				UpdateTowerProgress();
+				RefreshFuseHais();
+				GetPriorHintData();
+				UpdateButtonLabel();
+				CheckStatus();
+				return true;
+			}
+
+			first.SetSelect(false);
+			this.selectedSeltaroObject = seltaro;
+			seltaro.SetSelect(true);
+			seltaro.SelectScalAnimation(this.scoreRoot, true);
+			se.PlayOneShot(this.selectSeltaroSnd);
+			return false;
+		}
+
+		/// <summary>
+		/// 扉の鍵の進み具合 = 取った牌の割合
+		/// </summary>
+		private void UpdateTowerProgress()
+		{
+			if (this.tower == null || this.SeltaroKazu <= 0)
+			{
+				return;
+			}
+			float completion = 1f - (float)this.sm.getAliveSeltaroCount() / this.SeltaroKazu;
+			this.tower.SetSceneState(ModelBgSurvivalScene.SurvivalSceneState.Move, this.Round, null, completion);
+		}
+
+		private void ClearHint()
+		{
+			this.hdoList.ForEach(obj => { obj.isHint = false; });
+			this.lastHintData = null;
+			this.priorHintData = null;
+		}
+
+		private void RefreshFuseHais()
+		{
+			foreach (var hdo in this.hdoList)
+			{
+				if (hdo.seltaroObject.isSelectable)
+				{
+					hdo.OnFree();
+				}
+				else if (hdo.seltaroObject.isFuse)
+				{
+					hdo.OnReset();
+				}
+			}
+		}
+
+		private void CheckStatus()
+		{
+			if (this.sm.getAliveSeltaroCount() <= 0)
+			{
+				RoundClear();
+				return;
+			}
+
+			var list = this.sm.getSelectableSeltaroList(true);
+			bool isDeadlock = list.Length <= 1 || list.Select(x => x.type.ID).Distinct().Count() >= list.Length;
+			if (isDeadlock)
+			{
+				this.IsDeadlocked = true;
+				StartCoroutine(DelayDeadlock());
+			}
+		}
+
+		private IEnumerator DelayDeadlock()
+		{
+			EnableTouchBlocker(true);
+			this.isSeltaroSelectable = false;
+			this.GameOverFadeOut.alpha = 0;
+			this.GameOverFadeOut.gameObject.SetActive(true);
+			TweenAlpha.Begin(this.GameOverFadeOut.gameObject, 0.9f, 0.5f);
+
+			yield return new WaitForSeconds(1.1f);
+			OpenDeadlockPopup();
+			EnableTouchBlocker(false);
+		}
+
+		private void OpenDeadlockPopup()
+		{
+			PopupUtil.CreatePopup<SurvivalDeadlockPopup>(true, true);
+			this.roundTimer.TimerStop(false);
+
+			this.bgmManager.StopBGM(false);
+			this.bgmManager.StartBGM(BGMManager.BGMType.Tezumari, false, false);
+		}
+
+		private void TapHidenCollider()
+		{
+			this.GameOverFadeOut.gameObject.SetActive(true);
+			this.HidenCollider.SetActive(false);
+			OpenDeadlockPopup();
+		}
+
+		/// <summary>
+		/// ラウンドクリア：1階上がる。頂上に着いたら勝ち。
+		/// </summary>
+		private void RoundClear()
+		{
+			this.isRoundStarted = false;
+			this.isSeltaroSelectable = false;
+			this.roundTimer.TimerStop(false);
+			this.Round++;
+
+			if (this.Floor <= 0)
+			{
+				GameWin();
+				return;
+			}
+
+			SaveContinueData();
+			if (this.tower != null)
+			{
+				// Doors open, the room moves out, then the next floor begins.
+				this.tower.SetSceneState(ModelBgSurvivalScene.SurvivalSceneState.Complete, this.Round - 1, () =>
+				{
+					this.tower.SetSceneState(ModelBgSurvivalScene.SurvivalSceneState.MoveOut, this.Round, () =>
+					{
+						StartCoroutine(NewStage(null));
+					});
+				});
+			}
+			else
+			{
+				StartCoroutine(NewStage(null));
+			}
+		}
+
+		private void GameWin()
+		{
+			this.isGameOver = true;
+			UpdateBestFloor();
+
+			int score = this.ScoreTotal;
+			bool isNewRecord = this.eventStatus == null || score > this.eventStatus.daily_score;
+			// Reaching the top counts as the best rank.
+			int crystal = UserDataUtil.CalcGetCrystalPiece(STAGE_RANK.NONE, STAGE_RANK.S);
+
+			if (this.tower != null)
+			{
+				this.tower.SetSceneWinState(true);
+			}
+			this.bgmManager.StopBGM(false);
+			this.bgmManager.StartBGM(BGMManager.BGMType.ClearStage, false, false);
+
+			SurvivalWinPopup popup = PopupUtil.CreatePopup<SurvivalWinPopup>(true, true);
+			popup.Init(this, this.eventData, score, this.playDate, isNewRecord, crystal);
+		}
+
+		private void UpdateBestFloor()
+		{
+			var playData = this.dataManager.PlayData.Survival;
+			playData.BestFloor = Mathf.Min(playData.BestFloor, this.Floor);
+			this.dataManager.WriteSaveDataPlayData();
+		}
+
+		/// <summary>
+		/// ギブアップ：この回を終える
+		/// </summary>
+		public void GameOver()
+		{
+			this.isGameOver = true;
+			this.isRoundStarted = false;
+			this.isSeltaroSelectable = false;
+			this.roundTimer.TimerStop(false);
+			UpdateBestFloor();
+			if (this.tower != null)
+			{
+				this.tower.SetSceneWinState(false);
+			}
+			this.bgmManager.StopBGM(false);
+		}
+
+		/// <summary>
+		/// 結果ポップアップ（スコア送信・ランキング・かけら送信はポップアップが行う）
+		/// </summary>
+		public void OpenGameOverPopup()
+		{
+			int score = this.ScoreTotal;
+			bool isNewRecord = this.eventStatus == null || score > this.eventStatus.daily_score;
+
+			SurvivalGameOverPopup popup = PopupUtil.CreatePopup<SurvivalGameOverPopup>(true, true);
+			popup.Init(this, this.eventData, this.Floor, this.dataManager.PlayData.Survival.BestFloor, score, isNewRecord);
+		}
+
+		/// <summary>
+		/// 中断：続きを保存して選択画面へ
+		/// </summary>
+		public void ExitOnTheWay()
+		{
+			SaveContinueData();
+			SceneChange("BlackholeSelect");
+		}
+
+		public override void ResetParam()
+		{
+			base.ResetParam();
+			this.Round = 0;
+			this.isGameOver = false;
+			this.isContinue = false;
+			this.playDate = commonManager.watch.Now.ToString("yyyy-MM-dd HH:mm:ss");
+			UpdateCurrentScore(0);
+			this.stageData = CreateRoundStageData(this.Round);
+		}
+
+		/// <summary>
+		/// 残った牌の絵柄を入れ替える。取れる組が出るまで引き直す。
+		/// </summary>
+		public void OnShuffle()
+		{
+			if (this.Counter.Shuffle.RemainingFree <= 0)
+			{
+				return;
+			}
+			this.Counter.Shuffle.Current++;
+
+			var alive = this.hdoList.Where(x => x.seltaroObject.isAlive).ToList();
+			var types = alive.Select(x => x.seltaroObject.type).ToList();
+			for (int retry = 0; retry < 100; retry++)
+			{
+				for (int i = types.Count - 1; i > 0; i--)
+				{
+					int j = UnityEngine.Random.Range(0, i + 1);
+					var t = types[i];
+					types[i] = types[j];
+					types[j] = t;
+				}
+				for (int i = 0; i < alive.Count; i++)
+				{
+					alive[i].seltaroObject.type = types[i];
+					alive[i].seltaroObject.displayType = types[i];
+				}
+				var free = this.sm.getSelectableSeltaroList(true);
+				if (free.Select(x => x.type.ID).Distinct().Count() < free.Length)
+				{
+					break;
+				}
+			}
+
+			foreach (var hdo in alive)
+			{
+				hdo.isFuse = true;
+				hdo.isFuse = false;
+			}
+			RefreshFuseHais();
+			ClearHint();
+			GetPriorHintData();
+			ResumeFromDeadlock();
+			CheckStatus();
+		}
+
+		/// <summary>
+		/// 一手戻す。isButton は画面のボタンから（残り回数を見て）か、手詰まりポップアップからか。
+		/// </summary>
+		public void UndoButton(bool isButton)
+		{
+			if (isButton && (this.isShowPopup || !this.isRoundStarted))
+			{
+				return;
+			}
+			if (this.undoBuffer.Count == 0 || this.Counter.Undo.RemainingFree <= 0)
+			{
+				return;
+			}
+
+			if (this.selectedSeltaroObject != null)
+			{
+				this.selectedSeltaroObject.SetSelect(false);
+				this.selectedSeltaroObject = null;
+			}
+
+			var pair = this.undoBuffer.Pop();
+			pair.seltaro1.Respone();
+			pair.seltaro2.Respone();
+			this.sm.updateSelectable();
+			this.Counter.Undo.Current++;
+
+			if (this.getScoreHistory.Count > 0)
+			{
+				UpdateCurrentScore(this.ScoreTotal - this.getScoreHistory.Pop());
+			}
+			this.ScoreSeltaroCount--;
+			this.ScoreSeltaroCombo = 1;
+			if (this.prevCategory.Count > 0) this.ScoreCategory = this.prevCategory.Pop();
+			if (this.prevScoreSeltaroType.Count > 0) this.ScoreSeltaroType = this.prevScoreSeltaroType.Pop();
+
+			ClearHint();
+			GetPriorHintData();
+			SeltaroPanelUpdate();
+			RefreshFuseHais();
+			UpdateTowerProgress();
+			commonManager.GetOptionManager<SEManager>().PlayOneShot(this.selectSeltaroSnd);
+			ResumeFromDeadlock();
+		}
+
+		/// <summary>
+		/// DeadlockPopupのやり直しボタン（SendMessage）
+		/// </summary>
+		public void UndoLastMinuteGetSeltaroBGM()
+		{
+			UndoButton(false);
+		}
+
+		private void ResumeFromDeadlock()
+		{
+			this.IsDeadlocked = false;
+			this.GameOverFadeOut.gameObject.SetActive(false);
+			this.isSeltaroSelectable = true;
+			UpdateButtonLabel();
+			PlayBGM(true);
+		}
+
+		private void OnClickExitButton()
+		{
+			if (this.isShowPopup)
+			{
+				return;
+			}
+			this.isShowPopup = true;
+
+			SimpleTwoButtonPopup popup = PopupUtil.CreatePopup<SimpleTwoButtonPopup>(true, true);
+			popup.Title = Localization.Get("popup_give_up_title_1");
+			popup.Body = Localization.Get("popup_side_story_giveup_body");
+			popup.OnLeftButtonCloseFinish = () => { ExitOnTheWay(); };
+		}
+
+		private void OutSideClick()
+		{
+			if (this.selectedSeltaroObject != null)
+			{
+				this.selectedSeltaroObject.SetSelect(false);
+				this.selectedSeltaroObject = null;
+			}
+		}
+
+		private void EnableTouchBlocker(bool isEnabled)
+		{
+			if (this.touchBlocker != null)
+			{
+				this.touchBlocker.SetActive(isEnabled);
+			}
+		}
+
+		public override void PlayBGM(bool checkPlaying = false)
+		{
+			if (this.IsDeadlocked)
+			{
+				return;
+			}
+			if (!checkPlaying || !this.bgmManager.IsPlaying(BGMManager.BGMType.Game_noarml))
+			{
+				this.bgmManager.StartBGM(BGMManager.BGMType.Game_noarml, true, true);
+			}
+		}
+
+		protected override void OnApplicationPause(bool pause)
+		{
+			base.OnApplicationPause(pause);
+			if (pause)
+			{
+				SaveContinueData();
+			}
+		}
+
+		/// <summary>
+		/// 回の状態を continue_survival に保存する。ラウンド中なら盤面も。
+		/// </summary>
+		public override void SaveContinueData()
+		{
+			if (this.isGameOver || this.eventData == null)
+			{
+				return;
+			}
+
+			var dic = new Dictionary<string, object>();
+			dic.Add("event_id", this.eventData.id);
+			dic.Add("event_type", this.eventData.type);
+			dic.Add("round", this.Round);
+			dic.Add("play_date", this.playDate);
+			dic.Add("prev_score_total", this.ScoreTotal - this.getScoreHistory.Sum());
+			dic.Add("hintList", this.hintList);
+			dic.Add("max_hint", this.Counter.Hint.freeCount);
+			dic.Add("undo_num", this.Counter.Undo.Current);
+			dic.Add("max_undo", this.Counter.Undo.freeCount);
+			dic.Add("shuffle_num", this.Counter.Shuffle.Current);
+			dic.Add("max_shuffle", this.Counter.Shuffle.freeCount);
+			dic.Add("is_deadlocked", this.IsDeadlocked);
+
+			if (this.isRoundStarted)
+			{
+				dic.Add("random_seed", this.SaveRandSeed);
+				dic.Add("timer", this.roundTimer.timeCount);
+				dic.Add("score", this.ScoreTotal);
+				dic.Add("seltaro_combo", this.ScoreSeltaroCount);
+				dic.Add("undoList", this.undoBuffer.Select(p => new List<int> { p.seltaro1.seltaroObject.id, p.seltaro2.seltaroObject.id }).ToList());
+				dic.Add("get_score_history", string.Join(",", this.getScoreHistory.Reverse()));
+				dic.Add("prev_category", string.Join(",", this.prevCategory.Reverse()));
+				dic.Add("prev_score_seltaro_type", string.Join(",", this.prevScoreSeltaroType.Reverse()));
+			}
+
+			this.dataManager.ContinueSurvivalJson = ShanghaiTools.NormalizeDictionaryForMiniJSON(dic);
+			this.dataManager.WriteSaveDataSurvivalContinueData();
+		}
+
+		/// <summary>
+		/// continue_survival から回を戻す。盤面があればラウンドの途中から、なければ次の階から。
+		/// </summary>
+		public override void ResumeContinueData()
+		{
+			var dict = this.dataManager.ContinueSurvivalJson;
+			this.Round = ObnedorTools.ToInt(dict["round"], 0);
+			this.playDate = dict["play_date"].ToString();
+			// The run's score before this round's pairs.
+			UpdateCurrentScore(ObnedorTools.ToInt(dict["prev_score_total"], 0));
+			this.stageData = CreateRoundStageData(this.Round);
+
+			foreach (var i in ShanghaiTools.ToList<object>(dict["hintList"]))
+			{
+				this.hintList.Add(ObnedorTools.ToInt(i, 0));
+			}
+			this.Counter.Hint.Current = this.hintList.Count;
+			this.Counter.Hint.freeCount = ObnedorTools.ToInt(dict["max_hint"], 0);
+			this.Counter.Undo.Current = ObnedorTools.ToInt(dict["undo_num"], 0);
+			this.Counter.Undo.freeCount = ObnedorTools.ToInt(dict["max_undo"], 0);
+			this.Counter.Shuffle.Current = ObnedorTools.ToInt(dict["shuffle_num"], 0);
+			this.Counter.Shuffle.freeCount = ObnedorTools.ToInt(dict["max_shuffle"], 0);
+
+			this.isContinue = dict.ContainsKey("random_seed");
+			if (this.isContinue)
+			{
+				this.SaveRandSeed = ObnedorTools.ToInt(dict["random_seed"], 0);
+				if (!CreateSeltaroView(this.SaveRandSeed))
+				{
+					this.isContinue = false;
+					this.dataManager.ContinueSurvivalJson = null;
+					return;
+				}
+				ResumeBoard(dict);
+				this.roundTimer.TimerStart(ObnedorTools.ToFloat(dict["timer"]), 0f);
+			}
+			this.dataManager.ContinueSurvivalJson = null;
+		}
+
+		private void ResumeBoard(Dictionary<string, object> dict)
+		{
+			var pairs = ShanghaiTools.ToList<List<object>>(dict["undoList"]);
+			pairs.Reverse();
+			foreach (var ids in pairs)
+			{
+				var hdo1 = this.hdoList.Find(x => x.seltaroObject.id == ObnedorTools.ToInt(ids[0], 0));
+				var hdo2 = this.hdoList.Find(x => x.seltaroObject.id == ObnedorTools.ToInt(ids[1], 0));
+				hdo1.Kill(false);
+				hdo2.Kill(false);
+				this.undoBuffer.Push(new SeltaroDisplayObjectPair(hdo1, hdo2));
+			}
+			foreach (var s in SplitValues(dict["get_score_history"])) this.getScoreHistory.Push(s);
+			foreach (var s in SplitValues(dict["prev_category"])) this.prevCategory.Push((ushort)s);
+			foreach (var s in SplitValues(dict["prev_score_seltaro_type"])) this.prevScoreSeltaroType.Push((uint)s);
+			this.ScoreSeltaroCount = ObnedorTools.ToInt(dict["seltaro_combo"], 0);
+			if (this.prevCategory.Count > 0) this.ScoreCategory = this.prevCategory.Peek();
+			if (this.prevScoreSeltaroType.Count > 0) this.ScoreSeltaroType = this.prevScoreSeltaroType.Peek();
+
+			this.sm.updateSelectable();
+			UpdateCurrentScore(ObnedorTools.ToInt(dict["score"], 0));
+			RefreshFuseHais();
+			this.gcShowSeltaroView.SetColliderEnabled(false);
+			this.isSeltaroSelectable = true;
+			this.isRoundStarted = true;
+			GetPriorHintData();
+		}
+
+		private static IEnumerable<int> SplitValues(object text)
+		{
+			return text.ToString().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => ObnedorTools.ToInt(s, 0));
+		}
+
+		void Update()
+		{
+			if (!this.isRoundStarted)
+			{
+				return;
+			}
+			if (commonManager.popupRoot.transform.childCount > 0)
+			{
+				this.roundTimer.TimerStop(false);
+			}
+			else
+			{
+				this.isShowPopup = false;
+				if (!this.roundTimer.isTimer)
+				{
+					this.roundTimer.TimerReStart();
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,837 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Obnedor.UniLib;
+using ShanghaiLib;
+using UnityEngine;
+
+namespace Obnedor
+{
+	/// <summary>
+	/// ブラックホール無限（回廊）のシーン管理.
+	/// 1ラウンド1県。クリアごとに次の県へ進み、トータルスコアを積み上げる。
+	/// </summary>
+	public class Unlimited_ShanghaiSceneManager : ShanghaiSceneBase
+	{
+		/// <summary>
+		/// 何ラウンドクリアごとにイベントアイテムを1つ得るか
+		/// </summary>
+		private const int ITEM_ROUND_INTERVAL = 3;
+
+		/// <summary>
+		/// 得られるイベントアイテムの順番
+		/// </summary>
+		private static readonly MainGameOperationButton.ButtonType[] ITEM_ORDER =
+		{
+			MainGameOperationButton.ButtonType.Shuffle,
+			MainGameOperationButton.ButtonType.Undo,
+			MainGameOperationButton.ButtonType.Hint,
+		};
+
+		[SerializeField]
+		private GameObject touchBlocker;
+
+		[SerializeField]
+		private UILabel roundLabel;
+
+		[SerializeField]
+		private UICustomFontLabel shuffleButtonLabel;
+
+		[SerializeField]
+		private AudioClip[] gameSE;
+
+		[SerializeField]
+		private AudioClip selectSeltaroSnd;
+
+		private Event2Data eventData;
+
+		private Event2StatusDataInfinity eventStatus;
+
+		private BlackholeClearResultData clearResult;
+
+		private MainGameOperationButton.ButtonType getItemType = MainGameOperationButton.ButtonType.None;
+
+		private bool isGameOver;
+
+		/// <summary>
+		/// この回のクリアラウンド数（0から始まる）
+		/// </summary>
+		public int Round { get; private set; }
+
+		/// <summary>
+		/// 回の始まりの県（PlayerPrefsの続きラウンド、1から始まる）
+		/// </summary>
+		public int ContinueRound { get; private set; }
+
+		/// <summary>
+		/// この回のトータルスコア
+		/// </summary>
+		public int TotalScore { get; private set; }
+
+		protected override IEnumerator Start()
+		{
+			Debug.Log("Unlimited_ShanghaiSceneManager.Start()");
+			yield return base.StartCoroutine(base.Start());
+
+			EnableTouchBlocker(true);
+
+			this.hdoList = new List<SeltaroDisplayObject>();
+			this.sm = new ShanghaiManager(0);
+			this.sm.hint.SetHintSettingData(this.dataManager.HintSettingData);
+			if (this.hintUI != null)
+			{
+				this.hintUI.Init(this, this.dataManager.FriendInfo);
+			}
+			commonManager.TouchEffectManager.IsManual = true;
+
+			this.eventData = commonManager.GetNextSceneParam<Event2Data>(NextSceneParamKey.EventData, true);
+			this.eventStatus = commonManager.GetNextSceneParam<Event2StatusDataInfinity>(NextSceneParamKey.EventStatus, true);
+			// The select popup also hands on an (empty) stage column; the rounds pick their own.
+			commonManager.RemoveNextSceneParam(NextSceneParamKey.StageLevelParam);
+			if (this.eventStatus == null)
+			{
+				this.eventStatus = this.dataManager.EventStatus.GetStatusInfinity();
+			}
+
+			if (this.dataManager.ContinueBHJson != null)
+			{
+				ResumeContinueData();
+			}
+			else
+			{
+				ResetParam();
+			}
+
+			SetStageLabel(this.Round);
+			UpdateButtonLabel();
+
+			yield return StartCoroutine(FadeIn());
+			yield return this.LoadModelBG();
+
+			if (!this.isContinue)
+			{
+				// In 3D the model's intro animation opens the prefecture popup when it ends.
+				if (this.isEnable3d && this.modelBg != null)
+				{
+					this.modelBg.PlayAnim();
+				}
+				else
+				{
+					OpenPrefecturePopup();
+				}
+			}
+			else
+			{
+				PlayBGM(false);
+				CheckStatus();
+			}
+
+			EnableTouchBlocker(false);
+		}
+
+		public override bool CreateSeltaroView(int rand)
+		{
+			this.datFile = this.stageData.DatFile.bytes;
+			this.SeltaroKazu = ShanghaiManager.getSeltaroNumFromDatFile(this.datFile);
+			this.sm.SetRandomSeed(rand);
+
+			if (!LoadNewMat(this.datFile, this.stageData.Set24Rate, this.stageData.StackingCount, true))
+			{
+				return false;
+			}
+
+			this.gcScore.UpdateBar();
+			FittingSeltaroPanel.Fitting(this.targetPanel, this.seltaroAreaSize, false, !this.isFit);
+			return true;
+		}
+
+		/// <summary>
+		/// ラウンドの牌配置。現在のエリアのステージを順に使う。
+		/// </summary>
+		private StageDataColumn CreateRoundStageData(int round)
+		{
+			List<StageDataColumn> list = this.dataManager.GetCurrentZodiacStageDataList(false);
+			StageDataColumn data = list[round % list.Count].Clone() as StageDataColumn;
+			data.Mode = 0;
+			return data;
+		}
+
+		/// <summary>
+		/// 県を選んだら（挑戦ボタン）新しいラウンドを始める
+		/// </summary>
+		public override IEnumerator NewStage(Action callback = null)
+		{
+			EnableTouchBlocker(true);
+			// Every round scores from zero; the run's sum is TotalScore.
+			UpdateCurrentScore(0);
+			if (!RoundStart(true))
+			{
+				EnableTouchBlocker(false);
+				OpenConfirmCreateSeltaroPopup(() => { StartCoroutine(NewStage(callback)); });
+				yield break;
+			}
+
+			this.roundTimer.Reset();
+			yield return StartCoroutine(ShowSeltaroView(true));
+
+			RefreshFuseHais();
+			GetPriorHintData();
+			UpdateButtonLabel();
+			this.roundTimer.TimerStart(0f, 0f);
+			PlayBGM(false);
+			EnableTouchBlocker(false);
+
+			if (callback != null) callback();
+		}
+
+		public override bool OnSelectSeltaro(SeltaroDisplayObject seltaro)
+		{
+			if (!this.isRoundStarted || !this.isSeltaroSelectable || this.isShowPopup)
+			{
+				return false;
+			}
+
+			this.OnAnyUserAction();
+			SEManager se = commonManager.GetOptionManager<SEManager>();
+
+			if (this.selectedSeltaroObject == null)
+			{
+				this.selectedSeltaroObject = seltaro;
+				seltaro.SetSelect(true);
+				se.PlayOneShot(this.selectSeltaroSnd);
+				seltaro.SelectScalAnimation(this.scoreRoot, true);
+				return true;
+			}
+
+			var first = this.selectedSeltaroObject;
+			if (first != seltaro && first.seltaroObject.type.ID == seltaro.seltaroObject.type.ID)
+			{
+				this.undoBuffer.Push(new SeltaroDisplayObjectPair(first, seltaro));
+				first.Kill(false);
+				seltaro.Kill(false);
+				this.selectedSeltaroObject = null;
+				ClearHint();
+				this.sm.updateSelectable();
+				SeltaroPanelUpdate();
+				this.hdoList.ForEach(obj => { obj.CheckShadowFlag(); });
+
+				this.gcSeltaroDisappearanceEffect.CalcPatternIndex();
+				this.gcSeltaroDisappearanceEffect.Show(first.gameObject);
+				this.gcSeltaroDisappearanceEffect.Show(seltaro.gameObject);
+				se.PlayOneShot(this.gameSE[this.gcSeltaroDisappearanceEffect.CurrentPatternIndex]);
+				first.SelectScalAnimation(this.scoreRoot, false);
+				seltaro.SelectScalAnimation(this.scoreRoot, false);
+
+				int score = this.gcScore.CalclateAndPushScore(first.seltaroObject);
+				this.gcScore.ShowScoreAndUpdateBar(score, first, seltaro);
+
+				RefreshFuseHais();
+				GetPriorHintData();
+				UpdateButtonLabel();
+				CheckStatus();
+				return true;
+			}
+
+			// A different tile moves the selection.
+			first.SetSelect(false);
+			this.selectedSeltaroObject = seltaro;
+			seltaro.SetSelect(true);
+			seltaro.SelectScalAnimation(this.scoreRoot, true);
+			se.PlayOneShot(this.selectSeltaroSnd);
+			return false;
+		}
+
+		private void ClearHint()
+		{
+			this.hdoList.ForEach(obj => { obj.isHint = false; });
+			this.lastHintData = null;
+			this.priorHintData = null;
+		}
+
+		/// <summary>
+		/// 取れる牌は表に、ふさがれた伏せ牌は裏に戻す
+		/// </summary>
+		private void RefreshFuseHais()
+		{
+			foreach (var hdo in this.hdoList)
+			{
+				if (hdo.seltaroObject.isSelectable)
+				{
+					hdo.OnFree();
+				}
+				else if (hdo.seltaroObject.isFuse)
+				{
+					hdo.OnReset();
+				}
+			}
+		}
+
+		private void CheckStatus()
+		{
+			if (this.sm.getAliveSeltaroCount() <= 0)
+			{
+				ShowStageClearWindow();
+				return;
+			}
+
+			var list = this.sm.getSelectableSeltaroList(true);
+			// Deadlocked when fewer than two tiles are free or no two free tiles match.
+			bool isDeadlock = list.Length <= 1 || list.Select(x => x.type.ID).Distinct().Count() >= list.Length;
+			if (isDeadlock)
+			{
+				this.IsDeadlocked = true;
+				StartCoroutine(DelayDeadlock());
+			}
+		}
+
+		private IEnumerator DelayDeadlock()
+		{
+			EnableTouchBlocker(true);
+			this.isSeltaroSelectable = false;
+			this.GameOverFadeOut.alpha = 0;
+			this.GameOverFadeOut.gameObject.SetActive(true);
+			TweenAlpha.Begin(this.GameOverFadeOut.gameObject, 0.9f, 0.5f);
+
+			yield return new WaitForSeconds(1.1f);
+			OpenDeadlockPopup();
+			EnableTouchBlocker(false);
+		}
+
+		private void OpenDeadlockPopup()
+		{
+			PopupUtil.CreatePopup<BlackholeDeadlockPopup>(true, true);
+			this.roundTimer.TimerStop(false);
+
+			this.bgmManager.StopBGM(false);
+			this.bgmManager.StartBGM(BGMManager.BGMType.Tezumari, false, false);
+		}
+
+		private void TapHidenCollider()
+		{
+			this.GameOverFadeOut.gameObject.SetActive(true);
+			this.HidenCollider.SetActive(false);
+			OpenDeadlockPopup();
+		}
+
+		/// <summary>
+		/// ラウンドクリア：トータルスコアを加算して次の県へ
+		/// </summary>
+		private void ShowStageClearWindow()
+		{
+			this.isRoundStarted = false;
+			this.isSeltaroSelectable = false;
+			this.roundTimer.TimerStop(false);
+
+			int roundScore = Mathf.Max(this.ScoreTotal, 1);
+			int prevTotal = this.TotalScore;
+			int bestScore = this.eventStatus != null ? this.eventStatus.daily_score : 0;
+			this.TotalScore += roundScore;
+			STAGE_RANK rank = (STAGE_RANK)ShLib.CheckRank(this.SeltaroKazu, roundScore);
+
+			this.clearResult = new BlackholeClearResultData(this.TotalScore > bestScore, roundScore, bestScore,
+				STAGE_RANK.NON, rank, this.Round + 1, prevTotal, this.TotalScore, this.TotalScore > prevTotal);
+
+			this.Round++;
+			// The next run starts at the prefecture this one has reached.
+			PlayerPrefsManager.SetContinueEventRound(this.ContinueRound + this.Round);
+			AwardItem();
+
+			StageDataColumn cleared = this.stageData;
+			this.stageData = CreateRoundStageData(this.Round);
+			SaveContinueData();
+
+			StartCoroutine(EnableNowLoadingDisplay(true));
+			BlackholeStageClearPopup popup = PopupUtil.CreatePopup<BlackholeStageClearPopup>(true, true);
+			popup.GameScore(this.clearResult, cleared);
+
+			this.bgmManager.StopBGM(false);
+			this.bgmManager.StartBGM(BGMManager.BGMType.ClearStage, false, false);
+		}
+
+		/// <summary>
+		/// ITEM_ROUND_INTERVAL ラウンドごとにアイテムの無料回数を1つ増やす
+		/// </summary>
+		private void AwardItem()
+		{
+			this.getItemType = MainGameOperationButton.ButtonType.None;
+			if (this.Round % ITEM_ROUND_INTERVAL != 0)
+			{
+				return;
+			}
+
+			this.getItemType = ITEM_ORDER[(this.Round / ITEM_ROUND_INTERVAL - 1) % ITEM_ORDER.Length];
+			GetCounterData(this.getItemType).AddtionalFree++;
+		}
+
+		private GamePlayCounter.CounterData GetCounterData(MainGameOperationButton.ButtonType type)
+		{
+			switch (type)
+			{
+				case MainGameOperationButton.ButtonType.Hint:
+					return this.Counter.Hint;
+				case MainGameOperationButton.ButtonType.Undo:
+					return this.Counter.Undo;
+				case MainGameOperationButton.ButtonType.Retry:
+					return this.Counter.Retry;
+				default:
+					return this.Counter.Shuffle;
+			}
+		}
+
+		/// <summary>
+		/// 直前のラウンドクリアで得たアイテム（なければNone）
+		/// </summary>
+		public MainGameOperationButton.ButtonType GetItemType()
+		{
+			return this.getItemType;
+		}
+
+		public int GetCurrentItemCount(MainGameOperationButton.ButtonType type)
+		{
+			return GetCounterData(type).RemainingFree;
+		}
+
+		public IEnumerator EnableNowLoadingDisplay(bool enable)
+		{
+			if (enable)
+			{
+				ShowNowloading();
+			}
+			else
+			{
+				HideNowloading();
+			}
+			yield return null;
+		}
+
+		public void OpenPrefecturePopup()
+		{
+			PrefecturePopup popup = PopupUtil.CreatePopup<PrefecturePopup>(true, true);
+			popup.Init(this, this.Round);
+		}
+
+		/// <summary>
+		/// 県ポップアップが開いている間：前のラウンドを止めておく
+		/// </summary>
+		public void SetStatePrefecture()
+		{
+			this.isRoundStarted = false;
+			this.isSeltaroSelectable = false;
+			this.IsDeadlocked = false;
+			this.roundTimer.TimerStop(false);
+			this.GameOverFadeOut.gameObject.SetActive(false);
+			SetStageLabel(this.Round);
+			UpdateButtonLabel();
+		}
+
+		public void SetStageLabel(int round)
+		{
+			if (this.roundLabel != null)
+			{
+				this.roundLabel.text = (round + 1).ToString();
+			}
+		}
+
+		public override void UpdateButtonLabel()
+		{
+			base.UpdateButtonLabel();
+			if (this.shuffleButtonLabel != null)
+			{
+				this.shuffleButtonLabel.text = FormatRemainingCount(this.Counter.Shuffle);
+			}
+		}
+
+		/// <summary>
+		/// 残った牌の絵柄を入れ替える。取れる組が出るまで引き直す。
+		/// </summary>
+		public void OnShuffle()
+		{
+			if (this.Counter.Shuffle.RemainingFree <= 0)
+			{
+				return;
+			}
+			this.Counter.Shuffle.Current++;
+
+			var alive = this.hdoList.Where(x => x.seltaroObject.isAlive).ToList();
+			var types = alive.Select(x => x.seltaroObject.type).ToList();
+			for (int retry = 0; retry < 100; retry++)
+			{
+				// Fisher-Yates over the remaining faces.
+				for (int i = types.Count - 1; i > 0; i--)
+				{
+					int j = UnityEngine.Random.Range(0, i + 1);
+					var t = types[i];
+					types[i] = types[j];
+					types[j] = t;
+				}
+				for (int i = 0; i < alive.Count; i++)
+				{
+					alive[i].seltaroObject.type = types[i];
+					alive[i].seltaroObject.displayType = types[i];
+				}
+				var free = this.sm.getSelectableSeltaroList(true);
+				if (free.Select(x => x.type.ID).Distinct().Count() < free.Length)
+				{
+					break;
+				}
+			}
+
+			foreach (var hdo in alive)
+			{
+				// Turning the face down and up again redraws it from the new type.
+				hdo.isFuse = true;
+				hdo.isFuse = false;
+			}
+			RefreshFuseHais();
+			ClearHint();
+			GetPriorHintData();
+			ResumeFromDeadlock();
+			CheckStatus();
+		}
+
+		/// <summary>
+		/// DeadlockPopupのやり直しボタン（SendMessage）
+		/// </summary>
+		public void UndoLastMinuteGetSeltaroBGM()
+		{
+			if (this.undoBuffer.Count == 0 || this.Counter.Undo.RemainingFree <= 0)
+			{
+				return;
+			}
+
+			if (this.selectedSeltaroObject != null)
+			{
+				this.selectedSeltaroObject.SetSelect(false);
+				this.selectedSeltaroObject = null;
+			}
+
+			var pair = this.undoBuffer.Pop();
+			pair.seltaro1.Respone();
+			pair.seltaro2.Respone();
+			this.sm.updateSelectable();
+			this.Counter.Undo.Current++;
+
+			if (this.getScoreHistory.Count > 0)
+			{
+				UpdateCurrentScore(this.ScoreTotal - this.getScoreHistory.Pop());
+			}
+			this.ScoreSeltaroCount--;
+			this.ScoreSeltaroCombo = 1;
+			if (this.prevCategory.Count > 0) this.ScoreCategory = this.prevCategory.Pop();
+			if (this.prevScoreSeltaroType.Count > 0) this.ScoreSeltaroType = this.prevScoreSeltaroType.Pop();
+
+			ClearHint();
+			GetPriorHintData();
+			SeltaroPanelUpdate();
+			RefreshFuseHais();
+			commonManager.GetOptionManager<SEManager>().PlayOneShot(this.selectSeltaroSnd);
+			ResumeFromDeadlock();
+		}
+
+		private void ResumeFromDeadlock()
+		{
+			this.IsDeadlocked = false;
+			this.GameOverFadeOut.gameObject.SetActive(false);
+			this.isSeltaroSelectable = true;
+			UpdateButtonLabel();
+			PlayBGM(true);
+		}
+
+		/// <summary>
+		/// ギブアップ：この回を終える
+		/// </summary>
+		public void GameOver()
+		{
+			this.isGameOver = true;
+			this.isRoundStarted = false;
+			this.isSeltaroSelectable = false;
+			this.roundTimer.TimerStop(false);
+			this.dataManager.ContinueBHJson = null;
+			this.dataManager.DeleteContinueBHFile();
+			this.bgmManager.StopBGM(false);
+		}
+
+		/// <summary>
+		/// この回のスコアを送ってランキングを取り、待ち時間ポップアップを開く
+		/// </summary>
+		public void OpenGameOverPopup()
+		{
+			var param = new Dictionary<string, object>
+			{
+				{ "id", this.eventData.id },
+				{ "type", this.eventData.type },
+				{ "score", this.TotalScore },
+				{ "round", this.Round },
+				{ "is_playing", 0 },
+			};
+
+			this.dataManager.SendEvent2Status("set", CommunicationUtil.CreateParam(param), () =>
+			{
+				this.eventStatus = this.dataManager.EventStatus.GetStatusInfinity();
+				SendGameOverRanking();
+			}, code =>
+			{
+				if (code == "4184" || code == "4604")
+				{
+					// The event is over: back to the mode list, which fetches the new list.
+					this.dataManager.EventList.SetNextUpdateDate(commonManager.watch.Now);
+					SceneChange("BlackholeSelect");
+				}
+				else
+				{
+					OpenGameOverPopup();
+				}
+			}, true);
+		}
+
+		private void SendGameOverRanking()
+		{
+			Event2RankingSendParam param = new Event2RankingSendParam();
+			param.id = this.eventData.id;
+			param.type = this.eventData.type;
+			param.category = Consts.EVENT_CATEGORY[0];
+			param.tense = Consts.EVENT_TENSE[0];
+
+			this.dataManager.SendEvent2Ranking(param, () =>
+			{
+				int rank = this.dataManager.EventRanking.GetInfinityRank(this.ShStatus.MemberId, param.category, param.tense);
+				PlayerPrefsManager.SetCurrentRanking(rank);
+
+				FinishSendScoreInfinityPopup popup = PopupUtil.CreatePopup<FinishSendScoreInfinityPopup>(true, true);
+				popup.EventData = this.eventData;
+				popup.PlayWaitTime = this.eventStatus != null ? this.eventStatus.play_wait_time : 0;
+				popup.RankingNumber = rank;
+			}, () =>
+			{
+				SendGameOverRanking();
+			}, true);
+		}
+
+		/// <summary>
+		/// 中断：続きを保存して選択画面へ
+		/// </summary>
+		public void ExitOnTheWay()
+		{
+			SaveContinueData();
+			SceneChange("BlackholeSelect");
+		}
+
+		/// <summary>
+		/// 回のはじめに戻す（待ち時間短縮後の再挑戦もここから）
+		/// </summary>
+		public override void ResetParam()
+		{
+			base.ResetParam();
+			this.Round = 0;
+			this.TotalScore = 0;
+			this.ContinueRound = PlayerPrefsManager.GetContinueEventRound();
+			this.getItemType = MainGameOperationButton.ButtonType.None;
+			this.isGameOver = false;
+			this.isContinue = false;
+			this.stageData = CreateRoundStageData(this.Round);
+		}
+
+		private void OnClickUndoButton()
+		{
+			if (this.isShowPopup || !this.isRoundStarted)
+			{
+				return;
+			}
+			UndoLastMinuteGetSeltaroBGM();
+		}
+
+		private void OnClickExitButton()
+		{
+			if (this.isShowPopup)
+			{
+				return;
+			}
+			this.isShowPopup = true;
+
+			SimpleTwoButtonPopup popup = PopupUtil.CreatePopup<SimpleTwoButtonPopup>(true, true);
+			popup.Title = Localization.Get("popup_give_up_title_1");
+			popup.Body = Localization.Get("popup_side_story_giveup_body");
+			popup.OnLeftButtonCloseFinish = () => { ExitOnTheWay(); };
+		}
+
+		private void OutSideClick()
+		{
+			if (this.selectedSeltaroObject != null)
+			{
+				this.selectedSeltaroObject.SetSelect(false);
+				this.selectedSeltaroObject = null;
+			}
+		}
+
+		private void EnableTouchBlocker(bool isEnabled)
+		{
+			if (this.touchBlocker != null)
+			{
+				this.touchBlocker.SetActive(isEnabled);
+			}
+		}
+
+		private void OpenConfirmCreateSeltaroPopup(Action callback)
+		{
+			var popup = PopupUtil.CreatePopup<ConfirmCreateSeltaroPopup>(true, true);
+			popup.OnLeftButtonCloseFinish = () => { if (callback != null) callback(); };
+			popup.OnCloseFinish = () => { ExitOnTheWay(); };
+		}
+
+		public override void PlayBGM(bool checkPlaying = false)
+		{
+			if (this.IsDeadlocked)
+			{
+				return;
+			}
+			if (!checkPlaying || !this.bgmManager.IsPlaying(BGMManager.BGMType.Game_noarml))
+			{
+				this.bgmManager.StartBGM(BGMManager.BGMType.Game_noarml, true, true);
+			}
+		}
+
+		protected override void OnApplicationPause(bool pause)
+		{
+			base.OnApplicationPause(pause);
+			if (pause)
+			{
+				SaveContinueData();
+			}
+		}
+
+		/// <summary>
+		/// 回の状態を continue_bh に保存する。ラウンド中なら盤面も。
+		/// </summary>
+		public override void SaveContinueData()
+		{
+			if (this.isGameOver || this.eventData == null)
+			{
+				return;
+			}
+
+			var dic = new Dictionary<string, object>();
+			dic.Add("event_id", this.eventData.id);
+			dic.Add("event_type", this.eventData.type);
+			dic.Add("round", this.Round);
+			dic.Add("continue_round", this.ContinueRound);
+			dic.Add("total_score", this.TotalScore);
+			dic.Add("hintList", this.hintList);
+			dic.Add("hint_num", this.Counter.Hint.Current);
+			dic.Add("max_hint", this.Counter.Hint.freeCount);
+			dic.Add("undo_num", this.Counter.Undo.Current);
+			dic.Add("max_undo", this.Counter.Undo.freeCount);
+			dic.Add("shuffle_num", this.Counter.Shuffle.Current);
+			dic.Add("max_shuffle", this.Counter.Shuffle.freeCount);
+
+			if (this.isRoundStarted)
+			{
+				dic.Add("random_seed", this.SaveRandSeed);
+				dic.Add("timer", this.roundTimer.timeCount);
+				dic.Add("score", this.ScoreTotal);
+				dic.Add("seltaro_combo", this.ScoreSeltaroCount);
+				dic.Add("undoList", this.undoBuffer.Select(p => new List<int> { p.seltaro1.seltaroObject.id, p.seltaro2.seltaroObject.id }).ToList());
+				dic.Add("get_score_history", string.Join(",", this.getScoreHistory.Reverse()));
+				dic.Add("prev_category", string.Join(",", this.prevCategory.Reverse()));
+				dic.Add("prev_score_seltaro_type", string.Join(",", this.prevScoreSeltaroType.Reverse()));
+			}
+
+			this.dataManager.ContinueBHJson = ShanghaiTools.NormalizeDictionaryForMiniJSON(dic);
+			this.dataManager.WriteSaveDataBlackholeContinueData();
+		}
+
+		/// <summary>
+		/// continue_bh から回を戻す。盤面があればラウンドの途中から、なければ県の選択から。
+		/// </summary>
+		public override void ResumeContinueData()
+		{
+			var dict = this.dataManager.ContinueBHJson;
+			this.Round = ObnedorTools.ToInt(dict["round"], 0);
+			this.ContinueRound = ObnedorTools.ToInt(dict["continue_round"], 1);
+			this.TotalScore = ObnedorTools.ToInt(dict["total_score"], 0);
+			this.stageData = CreateRoundStageData(this.Round);
+
+			foreach (var i in ShanghaiTools.ToList<object>(dict["hintList"]))
+			{
+				this.hintList.Add(ObnedorTools.ToInt(i, 0));
+			}
+			this.Counter.Hint.Current = ObnedorTools.ToInt(dict["hint_num"], 0);
+			this.Counter.Hint.freeCount = ObnedorTools.ToInt(dict["max_hint"], 0);
+			this.Counter.Undo.Current = ObnedorTools.ToInt(dict["undo_num"], 0);
+			this.Counter.Undo.freeCount = ObnedorTools.ToInt(dict["max_undo"], 0);
+			this.Counter.Shuffle.Current = ObnedorTools.ToInt(dict["shuffle_num"], 0);
+			this.Counter.Shuffle.freeCount = ObnedorTools.ToInt(dict["max_shuffle"], 0);
+
+			this.isContinue = dict.ContainsKey("random_seed");
+			if (this.isContinue)
+			{
+				this.SaveRandSeed = ObnedorTools.ToInt(dict["random_seed"], 0);
+				if (!CreateSeltaroView(this.SaveRandSeed))
+				{
+					// The board can't be rebuilt: start the round again from the prefecture.
+					this.isContinue = false;
+					this.dataManager.ContinueBHJson = null;
+					return;
+				}
+				ResumeBoard(dict);
+				this.roundTimer.TimerStart(ObnedorTools.ToFloat(dict["timer"]), 0f);
+			}
+			this.dataManager.ContinueBHJson = null;
+		}
+
+		private void ResumeBoard(Dictionary<string, object> dict)
+		{
+			var pairs = ShanghaiTools.ToList<List<object>>(dict["undoList"]);
+			// Saved newest first; pushing the reversed list restores the stack.
+			pairs.Reverse();
+			foreach (var ids in pairs)
+			{
+				var hdo1 = this.hdoList.Find(x => x.seltaroObject.id == ObnedorTools.ToInt(ids[0], 0));
+				var hdo2 = this.hdoList.Find(x => x.seltaroObject.id == ObnedorTools.ToInt(ids[1], 0));
+				hdo1.Kill(false);
+				hdo2.Kill(false);
+				this.undoBuffer.Push(new SeltaroDisplayObjectPair(hdo1, hdo2));
+			}
+			foreach (var s in SplitValues(dict["get_score_history"])) this.getScoreHistory.Push(s);
+			foreach (var s in SplitValues(dict["prev_category"])) this.prevCategory.Push((ushort)s);
+			foreach (var s in SplitValues(dict["prev_score_seltaro_type"])) this.prevScoreSeltaroType.Push((uint)s);
+			this.ScoreSeltaroCount = ObnedorTools.ToInt(dict["seltaro_combo"], 0);
+			if (this.prevCategory.Count > 0) this.ScoreCategory = this.prevCategory.Peek();
+			if (this.prevScoreSeltaroType.Count > 0) this.ScoreSeltaroType = this.prevScoreSeltaroType.Peek();
+
+			this.sm.updateSelectable();
+			UpdateCurrentScore(ObnedorTools.ToInt(dict["score"], 0));
+			RefreshFuseHais();
+			this.gcShowSeltaroView.SetColliderEnabled(false);
+			this.isSeltaroSelectable = true;
+			this.isRoundStarted = true;
+			GetPriorHintData();
+		}
+
+		private static IEnumerable<int> SplitValues(object text)
+		{
+			return text.ToString().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => ObnedorTools.ToInt(s, 0));
+		}
+
+		void Update()
+		{
+			if (!this.isRoundStarted)
+			{
+				return;
+			}
+			// The round timer stands still while any popup is open.
+			if (commonManager.popupRoot.transform.childCount > 0)
+			{
+				this.roundTimer.TimerStop(false);
+			}
+			else
+			{
+				this.isShowPopup = false;
+				if (!this.roundTimer.isTimer)
+				{
+					this.roundTimer.TimerReStart();
+				}
+			}
+		}
+	}
+}
