@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Renvotor.DebugTool;
+using static Renvotor.DebugTool;
 using NgMagicBox.UserData.Network;
 
 namespace Obnedor

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Renvotor.DebugTool;
+using static Renvotor.DebugTool;
 using UnityEngine;
 using NgMagicBox.UserData.Network;
 

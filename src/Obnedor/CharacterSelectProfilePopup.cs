@@ -1,5 +1,5 @@
 using System;
-using Renvotor.DebugTool;
+using static Renvotor.DebugTool;
 using UnityEngine;
 
 namespace Obnedor

@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using Obnedor.UniLib;
 
 using MiniJSON;
-using Renvotor.DebugTool;
+using static Renvotor.DebugTool;
 
 namespace Obnedor
 {

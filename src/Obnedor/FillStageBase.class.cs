@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Renvotor.DebugTool;
+using static Renvotor.DebugTool;
 
 namespace Obnedor
 {

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Security.Cryptography;
-using Renvotor.DebugTool;
+using static Renvotor.DebugTool;
 
 namespace Obnedor
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using FyberPlugin;
 using Tapjoy;
-using Renvotor.DebugTool;
+using static Renvotor.DebugTool;
 
 namespace Obnedor { 
 	/// <summary>

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Renvotor.DebugTool;
+using static Renvotor.DebugTool;
 
 namespace Obnedor
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Obnedor;
 using UnityEngine;
-using Renvotor.DebugTool;
+using static Renvotor.DebugTool;
 
 namespace Obnedor
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Renvotor.DebugTool;
+using static Renvotor.DebugTool;
 
 namespace Obnedor
 {

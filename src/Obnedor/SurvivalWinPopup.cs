@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Renvotor.DebugTool;
+using static Renvotor.DebugTool;
 
 namespace Obnedor
 {

@@ -1,4 +1,4 @@
-using Renvotor.DebugTool;
+using static Renvotor.DebugTool;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using Renvotor.DebugTool;
+using static Renvotor.DebugTool;
 using UnityEngine;
 
 namespace Obnedor
