@@ -15,7 +15,7 @@ public class UIButtonSound2 : MonoBehaviour
 		{
 			return;
 		}
-		Obnedor.SEManager manager = FindObjectOfType<Obnedor.SEManager>();
+		SEManager manager = FindObjectOfType<SEManager>();
 		if (manager != null)
 		{
 			manager.PlayOneShot(audioClip);

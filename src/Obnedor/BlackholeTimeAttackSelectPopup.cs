@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using static Renvotor.DebugTool;
 using UnityEngine;
-using NgMagicBox.UserData.Network;
 
 namespace Obnedor
 {

@@ -79,10 +79,17 @@ namespace Shanghai
 			bool isLoaded = Obnedor.AssetBundleHolder.ContainsAssetBundle(request.bundleName);
 			if (!isLoaded && File.Exists(request.path))
 			{
-				AssetBundle bundle = AssetBundle.LoadFromFile(request.path);
-				if (bundle != null)
+				using (WWW www = new WWW(new Uri(request.path).AbsoluteUri))
 				{
-					isLoaded = Obnedor.AssetBundleHolder.RegistAssetBundle(bundle, request.bundleName, null);
+					while (!www.isDone)
+					{
+						currentProgress = www.progress;
+						yield return null;
+					}
+					if (string.IsNullOrEmpty(www.error) && www.assetBundle != null)
+					{
+						isLoaded = Obnedor.AssetBundleHolder.RegistAssetBundle(www.assetBundle, request.bundleName, null);
+					}
 				}
 			}
 			currentProgress = 1f;
