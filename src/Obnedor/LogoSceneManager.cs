@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using FyberPlugin;
-using Renvotor.DebugTool;
+using static Renvotor.DebugTool;
 
 namespace Obnedor { 
 	/// <summary>
