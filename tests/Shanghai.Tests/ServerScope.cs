@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+namespace Shanghai.Tests
+{
+	/// <summary>
+	/// Test helper: starts the game-server stand-in in-process on a free loopback port, points the
+	/// client's SHANGHAI_SERVER_URL at it and gives the engine a temporary SHANGHAI_DATA_DIR (one
+	/// device, so one player). NewDevice switches to another empty data folder, that is another player.
+	/// </summary>
+	public sealed class ServerScope : IDisposable
+	{
+		public readonly GameServer.Server Server;
+		public string DataDir { get; private set; }
+		readonly List<string> dirs = new List<string>();
+
+		public ServerScope()
+		{
+			Server = new GameServer.Server(GameServer.Server.FreePort());
+			Server.Start();
+			Environment.SetEnvironmentVariable("SHANGHAI_SERVER_URL", "http://127.0.0.1:" + Server.Port + "/");
+			NewDevice();
+		}
+
+		public void NewDevice()
+		{
+			DataDir = Path.Combine(Path.GetTempPath(), "shanghai-test-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(DataDir);
+			dirs.Add(DataDir);
+			Environment.SetEnvironmentVariable("SHANGHAI_DATA_DIR", DataDir);
+			Player.Reset();
+		}
+
+		public void Dispose()
+		{
+			Server.Dispose();
+			Environment.SetEnvironmentVariable("SHANGHAI_SERVER_URL", null);
+			Environment.SetEnvironmentVariable("SHANGHAI_DATA_DIR", null);
+			Player.Reset();
+			foreach (string dir in dirs) Directory.Delete(dir, true);
+		}
+	}
+}
