@@ -116,7 +116,7 @@ namespace GameServer
 			context.Response.Close();
 		}
 
-		/// <summary>"&a=1&b=[...]" into a=1, b=[...]; each value is URL-unescaped once.</summary>
+		/// <summary>"&a=1&b=[...]" into a=1, b=[...]; each value is form-unescaped once ('+' is a space).</summary>
 		static Dictionary<string, string> ParseParams(string body)
 		{
 			var param = new Dictionary<string, string>();
@@ -126,9 +126,14 @@ namespace GameServer
 				int eq = piece.IndexOf('=');
 				string key = eq < 0 ? piece : piece.Substring(0, eq);
 				string value = eq < 0 ? string.Empty : piece.Substring(eq + 1);
-				param[Uri.UnescapeDataString(key)] = Uri.UnescapeDataString(value);
+				param[Unescape(key)] = Unescape(value);
 			}
 			return param;
+		}
+
+		static string Unescape(string s)
+		{
+			return Uri.UnescapeDataString(s.Replace('+', ' '));
 		}
 	}
 
