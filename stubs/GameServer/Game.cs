@@ -347,7 +347,8 @@ namespace GameServer
 		/// </summary>
 		Reply HandoverRegist(Player p, string code, DateTime now)
 		{
-			Player source = string.IsNullOrEmpty(code) ? null : byMember.Values.FirstOrDefault(q => q.HandoverCode == code);
+			code = (code ?? string.Empty).Trim().ToUpperInvariant();
+			Player source = code.Length == 0 ? null : byMember.Values.FirstOrDefault(q => q.HandoverCode == code);
 			if (source == null || source == p) return Reply.Error("4141");
 			byUuid.Remove(source.Uuid);
 			byMember.Remove(p.Member);
