@@ -3,6 +3,7 @@ using System.Linq;
 using MiniJSON;
 using ShanghaiLib;
 using System.Collections.Generic;
+using UnityEngine;
 
 public class ShLib
 {
