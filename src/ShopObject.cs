@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
+using Obnedor;
 
 /// <summary>
 /// Drives the store flow: restores earlier purchases before and after each payment, and routes
