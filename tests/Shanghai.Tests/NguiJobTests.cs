@@ -32,6 +32,29 @@ namespace Shanghai.Tests
 			Assert.False(front.GetComponent<TweenScale>().enabled);
 		}
 
+		// The count starts when the fade-in tween's finish event (bound in the prefab) calls
+		// FinishAnimation, climbs, and ends on MaxCount with one finish event.
+		[Fact]
+		public void CountUpLabelCountsAfterItsFadeAndEnds()
+		{
+			TestWorld.Start();
+			var counter = Object.Instantiate(Resources.Load<GameObject>("Test/CountUpLabel")).GetComponent<CountUpLabel>();
+			var label = counter.GetComponent<UILabel>();
+			counter.MaxCount = 1000;
+			int finished = 0;
+			counter.FinishCountUpEvent = () => finished++;
+			counter.PlayAnimation();
+			for (int i = 0; i < 3; i++) Player.RunFrame(0.1f);
+			Assert.Equal(0.6f, label.alpha, 3);
+			Assert.Equal("", label.text);
+			for (int i = 0; i < 4; i++) Player.RunFrame(0.1f);
+			Assert.Equal(1f, label.alpha);
+			Assert.InRange(int.Parse(label.text), 1, 999);
+			for (int i = 0; i < 10; i++) Player.RunFrame(0.1f);
+			Assert.Equal("1000", label.text);
+			Assert.Equal(1, finished);
+		}
+
 		// The score fades after its tween's delay, on real time even while the game is paused, and
 		// the popup ends (callback, then destroyed) once the fade has finished.
 		[Fact]
