@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using Obnedor;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Shanghai.Tests
@@ -53,6 +55,44 @@ namespace Shanghai.Tests
 			for (int i = 0; i < 5; i++) Player.RunFrame(0.1f);
 			Assert.Equal(1, opened);
 			Assert.Equal(1f, go.GetComponent<UIWidget>().alpha);
+		}
+
+		// A change loads the scene on a later frame in place of the current one (its objects go,
+		// the loader's own survives until done) and then runs onFinished once; an additive load
+		// leaves the active scene and its objects alone.
+		[Fact]
+		public void SceneLoaderChangesTheActiveScene()
+		{
+			TestWorld.Start();
+			Player.RegisterScene(1, "Title", () => new GameObject("TitleRoot"));
+			var old = new GameObject("LogoRoot");
+			int finished = 0;
+			var loader = SceneLoader.Create("Title", SceneLoader.LoadType.Change);
+			loader.onFinished += () => finished++;
+			Assert.Equal(0, finished);
+			for (int i = 0; i < 3; i++) Player.RunFrame(0.1f);
+			Assert.Equal("Title", SceneManager.GetActiveScene().name);
+			Assert.True(old == null);
+			Assert.NotNull(GameObject.Find("TitleRoot"));
+			Assert.Equal(1, finished);
+			Assert.True(loader == null);
+
+			var bg = SceneLoader.Create("ns_bg_a_all", SceneLoader.LoadType.Additive);
+			bg.onFinished += () => finished++;
+			for (int i = 0; i < 3; i++) Player.RunFrame(0.1f);
+			Assert.Equal(2, finished);
+			Assert.Equal("Title", SceneManager.GetActiveScene().name);
+			Assert.True(SceneManager.GetSceneByName("ns_bg_a_all").isLoaded);
+			Assert.NotNull(GameObject.Find("TitleRoot"));
+		}
+
+		// A purchase flag the server sends as text that is no number reads as 0 (not purchased).
+		[Fact]
+		public void UnreadableNumberReadsAsTheDefault()
+		{
+			Assert.Equal(1, new ShopIspurchase(new Dictionary<string, object> { { "is_purchase", 1L } }).IsPurchase);
+			Assert.Equal(0, new ShopIspurchase(new Dictionary<string, object> { { "is_purchase", "yes" } }).IsPurchase);
+			Assert.Equal(0, new ShopIspurchase(new Dictionary<string, object> { { "is_purchase", null } }).IsPurchase);
 		}
 	}
 }
