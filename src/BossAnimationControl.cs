@@ -100,7 +100,7 @@ public class BossAnimationControl : MonoBehaviour
         string textureName = string.Format("texture_{0:D2}", constellationIndex + 1);
 
         isLoadFinish = false;
-        var isExists = ResourceManager.LoadTexture(ResourceManager.NormalizeBundleName(bundleName), textureName, (Texture texture)
+        var isExists = Shanghai.ResourceManager.LoadTexture(Shanghai.ResourceManager.NormalizeBundleName(bundleName), textureName, (Texture texture)
         =>
         {
             back.mainTexture = texture;

@@ -124,6 +124,14 @@ public class SeltaroDisplayObject : MonoBehaviour
 		}
 	}
 
+	public bool isAlive{
+		get { return seltaroObject.isAlive; }
+	}
+
+	public bool isSelectable{
+		get { return seltaroObject.isSelectable; }
+	}
+
 	public bool isDontGet{
 		get {
 			return _isDontGet;

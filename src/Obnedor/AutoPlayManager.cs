@@ -223,7 +223,7 @@ namespace Obnedor {
 				autoPlayTools.PlayStart(cursorSpeed);
 				if (autoPlayHideUIs != null && autoPlayHideUIs.Length > 0) {
 					foreach (var ui in autoPlayHideUIs) {
-						ui.Fade(0, 0.2f, 0);
+						ui.Fade(0, 0.2f);
 					}
 				}
 				hdoList.ForEach(x => {
@@ -269,7 +269,7 @@ namespace Obnedor {
 				autoPlayTools.PlayEnd();
 				if (autoPlayHideUIs != null && autoPlayHideUIs.Length > 0) {
 					foreach (var ui in autoPlayHideUIs) {
-						ui.Fade(1, 0.2f, 0);
+						ui.Fade(1, 0.2f);
 					}
 				}
 			}

@@ -148,10 +148,10 @@ public class BlackholeInfinitySelectPopup : StageSelectPopup
         BlackholeInfinityHelpPopup popup = PopupUtil.CreatePopup<BlackholeInfinityHelpPopup>(true, true);
         popup.OnCloseFinish = () => {
             isPushStart = false;
-            Fade(0, 1, 0.2f);
+            Fade(0, 1, 0.2f, 0f);
         };
         // This popup fades out while help is open and fades back when it closes.
-        Fade(1, 0, 0.2f);
+        Fade(1, 0, 0.2f, 0f);
     }
 
     /// <summary>

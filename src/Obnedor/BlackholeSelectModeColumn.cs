@@ -155,7 +155,7 @@ namespace Obnedor
             }
             else
             {
-                SimplePopup popup = PopupUtil.CreatePopup<SimplePopup>(isClickClose: true, isAnimation: true);
+                SimplePopup popup = PopupUtil.CreatePopup<SimplePopup>(true, true);
 
                 popup.Title = Localization.Get("event_version_old_popup_title");
                 popup.Body = Localization.Get("event_version_old_popup_body");

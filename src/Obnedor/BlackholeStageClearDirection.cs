@@ -75,7 +75,7 @@ namespace Obnedor
             string[] stageClearChars = new string[] { "S", "T", "A", "G", "E", "C", "L", "E", "A", "R" };
 
             // UIテクスチャをロードしてセットする
-            ResourceManager.LoadUIAtlas(ResourceManager.NormalizeBundleName("blackhole_clear"), "Blackhole_Clear", delegate(UIAtlas atlas)
+            Shanghai.ResourceManager.LoadUIAtlas(Shanghai.ResourceManager.NormalizeBundleName("blackhole_clear"), "Blackhole_Clear", delegate(UIAtlas atlas)
             {
                 // Sprites are assigned only once the atlas callback runs, which may be after Awake
                 // returns.
@@ -130,19 +130,19 @@ namespace Obnedor
 
             // The three particle textures come from the same bundle; only the last load gates the
             // animation.
-            ResourceManager.LoadTexture(ResourceManager.NormalizeBundleName("blackhole_particle"), "Particle", delegate(Texture texture)
+            Shanghai.ResourceManager.LoadTexture(Shanghai.ResourceManager.NormalizeBundleName("blackhole_particle"), "Particle", delegate(Texture texture)
             {
                 rayMaterial.mainTexture = texture;
             });
 
-            ResourceManager.LoadTexture(ResourceManager.NormalizeBundleName("blackhole_particle"), "center_light_BIG", delegate(Texture texture)
+            Shanghai.ResourceManager.LoadTexture(Shanghai.ResourceManager.NormalizeBundleName("blackhole_particle"), "center_light_BIG", delegate(Texture texture)
             {
                 lightMaterial.mainTexture = texture;
             });
 
             // The animation plays and the bar hides when the shooting star texture arrives, since
             // that callback does both.
-            bool loadResult = ResourceManager.LoadTexture(ResourceManager.NormalizeBundleName("blackhole_particle"), "shooting_star", delegate(Texture texture)
+            bool loadResult = Shanghai.ResourceManager.LoadTexture(Shanghai.ResourceManager.NormalizeBundleName("blackhole_particle"), "shooting_star", delegate(Texture texture)
             {
                 //リソースロードが終わったら演出実行
                 shootingStarMaterial.mainTexture = texture;

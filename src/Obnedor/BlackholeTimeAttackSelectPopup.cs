@@ -280,10 +280,10 @@ namespace Obnedor
 			popup.InitTimeAttack(eventData.id, tilesNum);
 			
 			popup.OnCloseFinish = () => {
-				Fade(0f, 1f, 0.2f);
+				Fade(0f, 1f, 0.2f, 0f);
 			};
 			
-			Fade(1f, 0f, 0.2f);
+			Fade(1f, 0f, 0.2f, 0f);
 		}
 		
 		// ポーズ時に呼ばれる
@@ -517,13 +517,13 @@ namespace Obnedor
 		private void OnClickHelpButton()
 		{
 			touchBlocker.SetEnable(true);
-			Fade(1f, 0f, 0.2f);
+			Fade(1f, 0f, 0.2f, 0f);
 			
 			BlackholeTimeAttackHelpPopup popup = PopupUtil.CreatePopup<BlackholeTimeAttackHelpPopup>(true, true);
 			
 			popup.OnCloseFinish = ()=> {
 				touchBlocker.SetEnable(false);
-				Fade(0f, 1f, 0.2f);
+				Fade(0f, 1f, 0.2f, 0f);
 			};
 		}
 		

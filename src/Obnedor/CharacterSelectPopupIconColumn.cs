@@ -21,7 +21,7 @@ public class CharacterSelectPopupIconColumn : CharacterSelectPopupCharacterColum
   public void SetIcon( int base_chara ) {
     charaId = base_chara;
     // The icon shows the base character with its default equipment.
-    icon.SetIcon( new AvatarItemData( base_chara ) );
+    icon.SetIcon( new AvatarItemData( base_chara, 0, 0, 0, 0, 0 ) );
 
     icon.SetSize( iconSize );
     icon.SetDepth( iconDepth );

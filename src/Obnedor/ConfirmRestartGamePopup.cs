@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Obnedor;
+using Obnedor.UniLib;
 
 namespace Obnedor
 {

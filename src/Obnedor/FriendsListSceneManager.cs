@@ -289,7 +289,7 @@ namespace Obnedor
                     // Any other ArgumentException code shows nothing.
                     if (result.responseCode == "4401") {
                         // 他回線で変更された場合はエラーポップアップ
-                        PopupUtil.CommunicationError(result,false,param:Localization.Get("greeting_exception_4401"));
+                        PopupUtil.CommunicationError(result,false,body:Localization.Get("greeting_exception_4401"));
                         
 
                     } else if (result.responseCode == "4209"	||
@@ -297,7 +297,7 @@ namespace Obnedor
                                result.responseCode == "4501"	||
                                result.responseCode == "4590") {
                         // エラーポップアップを表示する
-                        PopupUtil.CommunicationError(result,false,param:Localization.Get("greeting_exception_4501"));
+                        PopupUtil.CommunicationError(result,false,body:Localization.Get("greeting_exception_4501"));
                         
                     }
                 } catch {	

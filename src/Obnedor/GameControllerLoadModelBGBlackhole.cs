@@ -81,7 +81,7 @@ namespace Obnedor
 			else
 			{
 				Texture bg = null;
-				ResourceManager.LoadTexture("stage_bg_bh", "stage_bg_bh", (tex) => {
+				Shanghai.ResourceManager.LoadTexture("stage_bg_bh", "stage_bg_bh", (tex) => {
 					bg = tex;
 				});
 				// Waits until the texture callback has delivered a non-null texture; a load that

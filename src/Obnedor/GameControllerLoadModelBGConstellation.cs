@@ -195,7 +195,7 @@ namespace Obnedor
 				else
 				{
 					bool finish = false;
-					ResourceManager.LoadTexture(ResourceManager.NormalizeBundleName(assetName), assetName, delegate(Texture texture)
+					Shanghai.ResourceManager.LoadTexture(Shanghai.ResourceManager.NormalizeBundleName(assetName), assetName, delegate(Texture texture)
 					{
 						if (texture != null)
 						{

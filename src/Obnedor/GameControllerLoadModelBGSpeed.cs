@@ -82,20 +82,20 @@ namespace Obnedor
 				// needs all four.
 				bgTextures = new Texture2D[4];
 				bool isFinishLoadTexture = false;
-				string bundleName = ResourceManager.NormalizeBundleName ("stage_bg_stone");
-				ResourceManager.LoadTexture(bundleName, "Back_Morning", (Texture texture) => {
+				string bundleName = Shanghai.ResourceManager.NormalizeBundleName ("stage_bg_stone");
+				Shanghai.ResourceManager.LoadTexture(bundleName, "Back_Morning", (Texture texture) => {
 					bgTextures[0] = texture as Texture2D;
 				});
-				ResourceManager.LoadTexture(bundleName, "Back_Noon", (Texture texture) => {
+				Shanghai.ResourceManager.LoadTexture(bundleName, "Back_Noon", (Texture texture) => {
 					bgTextures[1] = texture as Texture2D;
 				});
-				ResourceManager.LoadTexture(bundleName, "Back_Evening", (Texture texture) => {
+				Shanghai.ResourceManager.LoadTexture(bundleName, "Back_Evening", (Texture texture) => {
 					bgTextures[2] = texture as Texture2D;
 				});
 				// Completion is keyed only to the last request, which assumes the loads finish in
 				// request order. If it cannot start, the wait is skipped and some slots may stay
 				// null.
-				bool load = ResourceManager.LoadTexture(bundleName, "Back_Night", (Texture texture) => {
+				bool load = Shanghai.ResourceManager.LoadTexture(bundleName, "Back_Night", (Texture texture) => {
 					bgTextures[3] = texture as Texture2D;
 					isFinishLoadTexture = true;
 				});

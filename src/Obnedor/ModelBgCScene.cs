@@ -12,7 +12,7 @@ namespace Obnedor
     {
         [SerializeField] private MaterialDatas materialDatas;
 
-        private string BUNDLE_NAME { get { return ResourceManager.NormalizeBundleName("ns_bg_c"); } }
+        private string BUNDLE_NAME { get { return Shanghai.ResourceManager.NormalizeBundleName("ns_bg_c"); } }
 
         public override void Load(Action callback)
         {
@@ -20,39 +20,39 @@ namespace Obnedor
             // applied.
             isLoadFinish = false;
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGC_ot001", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGC_ot001", texture =>
             {
                 SetTexture(materialDatas._NS_BGC_ot001, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGC_ot002", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGC_ot002", texture =>
             {
                 SetTexture(materialDatas._NS_BGC_ot002, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGC_ot003", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGC_ot003", texture =>
             {
                 SetTexture(materialDatas._NS_BGC_ot003, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGC_ot004", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGC_ot004", texture =>
             {
                 SetTexture(materialDatas._NS_BGC_ot004, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGC_ot005", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGC_ot005", texture =>
             {
                 SetTexture(materialDatas._NS_BGC_ot005, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGC_ot006", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGC_ot006", texture =>
             {
                 SetTexture(materialDatas._NS_BGC_ot006, texture);
             });
 
             // The return value of this last request decides how completion is reported. When it is
             // false no callback will come, so completion is reported directly below.
-            bool exist = ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGC_ot007", texture =>
+            bool exist = Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGC_ot007", texture =>
             {
                 SetTexture(materialDatas._NS_BGC_ot007, texture);
                 isLoadFinish = true;

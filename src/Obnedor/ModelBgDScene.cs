@@ -11,30 +11,30 @@ namespace Obnedor
     {
         [SerializeField] private MaterialDatas materialDatas;
 
-        private string BUNDLE_NAME { get { return ResourceManager.NormalizeBundleName("ns_bg_d"); } }
+        private string BUNDLE_NAME { get { return Shanghai.ResourceManager.NormalizeBundleName("ns_bg_d"); } }
 
         public override void Load(Action callback)
         {
             isLoadFinish = false;
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGD_ot001", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGD_ot001", texture =>
             {
                 SetTexture(materialDatas._NS_BGD_ot001, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGD_ot002", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGD_ot002", texture =>
             {
                 SetTexture(materialDatas._NS_BGD_ot002, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGD_ot003", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGD_ot003", texture =>
             {
                 SetTexture(materialDatas._NS_BGD_ot003, texture);
             });
 
             // Completion is tied to this final request only; earlier textures may still be pending
             // if loads finish out of order.
-            bool exist = ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGD_ot005", texture =>
+            bool exist = Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGD_ot005", texture =>
             {
                 SetTexture(materialDatas._NS_BGD_ot005, texture);
                 isLoadFinish = true;

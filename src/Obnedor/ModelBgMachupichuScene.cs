@@ -12,79 +12,79 @@ namespace Obnedor
     {
         [SerializeField] private MaterialDatas materialDatas;
 
-        private string BUNDLE_NAME { get { return ResourceManager.NormalizeBundleName("ns_bg_machupichu"); } }
+        private string BUNDLE_NAME { get { return Shanghai.ResourceManager.NormalizeBundleName("ns_bg_machupichu"); } }
 
         public override void Load(Action callback)
         {
             isLoadFinish = false;
 
             // One texture feeds both the bird and fog materials, so both change together.
-            ResourceManager.LoadTexture(BUNDLE_NAME, "Fog", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Fog", texture =>
             {
                 SetTexture(materialDatas._bird_mat, texture);
                 SetTexture(materialDatas._Fog, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "Brick_01", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Brick_01", texture =>
             {
                 SetTexture(materialDatas._Brick_01, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "Brick_02", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Brick_02", texture =>
             {
                 SetTexture(materialDatas._Brick_02, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "Brick_03", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Brick_03", texture =>
             {
                 SetTexture(materialDatas._Brick_03, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "Brick_04", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Brick_04", texture =>
             {
                 SetTexture(materialDatas._Brick_04, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "Grass", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Grass", texture =>
             {
                 SetTexture(materialDatas._Grass, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "Mountain_01", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Mountain_01", texture =>
             {
                 SetTexture(materialDatas._Mountain_01, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "Mountain_02", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Mountain_02", texture =>
             {
                 SetTexture(materialDatas._Mountain_02, texture);
             });
 
             // The asset name is spelled "Moutain_Fog" while the field is _Mountain_Fog. Renaming
             // either side breaks the lookup.
-            ResourceManager.LoadTexture(BUNDLE_NAME, "Moutain_Fog", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Moutain_Fog", texture =>
             {
                 SetTexture(materialDatas._Mountain_Fog, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "Rock", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Rock", texture =>
             {
                 SetTexture(materialDatas._Rock, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "Sky", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Sky", texture =>
             {
                 SetTexture(materialDatas._Sky, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "Step", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Step", texture =>
             {
                 SetTexture(materialDatas._Step, texture);
             });
 
             // "Tree" is requested last and its callback marks the whole scene loaded. Keep it last
             // if textures are added.
-            bool exist = ResourceManager.LoadTexture(BUNDLE_NAME, "Tree", texture =>
+            bool exist = Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Tree", texture =>
             {
                 SetTexture(materialDatas._Tree, texture);
                 isLoadFinish = true;

@@ -12,52 +12,52 @@ namespace Obnedor
         [SerializeField] private MaterialDatas materialDatas;
         [SerializeField] private UVmapAnimation riverFallAnimation;
 
-        private string BUNDLE_NAME { get { return ResourceManager.NormalizeBundleName("ns_bg_sakura"); } }
+        private string BUNDLE_NAME { get { return Shanghai.ResourceManager.NormalizeBundleName("ns_bg_sakura"); } }
 
         public override void Load(Action callback)
         {
             isLoadFinish = false;
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "Bridge", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Bridge", texture =>
             {
                 SetTexture(materialDatas._Bridge, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "Env", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Env", texture =>
             {
                 SetTexture(materialDatas._Env, texture);
             });
 
             // The mountain texture is reused for the grass material.
-            ResourceManager.LoadTexture(BUNDLE_NAME, "mountain", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "mountain", texture =>
             {
                 SetTexture(materialDatas._mountain, texture);
                 SetTexture(materialDatas._grass, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "River", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "River", texture =>
             {
                 SetTexture(materialDatas._River, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "round_water", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "round_water", texture =>
             {
                 SetTexture(materialDatas._round_water, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "sakuraBranch", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "sakuraBranch", texture =>
             {
                 SetTexture(materialDatas._sakuraBranch, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "Sky", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Sky", texture =>
             {
                 SetTexture(materialDatas._Sky, texture);
             });
 
             // The river animation is enabled only on this path. When "Tree" is missing it stays in
             // its serialized state.
-            bool exist = ResourceManager.LoadTexture(BUNDLE_NAME, "Tree", texture =>
+            bool exist = Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Tree", texture =>
             {
                 SetTexture(materialDatas._Tree, texture);
                 isLoadFinish = true;

@@ -12,30 +12,30 @@ namespace Obnedor
         [SerializeField] private MaterialDatas materialDatas;
         [SerializeField] private UVmapAnimation seaAnimation;
 
-        private string BUNDLE_NAME { get { return ResourceManager.NormalizeBundleName("ns_bg_sea"); } }
+        private string BUNDLE_NAME { get { return Shanghai.ResourceManager.NormalizeBundleName("ns_bg_sea"); } }
 
         public override void Load(Action callback)
         {
             isLoadFinish = false;
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "bg_sea_01", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "bg_sea_01", texture =>
             {
                 SetTexture(materialDatas._bg_sea_01, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "bg_sea_03", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "bg_sea_03", texture =>
             {
                 SetTexture(materialDatas._bg_sea_03, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "bg_sea_05", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "bg_sea_05", texture =>
             {
                 SetTexture(materialDatas._bg_sea_05, texture);
             });
 
             // bg_sea_11 is requested last because its callback both completes loading and enables
             // seaAnimation.
-            bool exist = ResourceManager.LoadTexture(BUNDLE_NAME, "bg_sea_11", texture =>
+            bool exist = Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "bg_sea_11", texture =>
             {
                 SetTexture(materialDatas._bg_sea_11, texture);
                 isLoadFinish = true;

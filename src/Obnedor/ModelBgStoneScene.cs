@@ -12,42 +12,42 @@ namespace Obnedor
         [SerializeField] private MaterialDatas materialDatas;
         [SerializeField] private CameraAnimation cameraAnimation;
 
-        private string BUNDLE_NAME { get { return ResourceManager.NormalizeBundleName("ns_bg_stone"); } }
+        private string BUNDLE_NAME { get { return Shanghai.ResourceManager.NormalizeBundleName("ns_bg_stone"); } }
 
         public override void Load(Action callback)
         {
             isLoadFinish = false;
             
-            ResourceManager.LoadTexture(BUNDLE_NAME, "bird", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "bird", texture =>
             {
                 SetTexture(materialDatas._bird, texture);
                 SetTexture(materialDatas._bird2, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "bird_wing", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "bird_wing", texture =>
             {
                 SetTexture(materialDatas._bird_wing, texture);
                 SetTexture(materialDatas._bird_wing2, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "butterfly", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "butterfly", texture =>
            {
                SetTexture(materialDatas._butterfly, texture);
            });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "PoppyKaben_flower", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "PoppyKaben_flower", texture =>
             {
                 SetTexture(materialDatas._PoppyKaben_flower, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "ground", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "ground", texture =>
             {
                 SetTexture(materialDatas._ground, texture);
             });
 
             // Shared between two callbacks: slot 0 morning/noon, slot 1 evening/night.
             Texture[] textures = new Texture[2];
-            ResourceManager.LoadTexture(BUNDLE_NAME, "morining_noon", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "morining_noon", texture =>
             {
                 SetTexture(materialDatas._morining_noon, texture);
                 // Filled but not passed on here; the array is handed over only in the
@@ -55,7 +55,7 @@ namespace Obnedor
                 textures[0] = texture;
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "evening_night", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "evening_night", texture =>
             {
                 // The evening_night texture goes to the _morining_noon2 and _00 materials despite
                 // their names.
@@ -67,28 +67,28 @@ namespace Obnedor
                 cameraAnimation.SetBgTextures(textures);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGbh_ot00", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGbh_ot00", texture =>
             {
                 SetTexture(materialDatas._NS_BGbh_ot00, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGbh_ot003", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "NS_BGbh_ot003", texture =>
             {
                 SetTexture(materialDatas._NS_BGbh_ot003, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "Opa_obj", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Opa_obj", texture =>
             {
                 SetTexture(materialDatas._Opa_obj, texture);
             });
 
-            ResourceManager.LoadTexture(BUNDLE_NAME, "moya", texture =>
+            Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "moya", texture =>
             {
                 SetTexture(materialDatas._moya, texture);
             });
 
             // moya_02 is the completion signal and must stay the last request.
-            bool exist = ResourceManager.LoadTexture(BUNDLE_NAME, "moya_02", texture =>
+            bool exist = Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "moya_02", texture =>
            {
                SetTexture(materialDatas._moya_02, texture);
                isLoadFinish = true;

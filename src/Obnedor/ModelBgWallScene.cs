@@ -15,7 +15,7 @@ namespace Obnedor
 		{
 			get
 			{
-				return ResourceManager.NormalizeBundleName("ns_bg_wall");
+				return Shanghai.ResourceManager.NormalizeBundleName("ns_bg_wall");
 			}
 		}
 
@@ -27,84 +27,84 @@ namespace Obnedor
 		{
 			isLoadFinish = false;
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "bird", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "bird", (Texture texture) => 
 				{
 					SetTexture(materialDatas._bird, texture);
 				});
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "Brick01", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Brick01", (Texture texture) => 
 				{
 					SetTexture(materialDatas._Brick01, texture);
 				});
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "Brick02", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Brick02", (Texture texture) => 
 				{
 					SetTexture(materialDatas._Brick02, texture);
 				});
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "Brick03", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Brick03", (Texture texture) => 
 				{
 					SetTexture(materialDatas._Brick03, texture);
 				});
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "cloud", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "cloud", (Texture texture) => 
 				{
 					SetTexture(materialDatas._cloud, texture);
 				});
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "Floor03", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Floor03", (Texture texture) => 
 				{
 					SetTexture(materialDatas._Floor03, texture);
 				});
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "floor128", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "floor128", (Texture texture) => 
 				{
 					SetTexture(materialDatas._floor128, texture);
 				});
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "Fog", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Fog", (Texture texture) => 
 				{
 					SetTexture(materialDatas._Fog, texture);
 				});
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "Grass02", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Grass02", (Texture texture) => 
 				{
 					SetTexture(materialDatas._Grass02, texture);
 				});
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "Mountain", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Mountain", (Texture texture) => 
 				{
 					SetTexture(materialDatas._Mountain, texture);
 				});
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "Shadow", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Shadow", (Texture texture) => 
 				{
 					SetTexture(materialDatas._Shadow, texture);
 				});
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "Snow2", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Snow2", (Texture texture) => 
 				{
 					SetTexture(materialDatas._Snow2, texture);
 				});
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "Snow3", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Snow3", (Texture texture) => 
 				{
 					SetTexture(materialDatas._Snow3, texture);
 				});
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "Snow4", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Snow4", (Texture texture) => 
 				{
 					SetTexture(materialDatas._Snow4, texture);
 				});
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "Tree", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Tree", (Texture texture) => 
 				{
 					SetTexture(materialDatas._Tree, texture);
 				});
 
 			// Only this load's result is checked; a missing earlier texture leaves its material
 			// unchanged and goes unreported.
-			bool isExists = ResourceManager.LoadTexture(BUNDLE_NAME, "Tree02", (Texture texture) => 
+			bool isExists = Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "Tree02", (Texture texture) => 
 				{
 					SetTexture(materialDatas._Tree02, texture);
 

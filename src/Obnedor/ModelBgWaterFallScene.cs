@@ -18,7 +18,7 @@ namespace Obnedor
 		{
 			get
 			{
-				return ResourceManager.NormalizeBundleName("ns_bg_water_fall");
+				return Shanghai.ResourceManager.NormalizeBundleName("ns_bg_water_fall");
 			}
 		}
 
@@ -30,62 +30,62 @@ namespace Obnedor
 		{
 			isLoadFinish = false;
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "WF_BG_001", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "WF_BG_001", (Texture texture) => 
 				{
 					SetTexture(materialDatas._WF_BG_001, texture);
 				});
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "WF_BG_002", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "WF_BG_002", (Texture texture) => 
 				{
 					SetTexture(materialDatas._WF_BG_002, texture);
 				});
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "WF_BG_003", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "WF_BG_003", (Texture texture) => 
 				{
 					SetTexture(materialDatas._WF_BG_003, texture);
 				});
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "WF_BG_004", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "WF_BG_004", (Texture texture) => 
 				{
 					SetTexture(materialDatas._WF_BG_004, texture);
 				});
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "WF_BG_005", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "WF_BG_005", (Texture texture) => 
 				{
 					SetTexture(materialDatas._WF_BG_005, texture);
 				});
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "WF_BG_006", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "WF_BG_006", (Texture texture) => 
 				{
 					SetTexture(materialDatas._WF_BG_006, texture);
 				});
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "WF_BG_007", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "WF_BG_007", (Texture texture) => 
 				{
 					SetTexture(materialDatas._WF_BG_007, texture);
 				});
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "WF_BG_008", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "WF_BG_008", (Texture texture) => 
 				{
 					SetTexture(materialDatas._WF_BG_008, texture);
 				});
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "WF_BG_009", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "WF_BG_009", (Texture texture) => 
 				{
 					SetTexture(materialDatas._WF_BG_009, texture);
 				});
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "WF_BG_010", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "WF_BG_010", (Texture texture) => 
 				{
 					SetTexture(materialDatas._WF_BG_010, texture);
 				});
 
-			ResourceManager.LoadTexture(BUNDLE_NAME, "WF_BG_011", (Texture texture) => 
+			Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "WF_BG_011", (Texture texture) => 
 				{
 					SetTexture(materialDatas._WF_BG_011, texture);
 				});
 
-			bool isExists = ResourceManager.LoadTexture(BUNDLE_NAME, "WF_BG_012", (Texture texture) => 
+			bool isExists = Shanghai.ResourceManager.LoadTexture(BUNDLE_NAME, "WF_BG_012", (Texture texture) => 
 				{
 					SetTexture(materialDatas._WF_BG_012, texture);
 

@@ -533,7 +533,7 @@ namespace Obnedor
         {
             ShanghaiStatus shanghaiStatus = UserDataUtil.GetShanghaiStatus();
 
-            RecoverStaminaPopup popup = PopupUtil.CreatePopup<RecoverStaminaPopup>(touchAll: true, isOpen: true);
+            RecoverStaminaPopup popup = PopupUtil.CreatePopup<RecoverStaminaPopup>(true, true);
             popup.ShanghaiStatus = shanghaiStatus;
 
             popup.OnLeftButtonCloseFinish = popup.OnCloseFinish = () =>
@@ -689,7 +689,7 @@ namespace Obnedor
                                                     {
                                                         PopupUtil.CommunicationError(result, false, () =>
                                                         {
-                                                            var popup = PopupUtil.CreatePopup<NormalStageSelectPopup>(touchAll: true, isOpen: true);
+                                                            var popup = PopupUtil.CreatePopup<NormalStageSelectPopup>(true, true);
                                                             popup.StageDataColumn = data;
                                                             popupRoot.ForceFront(false);
                                                         });
@@ -705,7 +705,7 @@ namespace Obnedor
                                                     {
                                                         PopupUtil.CommunicationError(result, false, () =>
                                                         {
-                                                            var popup = PopupUtil.CreatePopup<NormalStageSelectPopup>(touchAll: true, isOpen: true);
+                                                            var popup = PopupUtil.CreatePopup<NormalStageSelectPopup>(true, true);
                                                             popup.StageDataColumn = data;
                                                             popupRoot.ForceFront(false);
                                                         });
@@ -730,7 +730,7 @@ namespace Obnedor
             adbutton.button.onClick += (SimpleButton btn) =>
             {
                 OnClose();
-                AdVideoRecoverStaminaPopup popup = PopupUtil.CreatePopup<AdVideoRecoverStaminaPopup>(touchAll: true, isOpen: true);
+                AdVideoRecoverStaminaPopup popup = PopupUtil.CreatePopup<AdVideoRecoverStaminaPopup>(true, true);
                 popup.OnCloseFinish = () => ReOpenStageSelectPopup();
                 popup.OnLeftButtonCloseFinish = () =>
                 {
@@ -789,7 +789,7 @@ namespace Obnedor
 		/// </summary>
 		private void ReOpenStageSelectPopup()
         {
-			var popup = PopupUtil.CreatePopup<NormalStageSelectPopup>(touchAll: true, isOpen: true);
+			var popup = PopupUtil.CreatePopup<NormalStageSelectPopup>(true, true);
 			popup.StageDataColumn = data;
 		}
 

@@ -38,7 +38,7 @@ namespace Obnedor
 
 		private void OpenRankingPopup()
 		{
-			RankingV2Popup popup = PopupUtil.CreatePopup<RankingV2Popup>(touchAll: true, isOpen: true);
+			RankingV2Popup popup = PopupUtil.CreatePopup<RankingV2Popup>(true, true);
 			popup.Init(EventData.id, EventData.type);
 			// Passes this popup's close callback on to the ranking popup, so it runs after the
 			// ranking closes.

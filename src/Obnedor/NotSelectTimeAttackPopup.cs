@@ -25,7 +25,7 @@ namespace Obnedor
 		/// </summary>
 		private void OpenRankingPopup()
 		{
-			RankingV2Popup popup = PopupUtil.CreatePopup<RankingV2Popup>(touchAll: true, isOpen: true);
+			RankingV2Popup popup = PopupUtil.CreatePopup<RankingV2Popup>(true, true);
 			popup.Init(EventData.id, EventData.type);
 			popup.OnCloseFinish = OnCloseFinish;
                     

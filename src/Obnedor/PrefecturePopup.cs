@@ -114,10 +114,10 @@ namespace Obnedor
 
             // The caching setting is saved here and put back in OnDestroy; it stays switched on
             // while the popup is open.
-            this.assetBundleAutoCaching = ResourceManager.assetBundleAutoCaching;
+            this.assetBundleAutoCaching = Shanghai.ResourceManager.assetBundleAutoCaching;
             // 本当はインターバルを挟んで二回処理行いたいができないので、
             // ポップアップを出している間にあらかじめキャッシュして置く
-            ResourceManager.assetBundleAutoCaching = true;
+            Shanghai.ResourceManager.assetBundleAutoCaching = true;
 
             // This must come after scene is assigned, because the setter uses scene.
             Round       = round;
@@ -265,7 +265,7 @@ namespace Obnedor
             setNo = No;
             
             // Sprites are named from No as three digits, for example men005 and line005.
-            ResourceManager.LoadUIAtlas(ResourceManager.NormalizeBundleName("blackhole_fill"), "Blackhole_Fill", (atlas) =>
+            Shanghai.ResourceManager.LoadUIAtlas(Shanghai.ResourceManager.NormalizeBundleName("blackhole_fill"), "Blackhole_Fill", (atlas) =>
             {
                 prefectureFill.atlas = atlas;
                 prefectureFill.spriteName = System.String.Format("men{0:D3}",setNo);
@@ -274,7 +274,7 @@ namespace Obnedor
                 prefectureFrame.spriteName = System.String.Format("line{0:D3}",setNo);
             });
 
-            ResourceManager.LoadUIAtlas(ResourceManager.NormalizeBundleName("blackhole_map"), "Blackhole_Map", (atlas) =>
+            Shanghai.ResourceManager.LoadUIAtlas(Shanghai.ResourceManager.NormalizeBundleName("blackhole_map"), "Blackhole_Map", (atlas) =>
             {
                 // 背景
                 background.atlas = atlas;
@@ -294,7 +294,7 @@ namespace Obnedor
             AssetBundleHolder.ReleaseAssetBundle("blackhole_fill", true);
             AssetBundleHolder.ReleaseAssetBundle("blackhole_small", true);
 
-            ResourceManager.assetBundleAutoCaching = this.assetBundleAutoCaching;
+            Shanghai.ResourceManager.assetBundleAutoCaching = this.assetBundleAutoCaching;
         }
     }
 }

@@ -231,8 +231,8 @@ namespace Obnedor
             Indicator.SetCallback(() =>
             {
                 // A timeout only unlocks the button; it does not resend the payment.
-                Indicator.OpenTimeOutPopup(updateWhenBack: false,
-                onBack: () =>
+                Indicator.OpenTimeOutPopup(isResend: false,
+                callback: () =>
                 {
                     // ボタンの2重タップ防止解除.
                     isPushButton = false;
@@ -261,14 +261,14 @@ namespace Obnedor
                 }
                 catch (System.ArgumentException ex)
                 {
-                    PopupUtil.CommunicationError(result);
+                    PopupUtil.CommunicationError(result, false);
                     // ボタンの2重タップ防止解除.
                     isPushButton = false;
                     DeviceConsole.Log("-SH-:Exception " + ex);
                 }
                 catch (System.Exception ex)
                 {
-                    PopupUtil.CommunicationError(result);
+                    PopupUtil.CommunicationError(result, false);
                     // ボタンの2重タップ防止解除.
                     isPushButton = false;
                     DeviceConsole.Log("-SH-:Exception " + ex);
@@ -276,7 +276,7 @@ namespace Obnedor
                 // Runs on both success and failure, because every exception above is caught.
                 Indicator.Stop();
             },
-            param: CommunicationUtil.CreateParam(sendParam), sleepFlag: true);
+            param: CommunicationUtil.CreateParam(sendParam), maintenanceResend: true);
 
         }
 
@@ -288,8 +288,8 @@ namespace Obnedor
             Indicator.Show();
             Indicator.SetCallback(() =>
             {
-                Indicator.OpenTimeOutPopup(updateWhenBack: false,
-                onBack: () =>
+                Indicator.OpenTimeOutPopup(isResend: false,
+                callback: () =>
                 {
                     // ボタンの2重タップ防止解除.
                     isPushButton = false;
@@ -323,7 +323,7 @@ namespace Obnedor
                 {
                     // Unlike the heart payment, the lock is released only when the user chooses
                     // retry in the error popup.
-                    PopupUtil.CommunicationError(result, onRetry: () =>
+                    PopupUtil.CommunicationError(result, true, onCloseFinish: () =>
                        {
                            // ボタンの2重タップ防止解除.
                            isPushButton = false;
@@ -332,7 +332,7 @@ namespace Obnedor
                 }
                 catch (System.Exception ex)
                 {
-                    PopupUtil.CommunicationError(result, onRetry: () =>
+                    PopupUtil.CommunicationError(result, true, onCloseFinish: () =>
                        {
                            // ボタンの2重タップ防止解除.
                            isPushButton = false;
@@ -341,7 +341,7 @@ namespace Obnedor
                 }
                 Indicator.Stop();
             },
-            param: CommunicationUtil.CreateParam(sendParam), sleepFlag: true);
+            param: CommunicationUtil.CreateParam(sendParam), maintenanceResend: true);
         }
     }
 }

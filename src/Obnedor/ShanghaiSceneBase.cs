@@ -110,6 +110,13 @@ public class ShanghaiSceneBase : SceneBase
 		set { gameParameter.SeltaroKazu = value; }
 	}
 	
+	/// <summary>
+	/// 残りの牌の数.
+	/// </summary>
+	public int RestSeltaroAmount {
+		get { return this.sm.getAliveSeltaroCount (); }
+	}
+
 	protected int RankMaxNum {
 		get { return ShLib.CheckMaxScore (this.SeltaroKazu, false); }
 	}

@@ -185,7 +185,7 @@ namespace Obnedor
 				}
 				Indicator.Stop();
 			},
-			param: null, sleepFlag: true);
+			param: null, maintenanceResend: true);
 		}
 
 		/// <summary>

@@ -370,7 +370,7 @@ namespace Obnedor
                 // elsewhere.
                 Indicator.Stop();
             },
-            param: CommunicationUtil.CreateParam(sendParam), sleepFlag: true);
+            param: CommunicationUtil.CreateParam(sendParam), maintenanceResend: true);
         }
         #endregion
     }

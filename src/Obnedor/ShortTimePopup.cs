@@ -338,7 +338,7 @@ namespace Obnedor
 				}
 				Indicator.Stop();
 			},
-			mode: "set", request: CommunicationUtil.CreateParam(sendParam));
+			method: "set", param: CommunicationUtil.CreateParam(sendParam));
 		}
 
 		/// <summary>
@@ -405,7 +405,7 @@ namespace Obnedor
 				}
 				Indicator.Stop();
 			},
-			param: CommunicationUtil.CreateParam(sendParam), sleepFlag: true);
+			param: CommunicationUtil.CreateParam(sendParam), maintenanceResend: true);
 		}
 #endregion
 

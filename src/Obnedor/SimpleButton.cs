@@ -168,13 +168,13 @@ namespace Obnedor
 				// Press and release always run between the fixed values baseScale and
 				// onClickScaling*baseScale. Each call snaps to its start value, so a release
 				// during a hover shrink can make the button jump.
-				Scaling(baseScale, onClickScaling*baseScale, onClickScalingDuration);
+				Scaling(baseScale, onClickScaling*baseScale, onClickScalingDuration, 0f);
 			}else{
 				if(onRelease != null){
 					onRelease(this);
 				}
 				
-				Scaling(onClickScaling*baseScale, baseScale, onClickScalingDuration);
+				Scaling(onClickScaling*baseScale, baseScale, onClickScalingDuration, 0f);
 			}
 		}
 		protected virtual void OnHover(bool isHover)

@@ -237,7 +237,7 @@ namespace Obnedor
                 map = hardStageMap;
             }
 
-            map.Fade(1f, 1.1f, 0f);
+            map.Fade(1f, 1.1f);
 
         }
 

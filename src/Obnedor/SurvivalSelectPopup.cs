@@ -448,10 +448,10 @@ namespace Obnedor
 			popup.OnCloseFinish = () =>
 			{
 				isPushStart = false;
-				Fade(0.0f, 1.0f, 0.2f);
+				Fade(0.0f, 1.0f, 0.2f, 0f);
 			};
 			// Fades this popup out while help is shown and back in when help closes.
-			Fade(1.0f, 0.0f, 0.2f);
+			Fade(1.0f, 0.0f, 0.2f, 0f);
 			
 		}
 		#endregion

@@ -1,4 +1,5 @@
 using static Renvotor.DebugTool;
+using Renvotor;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -17,7 +17,7 @@ namespace Obnedor
 
         void OpenAreaSelect()
         {
-            SimplePopup popup = PopupUtil.CreatePopup<SimplePopup>(isClickClose: true, isAnimation: true);
+            SimplePopup popup = PopupUtil.CreatePopup<SimplePopup>(true, true);
             popup.Title = Localization.Get("tutorial_area_select_title");
             popup.Body = Localization.Get("tutorial_area_select_body");
             popup.OnCloseFinish = () =>
@@ -28,14 +28,14 @@ namespace Obnedor
 
         void OpenGoToStageSelect()
         {
-            SimplePopup popup = PopupUtil.CreatePopup<SimplePopup>(isClickClose: true, isAnimation: true);
+            SimplePopup popup = PopupUtil.CreatePopup<SimplePopup>(true, true);
             popup.Title = Localization.Get("tutorial_return_stage_select_title");
             popup.Body = Localization.Get("tutorial_return_stage_select_body");
             // The step is saved only after the second popup finishes closing, so leaving earlier
             // shows the sequence again.
             popup.OnCloseFinish = () =>
             {
-                PlayerPrefsManager.SetFinishTutorial(PlayerPrefsManager.TutorialType.Cleared, isFinish: true);
+                PlayerPrefsManager.SetFinishTutorial(PlayerPrefsManager.TutorialType.Cleared, isFinished: true);
             };
         }
     }

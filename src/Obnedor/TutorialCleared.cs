@@ -20,7 +20,7 @@ namespace Obnedor
 
         void OpenDescriptionPopup()
         {
-            SimplePopup popup = PopupUtil.CreatePopup<SimplePopup>(isClickClose: true, isAnimation: true);
+            SimplePopup popup = PopupUtil.CreatePopup<SimplePopup>(true, true);
             popup.Title = Localization.Get("tutorial_cleared_title");
             popup.Body = Localization.Get("tutorial_cleared_body");
         }

@@ -15,7 +15,7 @@ namespace Obnedor
         }
         void OpenStatus()
         {
-            SimplePopup popup = PopupUtil.CreatePopup<SimplePopup>(isClickClose: true, isAnimation: true);
+            SimplePopup popup = PopupUtil.CreatePopup<SimplePopup>(true, true);
             popup.Title = Localization.Get("tutorial_status_title");
             popup.Body = Localization.Get("tutorial_status_body");
             popup.OnCloseFinish = () => 
@@ -26,7 +26,7 @@ namespace Obnedor
 
         void OpenAreaLevel()
         {
-            SimplePopup popup = PopupUtil.CreatePopup<SimplePopup>(isClickClose: true, isAnimation: true);
+            SimplePopup popup = PopupUtil.CreatePopup<SimplePopup>(true, true);
             popup.Title = Localization.Get("tutorial_area_level_title");
             popup.Body = Localization.Get("tutorial_area_level_body");
             popup.OnCloseFinish = () =>
@@ -37,7 +37,7 @@ namespace Obnedor
 
         void OpenCrystalStamina()
         {
-            SimplePopup popup = PopupUtil.CreatePopup<SimplePopup>(isClickClose: true, isAnimation: true);
+            SimplePopup popup = PopupUtil.CreatePopup<SimplePopup>(true, true);
             popup.Title = Localization.Get("tutorial_crystal_stamina_title");
             popup.Body = Localization.Get("tutorial_crystal_stamina_body");
             popup.OnCloseFinish = () =>
@@ -45,13 +45,13 @@ namespace Obnedor
                 // The Finish flag is saved as soon as the last popup opens, not when it closes, so
                 // closing the app then still counts the tutorial as done.
                 OpenFinishTutorial();
-                PlayerPrefsManager.SetFinishTutorial(PlayerPrefsManager.TutorialType.Finish, isFinish: true); 
+                PlayerPrefsManager.SetFinishTutorial(PlayerPrefsManager.TutorialType.Finish, isFinished: true); 
             };
         }
 
         void OpenFinishTutorial()
         {
-            SimplePopup popup = PopupUtil.CreatePopup<SimplePopup>(isClickClose: true, isAnimation: true);
+            SimplePopup popup = PopupUtil.CreatePopup<SimplePopup>(true, true);
             popup.Title = Localization.Get("tutorial_finish_title");
             popup.Body = Localization.Get("tutorial_finish_body");
         }

@@ -14,7 +14,7 @@ namespace Obnedor
         {
             // Left button goes on with the tutorial; any close, including the left one, also runs
             // OnCloseFinish.
-            SimpleTwoButtonPopup popup = PopupUtil.CreatePopup<SimpleTwoButtonPopup>(isClickClose: true, isAnimation: true);
+            SimpleTwoButtonPopup popup = PopupUtil.CreatePopup<SimpleTwoButtonPopup>(true, true);
             popup.Title = Localization.Get("tutorial_start_title");
             popup.Body = Localization.Get("tutorial_start_body");
             popup.OnLeftButtonCloseFinish = () =>
@@ -31,12 +31,12 @@ namespace Obnedor
         }
         void OpenDescriptionPopup()
         {
-            SimplePopup popup = PopupUtil.CreatePopup<SimplePopup>(isClickClose: true, isAnimation: true);
+            SimplePopup popup = PopupUtil.CreatePopup<SimplePopup>(true, true);
             popup.Title = Localization.Get("tutorial_title_title");
             popup.Body = Localization.Get("tutorial_title_body");
             popup.OnCloseFinish = () =>
             {
-                PlayerPrefsManager.SetFinishTutorial(PlayerPrefsManager.TutorialType.Title, isFinish: true);
+                PlayerPrefsManager.SetFinishTutorial(PlayerPrefsManager.TutorialType.Title, isFinished: true);
             };
         }
     }

@@ -208,14 +208,14 @@ namespace Obnedor
 			}
 
 			return new InviteList.InviteUserData(
-				memberId: manager.ShStatus.MemberId,
+				member: manager.ShStatus.MemberId,
 				nickname: manager.ShStatus.Nickname,
-				maxArea: manager.ShStatus.MaxArea,
-				maxStage: manager.ShStatus.MaxStage,
-				equipBody: friendInfo.item_body,
-				equipHead: friendInfo.item_head,
-				equipAccessory: friendInfo.item_accessory1,
-				equipBackground: friendInfo.item_background
+				max_area: manager.ShStatus.MaxArea,
+				max_stage: manager.ShStatus.MaxStage,
+				item_body: friendInfo.item_body,
+				item_head: friendInfo.item_head,
+				item_accessory1: friendInfo.item_accessory1,
+				item_background: friendInfo.item_background
 			);
 		}
 

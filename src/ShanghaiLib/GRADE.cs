@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 using System.Linq;
 using MiniJSON;
 using ShanghaiLib;
