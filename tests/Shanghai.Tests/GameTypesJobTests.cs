@@ -1,7 +1,3 @@
-// Issue 7's tests. ShanghaiStatus, StageDataUtil and DataManager are not in the build yet (they
-// wait on other areas and on issue 12), so these are compiled only with PENDING_GAMETYPES defined:
-// drop the #if once those files join the build.
-#if PENDING_GAMETYPES
 using System.Collections;
 using System.Linq;
 using Obnedor;
@@ -142,4 +138,3 @@ namespace Shanghai.Tests
 		}
 	}
 }
-#endif
