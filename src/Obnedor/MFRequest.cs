@@ -13,7 +13,7 @@ namespace Obnedor
 	// string; the reply is JSON {"response_code","server_time" (yyyyMMddHHmmss),"maintenance" (1 while
 	// under maintenance),"appver" ("ok" or "ng"),"message","data"}. The base URL is the setting
 	// SHANGHAI_SERVER_URL, by default http://127.0.0.1:<SHANGHAI_SERVER_PORT or 8080>/. The player id
-	// is the device's UUID, kept in PlayerPrefs from the first request on.
+	// is a UUID made at the first request and kept in PlayerPrefs (so one data folder is one device).
 	public class MFRequest : MonoBehaviour
 	{
 		public enum ConnectionMode
@@ -114,7 +114,7 @@ namespace Obnedor
 			string uuid = PlayerPrefs.GetString(UuidKey, string.Empty);
 			if (string.IsNullOrEmpty(uuid))
 			{
-				uuid = MobaFramework.GetUUID();
+				uuid = Guid.NewGuid().ToString();
 				PlayerPrefs.SetString(UuidKey, uuid);
 				PlayerPrefs.Save();
 			}
