@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using Obnedor;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -84,6 +85,67 @@ namespace Shanghai.Tests
 			Assert.Equal("Title", SceneManager.GetActiveScene().name);
 			Assert.True(SceneManager.GetSceneByName("ns_bg_a_all").isLoaded);
 			Assert.NotNull(GameObject.Find("TitleRoot"));
+		}
+
+		// A main_status reply as the client decodes it (numbers as long or double, one as text)
+		// fills the status; optional keys that are absent leave their defaults.
+		[Fact]
+		public void MainStatusReadsAReply()
+		{
+			var reply = (Dictionary<string, object>)MiniJSON.Json.Deserialize(
+				"{\"member\":1024,\"nickname\":\"Hoshi\",\"heart\":5,\"crystal\":\"12\",\"crystal_paid\":2,\"crystal_free\":10," +
+				"\"piece_crystal\":7,\"invite_code\":\"ABCDEFGHIJK\",\"invited_count\":0,\"invitee\":0," +
+				"\"last_login_time\":\"2016-04-01 09:00:00\",\"next_heart_remaining_time\":1799.6,\"ex_point\":340," +
+				"\"max_area\":2,\"max_stage\":105,\"new_list\":1,\"init_flg\":0,\"loginbonus\":0,\"use_questionnaire\":\"true\"}");
+			var status = new MainStatus();
+			status.SetData(reply);
+			Assert.Equal(1024, status.Member);
+			Assert.Equal("Hoshi", status.Nickname);
+			Assert.Equal(12, status.Crystal);
+			Assert.Equal(1799, status.NextHeartRemainingTime);
+			Assert.Equal(105, status.MaxStage);
+			Assert.Equal(1, status.NewList);
+			Assert.True(status.UseQuestionnaire);
+			Assert.Equal(0, status.MaxAreaHard);
+			Assert.Equal(0, status.ChargeListCount);
+			Assert.Equal("0.0.0", status.PrevAppVer);
+		}
+
+		// The stage map's constellation art comes from an area bundle. One not on the device (and
+		// not to be downloaded) fails at once, so the map goes on with what it has; one whose file
+		// is there but holds no such texture answers on a later frame with null, once, through the
+		// last texture's callback.
+		[Fact]
+		public void ConstellationArtReportsAMissingBundle()
+		{
+			TestWorld.Start();
+			Shanghai.ResourceManager.assetBundleAutoCaching = false;
+			var bg = new GameObject("Bg").AddComponent<ConstellationBg>();
+			for (int i = 1; i <= 5; i++)
+			{
+				var texture = new GameObject("Texture" + i);
+				texture.transform.parent = bg.transform;
+				texture.AddComponent<UITexture>();
+			}
+			int done = 0;
+			bg.SetTextures(3, () => done++);
+			Assert.Equal(1, done);
+
+			string folder = Path.Combine(Application.persistentDataPath, "AssetBundles");
+			Directory.CreateDirectory(folder);
+			File.WriteAllBytes(Path.Combine(folder, "area_bg_03.unity3d"), new byte[] { 1, 2, 3 });
+			done = 0;
+			bg.SetTextures(3, () => done++);
+			Assert.Equal(0, done);
+			for (int i = 0; i < 200 && done == 0; i++)
+			{
+				Player.RunFrame(0.02f);
+				System.Threading.Thread.Sleep(2);
+			}
+			for (int i = 0; i < 10; i++) Player.RunFrame(0.02f);
+			Assert.Equal(1, done);
+			Assert.Null(bg.transform.Find("Texture5").GetComponent<UITexture>().mainTexture);
+			Assert.False(Shanghai.AssetBundleLoader.isLoading);
 		}
 
 		// A purchase flag the server sends as text that is no number reads as 0 (not purchased).
