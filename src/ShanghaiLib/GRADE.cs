@@ -1,9 +1,9 @@
 using System;
+using UnityEngine;
 using System.Linq;
 using MiniJSON;
 using ShanghaiLib;
 using System.Collections.Generic;
-using UnityEngine;
 
 public class ShLib
 {
