@@ -1,10 +1,8 @@
-// Issue 9's tests. ShanghaiManager builds the hint manager, whose message manager reaches
-// CommonManager and through it nearly every file, so the board joins the build last and these
-// compile only with PENDING_BOARD defined: drop the #if once ShanghaiManager is in the build.
-#if PENDING_BOARD
+// Issue 9's tests: the board engine, its shipped layouts, and the hint and score code reading it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using Obnedor;
 using ShanghaiLib;
@@ -15,6 +13,17 @@ namespace Shanghai.Tests
 {
 	public class BoardJobTests
 	{
+		// The hint manager's texts come from CommonManager's DataManager; until the CommonManager
+		// prefab exists the world gets a bare CommonManager holding a bare DataManager.
+		static void StartWorld()
+		{
+			TestWorld.Start();
+			var common = new GameObject("CommonManager").AddComponent<CommonManager>();
+			typeof(CommonManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, common);
+			var managers = (Dictionary<string, GameObject>)typeof(CommonManager).GetField("optionManagers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(common);
+			managers.Add("DataManager", new GameObject("DataManager").AddComponent<DataManager>().gameObject);
+		}
+
 		static ShanghaiManager Board(string layoutText = null)
 		{
 			var sm = new ShanghaiManager(0);
@@ -35,7 +44,7 @@ namespace Shanghai.Tests
 		[Fact]
 		public void ShippedLayoutLoadsWithItsFreeTiles()
 		{
-			TestWorld.Start();
+			StartWorld();
 			var sm = Board();
 			Assert.Equal(48, ShanghaiManager.getSeltaroNumFromDatFile(Resources.Load<TextAsset>("Param/Layout/stage048").bytes));
 			Assert.Equal(48, sm.getSeltaroCount());
@@ -46,7 +55,7 @@ namespace Shanghai.Tests
 		[Fact]
 		public void FreeTileRuleFollowsTheLayoutLinks()
 		{
-			TestWorld.Start();
+			StartWorld();
 			var sm = Board("0 0 0\n4 0 0\n8 0 0\n4 0 1\n");
 			Assert.Equal(new[] { 0, 2, 3 }, sm.getSelectableSeltaroList(true).Select(x => x.id));
 			sm.seltaroList[3].isAlive = false;
@@ -61,7 +70,7 @@ namespace Shanghai.Tests
 		[Fact]
 		public void DealtBoardClearsAlongItsSolutionAndRepeatsForItsSeed()
 		{
-			TestWorld.Start();
+			StartWorld();
 			var sm = Board();
 			var solution = Deal(sm, 12345);
 			var types = sm.seltaroList.Select(x => x.type.ID).ToList();
@@ -84,7 +93,7 @@ namespace Shanghai.Tests
 		[Fact]
 		public void BoardWithNoFreePairIsDeadlocked()
 		{
-			TestWorld.Start();
+			StartWorld();
 			var sm = Board("0 0 0\n0 0 1\n8 0 0\n8 0 1\n");
 			var a = new SeltaroType(SeltaroTypeCategory.Manzu, 1);
 			var b = new SeltaroType(SeltaroTypeCategory.Pinzu, 1);
@@ -104,7 +113,7 @@ namespace Shanghai.Tests
 		[Fact]
 		public void HintPointsAtATakeablePair()
 		{
-			TestWorld.Start();
+			StartWorld();
 			var sm = Board();
 			var solution = Deal(sm, 7);
 			for (int i = 0; i < solution.Count; i += 2)
@@ -122,7 +131,7 @@ namespace Shanghai.Tests
 		[Fact]
 		public void DealHonoursStackingAndFaceDownTiles()
 		{
-			TestWorld.Start();
+			StartWorld();
 			var sm = Board();
 			Deal(sm, 3, stack: 2);
 			Assert.Equal(2, sm.StakingNum);
@@ -140,7 +149,7 @@ namespace Shanghai.Tests
 		[Fact]
 		public void ScoreAndRankForAClearedBoard()
 		{
-			TestWorld.Start();
+			StartWorld();
 			var parameter = new GameObject("parameter").AddComponent<GameParameterConstellation>();
 			parameter.SeltaroKazu = 48;
 			var score = new GameObject("score").AddComponent<GameControllerScore>();
@@ -165,4 +174,3 @@ namespace Shanghai.Tests
 		}
 	}
 }
-#endif
