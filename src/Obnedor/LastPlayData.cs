@@ -633,15 +633,15 @@ namespace Obnedor
 	}
 
     /// <summary>
-    /// Status values are static and shared across instances. The default constructor adds tiles
-    /// keys with Add, so calling it a second time throws on the duplicate keys.
+    /// Status values are static and shared across instances. The default constructor empties the
+    /// time-attack entry of each tiles count.
     /// </summary>
     public class Event2Status : ApiDataBase
     {
         public Event2Status()
         {
 			foreach(int num in Consts.EVENT_TIME_ATTACK_TILES_NUM) {
-				timeAttack.Add(num, null);
+				timeAttack[num] = null;
 			}
         }
 		

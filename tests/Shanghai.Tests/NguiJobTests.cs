@@ -104,14 +104,14 @@ namespace Shanghai.Tests
 			Localization.language = "Japanese";
 			var label = new GameObject("Body").AddComponent<UILabel>();
 			label.gameObject.AddComponent<UILocalize>();
-			NGUIUtility.SetLocalizeKey(label, "popup_ok");
+			NGUIUtility.SetLocalizeKey(label, "popup_yes");
 			Assert.Equal("はい", label.text);
 			Localization.language = "English";
-			Assert.Equal("OK", label.text);
-			NGUIUtility.SetLocalizeKey(label, "mes_two_lines");
-			Assert.Equal("Line one, line two", label.text);
+			Assert.Equal("Yes", label.text);
+			NGUIUtility.SetLocalizeKey(label, "indicator_time_outed_1");
+			Assert.Equal("The connection timed out.\nCheck your network, then try again.", label.text);
 			Localization.language = "Japanese";
-			Assert.Equal("一行目\n二行目", label.text);
+			Assert.Equal("通信がタイムアウトしました。\n通信環境を確認して、もう一度お試しください。", label.text);
 			NGUIUtility.SetLocalizeKey(label, "no_such_key");
 			Assert.Equal("no_such_key", label.text);
 		}

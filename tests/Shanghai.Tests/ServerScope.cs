@@ -33,6 +33,16 @@ namespace Shanghai.Tests
 			Player.Reset();
 		}
 
+		// Boots the game's persistent manager from its resources (Lib/CommonManager, the popup,
+		// fade and clock roots, the optional managers), as the first scene's first use does, and
+		// runs a frame so that their Start has run.
+		public CommonManager BootCommonManager()
+		{
+			CommonManager manager = CommonManager.GetInstance();
+			Player.RunFrame(1f / 30f);
+			return manager;
+		}
+
 		public void Dispose()
 		{
 			Server.Dispose();
