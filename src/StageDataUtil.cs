@@ -11,7 +11,6 @@ public sealed class StageDataUtil
 	#endregion
 
 	#region メンバ変数
-	private static ShanghaiStatus _status = null;
 	private static CommonManager _commonManager = null;
 	/// <summary>
 	/// Indexed by the bit position of a SELECTED_AREA value, see GetConstellationIndex; order must
@@ -70,17 +69,13 @@ public sealed class StageDataUtil
 
 	#region  プロパティ
 	/// <summary>
-	/// Cached on first use and never refreshed, so a replaced status object is not seen here.
+	/// The current CommonManager's status (see UserDataUtil).
 	/// </summary>
 	private static ShanghaiStatus ss
 	{
 		get
 		{
-			if (_status == null)
-			{
-				_status = UserDataUtil.GetShanghaiStatus();
-			}
-			return _status;
+			return UserDataUtil.GetShanghaiStatus();
 		}
 	}
 

@@ -51,6 +51,10 @@ namespace Obnedor
 			{
 				Debug.LogWarning(string.Format("MFRequest {0}: {1} {2}", requestCode, requestData.errorType, requestData.errorMessage));
 			}
+			else
+			{
+				Debug.Log(string.Format("MFRequest {0}{1}: {2}", requestCode, param, www.text));
+			}
 		}
 
 		private void ReadReply(WWW www)

@@ -22,18 +22,12 @@ namespace Obnedor
 		/// </summary>
 		public const int NICKNAME_LENGTH_LIMIT = 15;
 
-		static readonly DataManager dataManager;
-		static readonly ShanghaiStatus shanghaiStatus;
-
 		/// <summary>
-		/// Both references are read once, on first use of the class. A ShStatus replaced in
-		/// DataManager later is not seen here.
+		/// Both are read from the current CommonManager on each use, so a CommonManager built
+		/// again (CommonManager.ResetApp) is seen here.
 		/// </summary>
-		static UserDataUtil()
-		{
-			dataManager = CommonManager.GetInstance().GetOptionManager<DataManager>();
-			shanghaiStatus = dataManager.ShStatus;
-		}
+		static DataManager dataManager { get { return CommonManager.GetInstance().GetOptionManager<DataManager>(); } }
+		static ShanghaiStatus shanghaiStatus { get { return dataManager.ShStatus; } }
 
 		/// <summary>
 		/// スタミナの所持数が十分かどうかを判定する

@@ -1,29 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
 using Obnedor;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Shanghai.Tests
 {
 	public class StartJobTests
 	{
-		// The persistent manager boots from its resources with the popup root and the optional
-		// managers; a popup opens under the root and a tap on its button closes it.
-		[Fact]
-		public void CommonManagerBootsFromItsResources()
+		// Runs frames at 30 fps until the condition holds (the server answers on its own thread).
+		static void RunUntil(Func<bool> condition)
 		{
-			using (var scope = new ServerScope())
+			for (int i = 0; i < 600 && !condition(); i++)
 			{
-				CommonManager manager = scope.BootCommonManager();
-				Assert.NotNull(manager.GetOptionManager<DataManager>().ShStatus);
-				Assert.NotNull(manager.GetOptionManager<AdManager>());
-				SimplePopup popup = PopupUtil.CreatePopup<SimplePopup>();
-				bool closed = false;
-				popup.OnCloseFinish = () => closed = true;
-				for (int i = 0; i < 3; i++) Player.RunFrame(1f / 30f);
-				UICamera.Tap(popup.transform.Find("Contents/OkButton").gameObject);
-				for (int i = 0; i < 3; i++) Player.RunFrame(1f / 30f);
-				Assert.True(closed);
-				Assert.True(popup == null);
+				Player.RunFrame(1f / 30f);
+				Thread.Sleep(2);
+			}
+			Assert.True(condition());
+		}
+
+		static void Tap(string name)
+		{
+			UICamera.Tap(UnityEngine.Object.FindObjectsOfType<Transform>().Last(t => t.name == name).gameObject);
+		}
+
+		static void StartLogoScene()
+		{
+			Player.RegisterScene(0, "Logo", Program.BuildLogoScene);
+			SceneManager.LoadScene(0);
+		}
+
+		static bool LogoPlays()
+		{
+			return UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name == "SkipLabel");
+		}
+
+		// Scene 0 boots the game: on a fresh device the terms popup holds the boot until it is
+		// accepted; then the server's status is stored, purchases are restored and the first-boot
+		// path plays the logo; two taps ask for Title. The next start skips the terms, fetches the
+		// stage records the server now holds and marks the tutorials finished.
+		[Fact]
+		public void LogoSceneBootsAndGoesToTitle()
+		{
+			using (new ServerScope())
+			{
+				StartLogoScene();
+				RunUntil(() => UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name == "AgreeButton"));
+				Player.RunFrame(1f / 30f);
+				Assert.False(LogoPlays());
+				Tap("AgreeButton");
+				RunUntil(LogoPlays);
+				ShanghaiStatus status = UserDataUtil.GetShanghaiStatus();
+				Assert.True(status.InitFlg);
+				Assert.Equal(5, status.StaminaCnt);
+				Assert.True(status.MemberId > 0);
+				Assert.Equal(0, PlayerPrefsManager.GetPurchaseStage());
+				Assert.Equal(0, PlayerPrefs.GetInt("IsFinishTutorialTitle"));
+				Tap("Logo");
+				Tap("Logo");
+				RunUntil(() => Player.lastSceneWithoutBuilder != null);
+				Assert.Equal("Title", Player.lastSceneWithoutBuilder);
+				Assert.Equal("Logo", SceneBase.PrevSceneName);
+
+				bool cleared = false;
+				CommunicationUtil.StageInfo(r => cleared = true, "set", CommunicationUtil.CreateParam(new Dictionary<string, object> { { "area", 1 }, { "stage", 1 }, { "score", 5000 } }));
+				RunUntil(() => cleared);
+				PlayerPrefs.Save();
+				Player.Reset();
+				StartLogoScene();
+				RunUntil(LogoPlays);
+				Assert.Null(UnityEngine.Object.FindObjectOfType<TermsCheckPopup>());
+				status = UserDataUtil.GetShanghaiStatus();
+				Assert.False(status.InitFlg);
+				Assert.True(status.StageDataSync);
+				Assert.Equal(1, status.MaxStage);
+				Assert.Equal(2, UserDataUtil.GetDataManager().CurrentStage);
+				Assert.Equal(1, PlayerPrefs.GetInt("IsFinishTutorialTitle"));
 			}
 		}
 	}
