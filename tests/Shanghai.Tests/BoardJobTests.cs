@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using Obnedor;
 using ShanghaiLib;
@@ -13,17 +12,6 @@ namespace Shanghai.Tests
 {
 	public class BoardJobTests
 	{
-		// The hint manager's texts come from CommonManager's DataManager; until the CommonManager
-		// prefab exists the world gets a bare CommonManager holding a bare DataManager.
-		static void StartWorld()
-		{
-			TestWorld.Start();
-			var common = new GameObject("CommonManager").AddComponent<CommonManager>();
-			typeof(CommonManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, common);
-			var managers = (Dictionary<string, GameObject>)typeof(CommonManager).GetField("optionManagers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(common);
-			managers.Add("DataManager", new GameObject("DataManager").AddComponent<DataManager>().gameObject);
-		}
-
 		static ShanghaiManager Board(string layoutText = null)
 		{
 			var sm = new ShanghaiManager(0);
@@ -44,7 +32,7 @@ namespace Shanghai.Tests
 		[Fact]
 		public void ShippedLayoutLoadsWithItsFreeTiles()
 		{
-			StartWorld();
+			TestWorld.Start();
 			var sm = Board();
 			Assert.Equal(48, ShanghaiManager.getSeltaroNumFromDatFile(Resources.Load<TextAsset>("Param/Layout/stage048").bytes));
 			Assert.Equal(48, sm.getSeltaroCount());
@@ -55,7 +43,7 @@ namespace Shanghai.Tests
 		[Fact]
 		public void FreeTileRuleFollowsTheLayoutLinks()
 		{
-			StartWorld();
+			TestWorld.Start();
 			var sm = Board("0 0 0\n4 0 0\n8 0 0\n4 0 1\n");
 			Assert.Equal(new[] { 0, 2, 3 }, sm.getSelectableSeltaroList(true).Select(x => x.id));
 			sm.seltaroList[3].isAlive = false;
@@ -70,7 +58,7 @@ namespace Shanghai.Tests
 		[Fact]
 		public void DealtBoardClearsAlongItsSolutionAndRepeatsForItsSeed()
 		{
-			StartWorld();
+			TestWorld.Start();
 			var sm = Board();
 			var solution = Deal(sm, 12345);
 			var types = sm.seltaroList.Select(x => x.type.ID).ToList();
@@ -93,7 +81,7 @@ namespace Shanghai.Tests
 		[Fact]
 		public void BoardWithNoFreePairIsDeadlocked()
 		{
-			StartWorld();
+			TestWorld.Start();
 			var sm = Board("0 0 0\n0 0 1\n8 0 0\n8 0 1\n");
 			var a = new SeltaroType(SeltaroTypeCategory.Manzu, 1);
 			var b = new SeltaroType(SeltaroTypeCategory.Pinzu, 1);
@@ -113,7 +101,7 @@ namespace Shanghai.Tests
 		[Fact]
 		public void HintPointsAtATakeablePair()
 		{
-			StartWorld();
+			TestWorld.Start();
 			var sm = Board();
 			var solution = Deal(sm, 7);
 			for (int i = 0; i < solution.Count; i += 2)
@@ -131,7 +119,7 @@ namespace Shanghai.Tests
 		[Fact]
 		public void DealHonoursStackingAndFaceDownTiles()
 		{
-			StartWorld();
+			TestWorld.Start();
 			var sm = Board();
 			Deal(sm, 3, stack: 2);
 			Assert.Equal(2, sm.StakingNum);
@@ -149,7 +137,7 @@ namespace Shanghai.Tests
 		[Fact]
 		public void ScoreAndRankForAClearedBoard()
 		{
-			StartWorld();
+			TestWorld.Start();
 			var parameter = new GameObject("parameter").AddComponent<GameParameterConstellation>();
 			parameter.SeltaroKazu = 48;
 			var score = new GameObject("score").AddComponent<GameControllerScore>();
