@@ -81,12 +81,12 @@ namespace Obnedor
 			else
 			{
 				Texture bg = null;
-				Shanghai.ResourceManager.LoadTexture("stage_bg_bh", "stage_bg_bh", (tex) => {
+				bool isLoading = Shanghai.ResourceManager.LoadTexture("stage_bg_bh", "stage_bg_bh", (tex) => {
 					bg = tex;
 				});
-				// Waits until the texture callback has delivered a non-null texture; a load that
-				// never delivers one keeps this coroutine waiting.
-				yield return new WaitWhile(()=>bg == null);
+				// Waits until the texture callback has delivered a non-null texture, unless the load
+				// could not start (no bundle), when the callback never comes.
+				yield return new WaitWhile(()=>isLoading && bg == null);
 				Background.mainTexture = bg;
 			}
 			if (isContinue) {

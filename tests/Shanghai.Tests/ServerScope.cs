@@ -31,6 +31,7 @@ namespace Shanghai.Tests
 			dirs.Add(DataDir);
 			Environment.SetEnvironmentVariable("SHANGHAI_DATA_DIR", DataDir);
 			Player.Reset();
+			TestWorld.FreshOptions();
 		}
 
 		// Boots the game's persistent manager from its resources (Lib/CommonManager, the popup,

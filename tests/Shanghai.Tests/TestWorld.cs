@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using Obnedor;
 using UnityEngine;
 
 namespace Shanghai.Tests
@@ -12,7 +14,14 @@ namespace Shanghai.Tests
 			var dir = Directory.CreateTempSubdirectory("shanghai-test-").FullName;
 			Environment.SetEnvironmentVariable("SHANGHAI_DATA_DIR", dir);
 			Player.Reset();
+			FreshOptions();
 			return dir;
+		}
+
+		// The app's options belong to the device: a new data folder reads them afresh.
+		public static void FreshOptions()
+		{
+			typeof(OptionManager).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		}
 	}
 }
