@@ -142,8 +142,9 @@ namespace Obnedor {
 			playMode = PlayMode.Standby;
 		}
 
-		public void SetAutoPlayList(List<SeltaroObject> list) {
+		public void SetAutoPlayList(List<SeltaroObject> list, List<SeltaroObject> sortedList) {
 			this.autoPlayList = list;
+			this.playList = sortedList;
 		}
 
 		/// <summary>
@@ -295,7 +296,6 @@ namespace Obnedor {
 				}
 
 				var willPlay = false;
-				// playList must be set before this runs; nothing in this class assigns it.
 				for (var i = 0; i < playList.Count; ++i) {
 					var seltaroObject = playList[i];
 					if (seltaroObject.isSelectable == false || seltaroObject.isAlive == false) continue;

@@ -67,6 +67,7 @@ namespace Obnedor
 			column.SetIcon(charaId);
 
 			column.onSelect = OnSelect;
+			column.onProfiel = OnProfiel;
 			
 			return column;
 		}

@@ -152,12 +152,12 @@ namespace Obnedor
 				return false;
 			}
 			FittingSeltaroPanel.SetSeltaroList(this.hdoList);
+			// Sorting needs both the auto-play list and the new display list, so it runs after both.
+			this.AutoPlayListSorted = AutoPlaySortManager.SortPlayList(this.AutoPlayList, this.hdoList, false);
 			if (this.autoPlayManager != null)
 			{
-				this.autoPlayManager.SetAutoPlayList(this.AutoPlayList);
+				this.autoPlayManager.SetAutoPlayList(this.AutoPlayList, this.AutoPlayListSorted);
 			}
-			// Sorting needs both the auto-play list and the new display list, so it runs last.
-			this.AutoPlayListSorted = AutoPlaySortManager.SortPlayList(this.AutoPlayList, this.hdoList, false);
 			Debug.Log(string.Format("loadDatFile:{0}\n retry:{1}\n set2rate:{2}\n stacknum:{3}\n", new object[]
 			{
 				this.stageData.DatFile.name,

@@ -173,7 +173,7 @@ namespace Obnedor
 				w.onCloseFinish += (obj) =>
 				{
 					StageSelectVer2SceneManager stage = GameObject.FindObjectOfType(typeof(StageSelectVer2SceneManager)) as StageSelectVer2SceneManager;
-					stage.SendMessage("onClickBlackHole", SendMessageOptions.DontRequireReceiver);
+					stage.SendMessage("OnBlackholeSelect", SendMessageOptions.DontRequireReceiver);
 				};
 			}
 			w.Close();

@@ -849,7 +849,7 @@ namespace Obnedor
 				return;
 			}
 
-			commonManager.AddNextSceneParam(NextSceneParamKey.MyPageBackScene, "StageSelectVer2", true);
+			commonManager.AddNextSceneParam(NextSceneParamKey.FriendListBackScene, "StageSelectVer2", true);
 			SceneChange("FriendsList", true, null);
 		}
 
