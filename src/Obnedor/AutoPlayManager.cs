@@ -300,8 +300,9 @@ namespace Obnedor {
 					var seltaroObject = playList[i];
 					if (seltaroObject.isSelectable == false || seltaroObject.isAlive == false) continue;
 					// playCount is shared with GetCurrentPlayAmount, so it is advanced before
-					// moving; once it reaches the list size this pass ends.
-					if (++playCount >= autoPlayList.Count) {
+					// moving; a run ends once it has clicked as many tiles as the list holds.
+					++playCount;
+					if (count >= autoPlayList.Count) {
 						break;
 					}
 
