@@ -5,18 +5,8 @@ using Xunit;
 
 namespace Shanghai.Tests
 {
-	public class JoinsJobTests : System.IDisposable
+	public class JoinsJobTests
 	{
-		// The game's options are a plain static singleton that keeps the data folder of its first
-		// use, so each test starts and ends without one.
-		public JoinsJobTests() { ForgetOptions(); }
-		public void Dispose() { ForgetOptions(); }
-
-		static void ForgetOptions()
-		{
-			typeof(OptionManager).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-		}
-
 		static void Frames(int n) { for (int i = 0; i < n; i++) Player.RunFrame(1f / 30f); }
 
 		static void Wait(System.Func<bool> until)

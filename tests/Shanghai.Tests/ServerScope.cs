@@ -31,6 +31,14 @@ namespace Shanghai.Tests
 			dirs.Add(DataDir);
 			Environment.SetEnvironmentVariable("SHANGHAI_DATA_DIR", DataDir);
 			Player.Reset();
+			ForgetOptions();
+		}
+
+		// The game's options are a plain static singleton that keeps the data folder of its first
+		// use: a new device starts without one.
+		static void ForgetOptions()
+		{
+			typeof(Obnedor.OptionManager).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		}
 
 		// Boots the game's persistent manager from its resources (Lib/CommonManager, the popup,
@@ -49,6 +57,7 @@ namespace Shanghai.Tests
 			Environment.SetEnvironmentVariable("SHANGHAI_SERVER_URL", null);
 			Environment.SetEnvironmentVariable("SHANGHAI_DATA_DIR", null);
 			Player.Reset();
+			ForgetOptions();
 			foreach (string dir in dirs) Directory.Delete(dir, true);
 		}
 	}
