@@ -142,8 +142,9 @@ namespace Obnedor {
 			playMode = PlayMode.Standby;
 		}
 
-		public void SetAutoPlayList(List<SeltaroObject> list) {
+		public void SetAutoPlayList(List<SeltaroObject> list, List<SeltaroObject> sortedList) {
 			this.autoPlayList = list;
+			this.playList = sortedList;
 		}
 
 		/// <summary>
@@ -295,13 +296,13 @@ namespace Obnedor {
 				}
 
 				var willPlay = false;
-				// playList must be set before this runs; nothing in this class assigns it.
 				for (var i = 0; i < playList.Count; ++i) {
 					var seltaroObject = playList[i];
 					if (seltaroObject.isSelectable == false || seltaroObject.isAlive == false) continue;
 					// playCount is shared with GetCurrentPlayAmount, so it is advanced before
-					// moving; once it reaches the list size this pass ends.
-					if (++playCount >= autoPlayList.Count) {
+					// moving; a run ends once it has clicked as many tiles as the list holds.
+					++playCount;
+					if (count >= autoPlayList.Count) {
 						break;
 					}
 

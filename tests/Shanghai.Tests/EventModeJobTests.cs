@@ -10,15 +10,13 @@ namespace Shanghai.Tests
 	public class EventModeJobTests
 	{
 		// Fetches the event list and hands the event of that type to the next scene, as its select popup does.
-		static Event2Data StartEvent(CommonManager manager, string type)
+		static void StartEvent(CommonManager manager, string type)
 		{
 			var data = manager.GetOptionManager<DataManager>();
 			bool fetched = false;
 			data.SendEvent2List(() => fetched = true, null);
 			RunUntil(() => fetched);
-			Event2Data ev = data.EventList.list.First(e => e.type == type);
-			manager.AddNextSceneParam(NextSceneParamKey.EventData, ev);
-			return ev;
+			manager.AddNextSceneParam(NextSceneParamKey.EventData, data.EventList.list.First(e => e.type == type));
 		}
 
 		// The prefecture popup's challenge opens a round; clearing its board raises Round and adds
@@ -30,11 +28,7 @@ namespace Shanghai.Tests
 			{
 				var manager = scope.BootCommonManager();
 				StartEvent(manager, "infinity");
-				var scene = Board<Unlimited_ShanghaiSceneManager>(typeof(GameParameterBlackhole), typeof(GameControllerRoundStartUnlimited),
-					typeof(GameControllerLoadModelBGBlackhole), typeof(GameControllerScoreUnlimited), typeof(GameControllerShowSeltaroView));
-				var score = scene.GetComponent<GameControllerScoreUnlimited>();
-				Bind(score, "TotalScorelabel", Child<UILabel>(scene, "TotalScore"));
-				Bind(score, "sceneManager", scene);
+				var scene = Open<Unlimited_ShanghaiSceneManager>("Unlimited_Shanghai");
 
 				int total = 0;
 				for (int round = 1; round <= 2; round++)
@@ -49,6 +43,7 @@ namespace Shanghai.Tests
 					Assert.Equal(round, scene.Round);
 					Assert.Equal(total, scene.TotalScore);
 					Assert.Equal(total, result.TotalScore);
+					// Its OK button shows when the clear animation ends, which the stand-in doesn't play.
 					Find<BlackholeStageClearPopup>().OnClose();
 				}
 				Assert.Equal(scene.ContinueRound + 2, PlayerPrefsManager.GetContinueEventRound());
@@ -65,24 +60,22 @@ namespace Shanghai.Tests
 			{
 				var manager = scope.BootCommonManager();
 				StartEvent(manager, "survival");
-				var scene = Board<SurvivalShanghaiSceneManager>(typeof(GameParameterSurvival), typeof(GameControllerRoundStartSurvival),
-					typeof(GameControllerLoadModelBGSurvival), typeof(GameControllerScore), typeof(GameControllerSurvivalShowSeltaroView));
-				var parameter = scene.GetComponent<GameParameterBase>();
+				var scene = Open<SurvivalShanghaiSceneManager>("Survival_Shanghai");
+				var parameter = scene.GetComponentInChildren<GameParameterBase>();
 
 				Tap("StartButton");
 				RunUntil(() => parameter.IsRoundStarted);
 				ClearBoard(scene);
 				Assert.Equal(1, scene.Round);
 				RunUntil(() => parameter.IsRoundStarted && scene.sm.getAliveSeltaroCount() > 0);
-				int score = parameter.ScoreTotal;
-				Assert.True(score > 0);
+				Assert.True(parameter.ScoreTotal > 0);
 
 				TakePairIntoDeadlock(scene);
 				Tap("GiveUpButton");
 				Tap("YesButton");
 				RunUntil(() => Find<SurvivalGameOverPopup>() != null);
 				var popup = Find<SurvivalGameOverPopup>();
-				score = parameter.ScoreTotal;
+				int score = parameter.ScoreTotal;
 				Assert.Equal("14", popup.transform.Find("Contents/Round").GetComponent<UILabel>().text);
 				Assert.Equal(score.ToString(), popup.transform.Find("Contents/TotalScore").GetComponent<UILabel>().text);
 				Assert.Equal(14, manager.GetOptionManager<DataManager>().PlayData.Survival.BestFloor);
@@ -103,16 +96,9 @@ namespace Shanghai.Tests
 				StartEvent(manager, "time_attack");
 				manager.AddNextSceneParam(NextSceneParamKey.SpeedShanghaiStageDataIndex, 0);
 				manager.AddNextSceneParam(NextSceneParamKey.SpeedShanghaiStageDataTilesNum, 72);
-				var scene = Board<Speed_ShanghaiSceneManager>(typeof(GameParameterSpeed), typeof(GameControllerRoundStartSpeed),
-					typeof(GameControllerLoadModelBGSpeed), typeof(GameControllerScore), typeof(GameControllerShowSeltaroView));
-				var background = Child<BackGround2DController>(scene, "Background2D");
-				var backgroundBase = Child<UITexture>(background, "Base");
-				Bind(background, "backGroundBase", backgroundBase.gameObject);
-				Bind(background, "backGroundArray", new[] { backgroundBase });
-				scene.GetComponent<GameControllerLoadModelBGSpeed>().BackgroundController = background;
-				var clock = Child<UICustomFontLabel>(scene, "GameTime");
-				Bind(scene, "gameTime", clock);
-				var parameter = scene.GetComponent<GameParameterBase>();
+				var scene = Open<Speed_ShanghaiSceneManager>("Speed_Shanghai");
+				var parameter = scene.GetComponentInChildren<GameParameterBase>();
+				var clock = scene.transform.Find("GameTime").GetComponent<UICustomFontLabel>();
 
 				Tap("StartButton");
 				RunUntil(() => parameter.IsRoundStarted && parameter.RoundTimer.isTimer);

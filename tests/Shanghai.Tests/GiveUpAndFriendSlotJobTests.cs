@@ -1,5 +1,6 @@
 // Issue 11's tests: the give-up popups leading to the item guide, and the friend-slot purchase.
 using System.Collections.Generic;
+using System.Linq;
 using Obnedor;
 using UnityEngine;
 using Xunit;
@@ -22,9 +23,8 @@ namespace Shanghai.Tests
 				PlayerPrefsManager.SetFinishTutorial(PlayerPrefsManager.TutorialType.PlayStage, true);
 				for (int giveUps = 0; ; giveUps++)
 				{
-					manager.AddNextSceneParam(NextSceneParamKey.StageLevelParam, data.GetCurrentZodiacStageDataList(false)[0]);
-					var scene = Constellation();
-					var parameter = scene.GetComponent<GameParameterBase>();
+					var scene = Open<ShanghaiSceneManager>("shanghai");
+					var parameter = scene.GetComponentInChildren<GameParameterBase>();
 					RunUntil(() => parameter.IsRoundStarted);
 					TakePairIntoDeadlock(scene);
 					if (giveUps == 4) break;
@@ -46,28 +46,6 @@ namespace Shanghai.Tests
 			}
 		}
 
-		// The friends list screen: its manager and what it binds; both slot buttons send
-		// OnFriendSlotIncreace to it. The switch starts before the manager sets its callback.
-		static FriendsListSceneManager FriendsList()
-		{
-			var greeting = new GameObject("AutoGreetingSwitch").AddComponent<SwitchButton>();
-			Bind(greeting, "switchTween", greeting.gameObject.AddComponent<TweenPosition>());
-			var scene = new GameObject("SceneManager").AddComponent<FriendsListSceneManager>();
-			Bind(scene, "m_autoGreetingSwitch", greeting);
-			Bind(scene, "m_friendUserListView", Child<FriendUserListView>(scene, "FriendList"));
-			Bind(scene, "m_greetingButton", Child<SimpleButton>(scene, "GreetingButton"));
-			foreach (string name in new[] { "m_friendSlotIncreaceButtonTop", "m_friendSlotIncreaceButton" })
-			{
-				var button = Child<SimpleButton>(scene, name);
-				button.onClickSendMessageTarget = scene.gameObject;
-				button.onClickSendMessage = "OnFriendSlotIncreace";
-				Bind(scene, name, button);
-			}
-			Bind(scene, "m_friendSlotIncreaceLabel", Child<UILabel>(scene, "SlotLabel"));
-			Bind(scene, "m_friendCountLabel", Child<UILabel>(scene, "CountLabel"));
-			return scene;
-		}
-
 		// The server's crystal count is set, as a purchase would, and the status read back.
 		static void SetCrystals(int crystals)
 		{
@@ -87,11 +65,11 @@ namespace Shanghai.Tests
 			using (var scope = new ServerScope())
 			{
 				var data = scope.BootCommonManager().GetOptionManager<DataManager>();
-				FriendsList();
+				Open<FriendsListSceneManager>("FriendsList");
 				RunUntil(() => data.IconItemList != null);
 				int slots = data.FriendInfo.friend_slot_max;
 
-				Tap("m_friendSlotIncreaceButton");
+				Tap("SlotButton");
 				Tap("YesButton");
 				RunUntil(() => Find<FriendSlotIncreaceLackCrystalPopup>() != null);
 				Assert.Null(Find<FriendSlotIncreaceConfirmPopup>());
@@ -99,11 +77,11 @@ namespace Shanghai.Tests
 				RunUntil(() => Find<FriendSlotIncreaceLackCrystalPopup>() == null);
 
 				SetCrystals(5);
-				Tap("m_friendSlotIncreaceButton");
+				Tap("SlotButton");
 				Tap("YesButton");
 				RunUntil(() => Find<FriendSlotIncreaceConfirmPopup>() != null);
 				Tap("YesButton");
-				RunUntil(() => Find<SimplePopup>() != null && Find<SimplePopup>().Body == Localization.Get("friend_increace_popup_body_4"));
+				RunUntil(() => Object.FindObjectsOfType<SimplePopup>().Any(p => p.Body == Localization.Get("friend_increace_popup_body_4")));
 				Assert.Equal(2, data.ShStatus.CrystalCnt);
 				Assert.Equal(1, data.FriendInfo.friend_slot_buy);
 				Assert.Equal(slots + 1, data.FriendInfo.friend_slot_max);
