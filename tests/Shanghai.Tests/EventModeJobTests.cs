@@ -20,7 +20,8 @@ namespace Shanghai.Tests
 		}
 
 		// The prefecture popup's challenge opens a round; clearing its board raises Round and adds
-		// the round's score to TotalScore, and the clear popup leads to the next prefecture.
+		// the round's score to TotalScore, and the clear popup leads to the next prefecture; every
+		// third round first awards an item (a free shuffle).
 		[Fact]
 		public void InfinityRoundClearRaisesRoundAndTotalScore()
 		{
@@ -29,9 +30,10 @@ namespace Shanghai.Tests
 				var manager = scope.BootCommonManager();
 				StartEvent(manager, "infinity");
 				var scene = Open<Unlimited_ShanghaiSceneManager>("Unlimited_Shanghai");
+				int shuffles = scene.GetCurrentItemCount(MainGameOperationButton.ButtonType.Shuffle);
 
 				int total = 0;
-				for (int round = 1; round <= 2; round++)
+				for (int round = 1; round <= 3; round++)
 				{
 					Tap("ChallengeButton");
 					RunUntil(() => Find<PrefecturePopup>() == null && scene.hdoList.Count > 0);
@@ -46,7 +48,12 @@ namespace Shanghai.Tests
 					// Its OK button shows when the clear animation ends, which the stand-in doesn't play.
 					Find<BlackholeStageClearPopup>().OnClose();
 				}
-				Assert.Equal(scene.ContinueRound + 2, PlayerPrefsManager.GetContinueEventRound());
+				Assert.Equal(shuffles + 1, scene.GetCurrentItemCount(MainGameOperationButton.ButtonType.Shuffle));
+				RunUntil(() => Find<GetEventItemPopup>() != null);
+				Assert.Equal((shuffles + 1).ToString(), Find<GetEventItemPopup>().transform.Find("Contents/To").GetComponent<UILabel>().text);
+				Tap("OkButton");
+				RunUntil(() => Find<GetEventItemPopup>() == null && Find<PrefecturePopup>() != null);
+				Assert.Equal(scene.ContinueRound + 3, PlayerPrefsManager.GetContinueEventRound());
 			}
 		}
 
