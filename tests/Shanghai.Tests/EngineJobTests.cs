@@ -23,15 +23,15 @@ namespace Shanghai.Tests
 			Assert.Null(Resources.Load<GameObject>("Test/NoSuchPrefab"));
 		}
 
-		// A version stored by an earlier run is read back from the PlayerPrefs file after a restart.
+		// A setting stored before the app quit is read back from the PlayerPrefs file after a restart.
 		[Fact]
-		public void StoredResourceVersionSurvivesRestart()
+		public void StoredSettingSurvivesRestart()
 		{
 			TestWorld.Start();
-			PlayerPrefs.SetString("loading_blackhole_resource_version", "7");
-			PlayerPrefs.Save();
+			PlayerPrefsManager.SetPurchaseStage(25);
+			Application.Quit();
 			Player.Reset();
-			Assert.Equal("7", ResourceInfo.LoadingBlackholeResourceVersion);
+			Assert.Equal(25, PlayerPrefsManager.GetPurchaseStage());
 		}
 
 		// A single scene load keeps SetDontDestroyed objects, destroys the rest and runs the new
