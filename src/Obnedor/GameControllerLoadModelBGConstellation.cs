@@ -195,7 +195,7 @@ namespace Obnedor
 				else
 				{
 					bool finish = false;
-					Shanghai.ResourceManager.LoadTexture(Shanghai.ResourceManager.NormalizeBundleName(assetName), assetName, delegate(Texture texture)
+					bool isLoading = Shanghai.ResourceManager.LoadTexture(Shanghai.ResourceManager.NormalizeBundleName(assetName), assetName, delegate(Texture texture)
 					{
 						if (texture != null)
 						{
@@ -204,7 +204,8 @@ namespace Obnedor
 						finish = true;
 					});
 					this.progress = this.CreateDownloadProgress();
-					while (!finish)
+					// A load that could not start (no bundle) never calls back.
+					while (isLoading && !finish)
 					{
 						yield return null;
 					}
