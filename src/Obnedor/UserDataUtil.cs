@@ -351,7 +351,8 @@ namespace Obnedor
 		public static string NormalizeGreetingPresentText(string message, FriendList friendList)
 		{
 			// Only the first "[" and the first "]" are used. Replace then swaps every copy of that
-			// same tag. A non-numeric id or an unknown user leaves the message as it was.
+			// same tag. A non-numeric id, an unknown user or a friend list not loaded yet (the gift
+			// box opens from Title before any friend fetch) leaves the message as it was.
 			int startpos = message.IndexOf("[");
 			int endpos = message.IndexOf("]");
 			string retstr = message;
@@ -360,7 +361,7 @@ namespace Obnedor
 				string id = message.Substring(startpos + 1, endpos - startpos - 1);
 				int result = -1;
 				bool ret = int.TryParse(id, out result);
-				if(ret == true){
+				if(ret == true && friendList != null){
 					result = int.Parse(id);
 					FriendList.FriendUserData data = friendList.GetUserData(result);
 					if(data != null){

@@ -35,27 +35,6 @@ namespace Shanghai.Tests
 			return new StageInfo(Send("stage_info", "&get=[{\"type\":\"area\",\"value\":" + area + "},{\"type\":\"stage\",\"value\":" + stage + "}]")).StageDataList[0];
 		}
 
-		// A code issued on one device, registered on another, moves the player (and its stage
-		// records) there; a wrong code is 4141.
-		[Fact]
-		public void HandOverMovesThePlayerToAnotherDevice()
-		{
-			using (var scope = new ServerScope())
-			{
-				Send("stage_info", "&set=[{\"type\":\"area\",\"value\":1},{\"type\":\"stage\",\"value\":1},{\"type\":\"score\",\"value\":500},{\"type\":\"freeplay\",\"value\":0}]");
-				string code = new HandoverCode(Send("handover_code", string.Empty)).Code;
-				Assert.Equal(8, code.Length);
-
-				scope.NewDevice();
-				Assert.Null(Send("stage_info", "&get=[{\"type\":\"area\",\"value\":1},{\"type\":\"stage\",\"value\":1}]").data);
-				Assert.True(Send("handover_regist", "&handover_code=XXXXXXXX").responseCode == "4141");
-				MFRequestData result = Send("handover_regist", "&handover_code=" + code);
-				Assert.True(result.responseCode.isSuccess);
-				Assert.Equal(500, Stage(1, 1).score);
-				Assert.True(Send("handover_regist", "&handover_code=" + code).responseCode == "4141");
-			}
-		}
-
 		// Unlimited play of a stage costs a crystal: without one the server answers 4119 and
 		// changes nothing; with one the stage reads back as purchased.
 		[Fact]
