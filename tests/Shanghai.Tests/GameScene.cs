@@ -1,0 +1,88 @@
+using System;
+using System.Linq;
+using System.Threading;
+using Obnedor;
+using ShanghaiLib;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Shanghai.Tests
+{
+	/// <summary>
+	/// Test helper for the game screens: opens the plainest engine scene of a screen
+	/// (Resources/Test/Scenes/&lt;name&gt;: its manager and what its fields bind), taps and plays.
+	/// </summary>
+	static class GameScene
+	{
+		// Loads the scene of that name, as the player does on a scene change, with the 2D
+		// background (the engine's additive scenes, the 3D ones, come empty).
+		public static T Open<T>(string name) where T : SceneBase
+		{
+			OptionManager.Instance.Is3dView = false;
+			Player.RegisterScene(10, name, () => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Test/Scenes/" + name)));
+			SceneManager.LoadScene(name);
+			RunUntil(() => Find<T>() != null);
+			return Find<T>();
+		}
+
+		// Runs frames at 30 fps until the condition holds (the server answers on its own thread).
+		public static void RunUntil(Func<bool> condition)
+		{
+			for (int i = 0; i < 1200 && !condition(); i++)
+			{
+				Player.RunFrame(1f / 30f);
+				Thread.Sleep(1);
+			}
+			Assert.True(condition());
+		}
+
+		public static T Find<T>() where T : UnityEngine.Object
+		{
+			return UnityEngine.Object.FindObjectOfType<T>();
+		}
+
+		public static bool Shown(string name)
+		{
+			return UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name == name);
+		}
+
+		// Taps the active object of that name, as NGUI's UICamera does, once it is shown (a frame
+		// on, at the earliest).
+		public static void Tap(string name)
+		{
+			Player.RunFrame(1f / 30f);
+			RunUntil(() => Shown(name));
+			UICamera.Tap(UnityEngine.Object.FindObjectsOfType<Transform>().Last(t => t.name == name).gameObject);
+		}
+
+		static void Tap(ShanghaiSceneBase scene, SeltaroObject seltaro)
+		{
+			UICamera.Tap(scene.hdoList.First(h => h.seltaroObject == seltaro).gameObject);
+		}
+
+		// Takes the dealt board's pairs in the order of its solution, a tap on each tile.
+		public static void ClearBoard(ShanghaiSceneBase scene)
+		{
+			foreach (var seltaro in scene.GetComponentInChildren<GameParameterBase>().AutoPlayList.ToList())
+			{
+				Tap(scene, seltaro);
+			}
+		}
+
+		// Gives every tile a face of its own but two free ones, and takes those two: no free tiles
+		// match any more, the board is deadlocked.
+		public static void TakePairIntoDeadlock(ShanghaiSceneBase scene)
+		{
+			var tiles = scene.sm.seltaroList;
+			for (int i = 0; i < tiles.Count; i++)
+			{
+				tiles[i].type = new SeltaroType(SeltaroTypeCategory.Undefined, (ushort)(100 + i));
+			}
+			var free = scene.sm.getSelectableSeltaroList(true);
+			free[1].type = free[0].type;
+			Tap(scene, free[0]);
+			Tap(scene, free[1]);
+		}
+	}
+}
