@@ -5,7 +5,7 @@ using System.Text;
 using Obnedor;
 using UnityEngine;
 using Xunit;
-using static Shanghai.Tests.ShopJobTests;
+using static Shanghai.Tests.GameScene;
 
 namespace Shanghai.Tests
 {

@@ -1,9 +1,7 @@
-using System;
-using System.Linq;
-using System.Threading;
 using Obnedor;
 using UnityEngine;
 using Xunit;
+using static Shanghai.Tests.GameScene;
 
 namespace Shanghai.Tests
 {
@@ -11,37 +9,6 @@ namespace Shanghai.Tests
 	// billing and ad stand-ins (unpaid unless the test says otherwise).
 	public class ShopJobTests
 	{
-		// Runs frames at 30 fps until the condition holds (the server answers on its own thread).
-		internal static void RunUntil(Func<bool> condition)
-		{
-			for (int i = 0; i < 600 && !condition(); i++)
-			{
-				Player.RunFrame(1f / 30f);
-				Thread.Sleep(2);
-			}
-			Assert.True(condition());
-		}
-
-		internal static T Find<T>() where T : Component
-		{
-			return UnityEngine.Object.FindObjectOfType<T>();
-		}
-
-		// The newest shown object of that name.
-		static GameObject Shown(string name)
-		{
-			return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == name && t.gameObject.activeInHierarchy).Select(t => t.gameObject).LastOrDefault();
-		}
-
-		// Taps the named button once it is shown (a popup hides its contents at its start and shows
-		// them when it has opened).
-		internal static void Tap(string name)
-		{
-			Player.RunFrame(1f / 30f);
-			RunUntil(() => Shown(name) != null);
-			UICamera.Tap(Shown(name));
-		}
-
 		// Confirming the stamina ad plays the rewarded video to its end: the caller's success
 		// callback runs, its code reads as watched, the day's count rises and the cool-down starts.
 		[Fact]
