@@ -80,25 +80,11 @@ namespace Obnedor.UniLib
 		}
 
 		/// <summary>
-		/// Instantiates prefab under parent, on the parent's layer. With resetTransform the copy
-		/// gets a zero position and rotation and a unit scale; otherwise it keeps the prefab's.
+		/// Instantiates prefab under parent, on the parent's layer (GameObjectExtension.AddChild).
 		/// </summary>
 		public static GameObject AddChild(GameObject parent, GameObject prefab, bool resetTransform)
 		{
-			GameObject go = Object.Instantiate(prefab) as GameObject;
-			if (go != null && parent != null)
-			{
-				Transform t = go.transform;
-				t.parent = parent.transform;
-				if (resetTransform)
-				{
-					t.localPosition = Vector3.zero;
-					t.localRotation = Quaternion.identity;
-					t.localScale = Vector3.one;
-				}
-				go.layer = parent.layer;
-			}
-			return go;
+			return GameObjectExtension.AddChild(parent, prefab, resetTransform);
 		}
 
 		private static bool TryGetNumber(object obj, out double value)
