@@ -12,12 +12,9 @@ namespace Obnedor
 	/// タイムアタックのシーン管理.
 	/// その日の配置を1面、クリアまでの時間を競う。
 	/// </summary>
-	public class Speed_ShanghaiSceneManager : ShanghaiSceneBase
+	public class Speed_ShanghaiSceneManager : EventShanghaiSceneBase
 	{
 		private const string PLAY_DATE_FORMAT = "yyyy-MM-dd HH:mm:ss";
-
-		[SerializeField]
-		private GameObject touchBlocker;
 
 		[SerializeField]
 		private UICustomFontLabel gameTime;
@@ -217,14 +214,6 @@ namespace Obnedor
 			}
 		}
 
-		public void EnableTouchBlocker(bool isEnabled)
-		{
-			if (this.touchBlocker != null)
-			{
-				this.touchBlocker.SetActive(isEnabled);
-			}
-		}
-
 		/// <summary>
 		/// 3D背景の切り替え（ヘルプポップアップのスイッチ）
 		/// </summary>
@@ -399,36 +388,6 @@ namespace Obnedor
 			};
 		}
 
-		private void OutSideClick()
-		{
-			if (this.selectedSeltaroObject != null)
-			{
-				this.selectedSeltaroObject.SetSelect(false);
-				this.selectedSeltaroObject = null;
-			}
-		}
-
-		public override void PlayBGM(bool checkPlaying = false)
-		{
-			if (this.IsDeadlocked)
-			{
-				return;
-			}
-			if (!checkPlaying || !this.bgmManager.IsPlaying(BGMManager.BGMType.Game_noarml))
-			{
-				this.bgmManager.StartBGM(BGMManager.BGMType.Game_noarml, true, true);
-			}
-		}
-
-		protected override void OnApplicationPause(bool pause)
-		{
-			base.OnApplicationPause(pause);
-			if (pause)
-			{
-				SaveContinueData();
-			}
-		}
-
 		/// <summary>
 		/// 計測中の面を continue_speed に保存する
 		/// </summary>
@@ -502,11 +461,6 @@ namespace Obnedor
 			this.isSeltaroSelectable = true;
 			this.isRoundStarted = true;
 			this.roundTimer.TimerStart(ObnedorTools.ToFloat(dict["timer"]), 0f);
-		}
-
-		private static IEnumerable<int> SplitValues(object text)
-		{
-			return text.ToString().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => ObnedorTools.ToInt(s, 0));
 		}
 
 		void Update()

@@ -12,15 +12,12 @@ namespace Obnedor
 	/// サバイバル（塔）のシーン管理.
 	/// 15階を1ラウンド1階ずつ上がる。スコアは回を通して積み上がる。
 	/// </summary>
-	public class SurvivalShanghaiSceneManager : ShanghaiSceneBase
+	public class SurvivalShanghaiSceneManager : EventShanghaiSceneBase
 	{
 		/// <summary>
 		/// 塔の階数。残り階数が0になったら勝ち（最高記録の初期値も15）
 		/// </summary>
 		private const int MAX_FLOOR = 15;
-
-		[SerializeField]
-		private GameObject touchBlocker;
 
 		[SerializeField]
 		private AudioClip[] gameSE;
@@ -124,17 +121,6 @@ namespace Obnedor
 
 			FittingSeltaroPanel.Fitting(this.targetPanel, this.seltaroAreaSize, false, !this.isFit);
 			return true;
-		}
-
-		/// <summary>
-		/// ラウンドの牌配置。現在のエリアのステージを順に使う。
-		/// </summary>
-		private StageDataColumn CreateRoundStageData(int round)
-		{
-			List<StageDataColumn> list = this.dataManager.GetCurrentZodiacStageDataList(false);
-			StageDataColumn data = list[round % list.Count].Clone() as StageDataColumn;
-			data.Mode = 0;
-			return data;
 		}
 
 		/// <summary>
@@ -284,28 +270,6 @@ namespace Obnedor
 			}
 			float completion = 1f - (float)this.sm.getAliveSeltaroCount() / this.SeltaroKazu;
 			this.tower.SetSceneState(ModelBgSurvivalScene.SurvivalSceneState.Move, this.Round, null, completion);
-		}
-
-		private void ClearHint()
-		{
-			this.hdoList.ForEach(obj => { obj.isHint = false; });
-			this.lastHintData = null;
-			this.priorHintData = null;
-		}
-
-		private void RefreshFuseHais()
-		{
-			foreach (var hdo in this.hdoList)
-			{
-				if (hdo.seltaroObject.isSelectable)
-				{
-					hdo.OnFree();
-				}
-				else if (hdo.seltaroObject.isFuse)
-				{
-					hdo.OnReset();
-				}
-			}
 		}
 
 		private void CheckStatus()
@@ -563,15 +527,6 @@ namespace Obnedor
 			UndoButton(false);
 		}
 
-		private void ResumeFromDeadlock()
-		{
-			this.IsDeadlocked = false;
-			this.GameOverFadeOut.gameObject.SetActive(false);
-			this.isSeltaroSelectable = true;
-			UpdateButtonLabel();
-			PlayBGM(true);
-		}
-
 		private void OnClickExitButton()
 		{
 			if (this.isShowPopup)
@@ -584,44 +539,6 @@ namespace Obnedor
 			popup.Title = Localization.Get("popup_give_up_title_1");
 			popup.Body = Localization.Get("popup_side_story_giveup_body");
 			popup.OnLeftButtonCloseFinish = () => { ExitOnTheWay(); };
-		}
-
-		private void OutSideClick()
-		{
-			if (this.selectedSeltaroObject != null)
-			{
-				this.selectedSeltaroObject.SetSelect(false);
-				this.selectedSeltaroObject = null;
-			}
-		}
-
-		private void EnableTouchBlocker(bool isEnabled)
-		{
-			if (this.touchBlocker != null)
-			{
-				this.touchBlocker.SetActive(isEnabled);
-			}
-		}
-
-		public override void PlayBGM(bool checkPlaying = false)
-		{
-			if (this.IsDeadlocked)
-			{
-				return;
-			}
-			if (!checkPlaying || !this.bgmManager.IsPlaying(BGMManager.BGMType.Game_noarml))
-			{
-				this.bgmManager.StartBGM(BGMManager.BGMType.Game_noarml, true, true);
-			}
-		}
-
-		protected override void OnApplicationPause(bool pause)
-		{
-			base.OnApplicationPause(pause);
-			if (pause)
-			{
-				SaveContinueData();
-			}
 		}
 
 		/// <summary>
@@ -729,11 +646,6 @@ namespace Obnedor
 			this.isSeltaroSelectable = true;
 			this.isRoundStarted = true;
 			GetPriorHintData();
-		}
-
-		private static IEnumerable<int> SplitValues(object text)
-		{
-			return text.ToString().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => ObnedorTools.ToInt(s, 0));
 		}
 
 		void Update()

@@ -12,7 +12,7 @@ namespace Obnedor
 	/// ブラックホール無限（回廊）のシーン管理.
 	/// 1ラウンド1県。クリアごとに次の県へ進み、トータルスコアを積み上げる。
 	/// </summary>
-	public class Unlimited_ShanghaiSceneManager : ShanghaiSceneBase
+	public class Unlimited_ShanghaiSceneManager : EventShanghaiSceneBase
 	{
 		/// <summary>
 		/// 何ラウンドクリアごとにイベントアイテムを1つ得るか
@@ -28,9 +28,6 @@ namespace Obnedor
 			MainGameOperationButton.ButtonType.Undo,
 			MainGameOperationButton.ButtonType.Hint,
 		};
-
-		[SerializeField]
-		private GameObject touchBlocker;
 
 		[SerializeField]
 		private UILabel roundLabel;
@@ -147,17 +144,6 @@ namespace Obnedor
 		}
 
 		/// <summary>
-		/// ラウンドの牌配置。現在のエリアのステージを順に使う。
-		/// </summary>
-		private StageDataColumn CreateRoundStageData(int round)
-		{
-			List<StageDataColumn> list = this.dataManager.GetCurrentZodiacStageDataList(false);
-			StageDataColumn data = list[round % list.Count].Clone() as StageDataColumn;
-			data.Mode = 0;
-			return data;
-		}
-
-		/// <summary>
 		/// 県を選んだら（挑戦ボタン）新しいラウンドを始める
 		/// </summary>
 		public override IEnumerator NewStage(Action callback = null)
@@ -240,31 +226,6 @@ namespace Obnedor
 			seltaro.SelectScalAnimation(this.scoreRoot, true);
 			se.PlayOneShot(this.selectSeltaroSnd);
 			return false;
-		}
-
-		private void ClearHint()
-		{
-			this.hdoList.ForEach(obj => { obj.isHint = false; });
-			this.lastHintData = null;
-			this.priorHintData = null;
-		}
-
-		/// <summary>
-		/// 取れる牌は表に、ふさがれた伏せ牌は裏に戻す
-		/// </summary>
-		private void RefreshFuseHais()
-		{
-			foreach (var hdo in this.hdoList)
-			{
-				if (hdo.seltaroObject.isSelectable)
-				{
-					hdo.OnFree();
-				}
-				else if (hdo.seltaroObject.isFuse)
-				{
-					hdo.OnReset();
-				}
-			}
 		}
 
 		private void CheckStatus()
@@ -529,15 +490,6 @@ namespace Obnedor
 			ResumeFromDeadlock();
 		}
 
-		private void ResumeFromDeadlock()
-		{
-			this.IsDeadlocked = false;
-			this.GameOverFadeOut.gameObject.SetActive(false);
-			this.isSeltaroSelectable = true;
-			UpdateButtonLabel();
-			PlayBGM(true);
-		}
-
 		/// <summary>
 		/// ギブアップ：この回を終える
 		/// </summary>
@@ -655,49 +607,11 @@ namespace Obnedor
 			popup.OnLeftButtonCloseFinish = () => { ExitOnTheWay(); };
 		}
 
-		private void OutSideClick()
-		{
-			if (this.selectedSeltaroObject != null)
-			{
-				this.selectedSeltaroObject.SetSelect(false);
-				this.selectedSeltaroObject = null;
-			}
-		}
-
-		private void EnableTouchBlocker(bool isEnabled)
-		{
-			if (this.touchBlocker != null)
-			{
-				this.touchBlocker.SetActive(isEnabled);
-			}
-		}
-
 		private void OpenConfirmCreateSeltaroPopup(Action callback)
 		{
 			var popup = PopupUtil.CreatePopup<ConfirmCreateSeltaroPopup>(true, true);
 			popup.OnLeftButtonCloseFinish = () => { if (callback != null) callback(); };
 			popup.OnCloseFinish = () => { ExitOnTheWay(); };
-		}
-
-		public override void PlayBGM(bool checkPlaying = false)
-		{
-			if (this.IsDeadlocked)
-			{
-				return;
-			}
-			if (!checkPlaying || !this.bgmManager.IsPlaying(BGMManager.BGMType.Game_noarml))
-			{
-				this.bgmManager.StartBGM(BGMManager.BGMType.Game_noarml, true, true);
-			}
-		}
-
-		protected override void OnApplicationPause(bool pause)
-		{
-			base.OnApplicationPause(pause);
-			if (pause)
-			{
-				SaveContinueData();
-			}
 		}
 
 		/// <summary>
@@ -806,11 +720,6 @@ namespace Obnedor
 			this.isSeltaroSelectable = true;
 			this.isRoundStarted = true;
 			GetPriorHintData();
-		}
-
-		private static IEnumerable<int> SplitValues(object text)
-		{
-			return text.ToString().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => ObnedorTools.ToInt(s, 0));
 		}
 
 		void Update()
