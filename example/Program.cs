@@ -49,6 +49,8 @@ public static class Program
 			if (Player.lastSceneWithoutBuilder != null)
 			{
 				Console.WriteLine("[player] scene \"{0}\" loaded: it has no content here, stopping", Player.lastSceneWithoutBuilder);
+				// The player quits as Unity's does: OnApplicationQuit, then PlayerPrefs are saved.
+				Application.Quit();
 				break;
 			}
 			string command;
@@ -138,17 +140,22 @@ public static class Program
 
 	// Scene 0: the scene manager (LogoSceneManager brings FirstBoot and ResourceUnloader) and
 	// blank placeholders for the scene art it binds: the logo's tween, the trademark and the
-	// skip label, both hidden until the logo plays.
+	// skip label, both hidden until the logo plays. The end of the logo's tween and of the
+	// trademark's (which plays once the trademark shows) call the manager, as the scene's
+	// animations do; taps only skip them.
 	public static void BuildLogoScene()
 	{
 		UITweener logoTween = new GameObject("LogoAnimation").AddComponent<TweenAlpha>();
 		logoTween.enabled = false;
 		var trademark = new GameObject("Trademark");
 		trademark.SetActive(false);
+		UITweener trademarkTween = trademark.AddComponent<TweenAlpha>();
 		var skipLabel = new GameObject("SkipLabel");
 		skipLabel.SetActive(false);
 
 		var manager = new GameObject("Logo").AddComponent<LogoSceneManager>();
+		EventDelegate.Add(logoTween.onFinished, manager.OnFinishLogoAnimation);
+		EventDelegate.Add(trademarkTween.onFinished, manager.OnFinishTrademarkAnimation);
 		Bind(manager, "logoTween", logoTween);
 		Bind(manager, "trademark", trademark);
 		Bind(manager, "skipLabel", skipLabel);

@@ -91,6 +91,10 @@ namespace Obnedor {
 		private void FinishCommunication(){
 			Indicator.Stop();
 
+			// The downloadable files' list is held from the boot on, so a download of all files
+			// queues them at once (MyPage reads the count right after).
+			Shanghai.ResourceManager.UpdateResourceList(null, true);
+
 			//３D方式（独自の立体視）が不明な端末用 2017/5/8 ver1.1.8 追加
 			if(!OptionManager.Instance.IsExistFile_3DView()){
 				//ローカルデータを生成

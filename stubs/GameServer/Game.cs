@@ -25,6 +25,11 @@ namespace GameServer
 		readonly DateTime started = Now();
 		int nextMember = 1, nextPresent = 1;
 
+		// the downloadable files that resource_list names (none unless the host names some) and the
+		// URL they are under
+		public readonly List<string> ResourceFiles = new List<string>();
+		public string ResourceRoot = string.Empty;
+
 		/// <summary>Japan time, as the game reads it.</summary>
 		public static DateTime Now()
 		{
@@ -57,17 +62,21 @@ namespace GameServer
 				case "main_nickname": return MainNickname(p, set, now);
 				case "main_loginbonus": return LoginBonus(p, now);
 				case "main_invite": return Invite(p, Param(param, "invite_code"), now);
-				case "main_news": return News();
+				case "main_news":
+					// the news ends the client's boot: a new player's first boot (init_flg 1) ends here
+					p.Initialized = true;
+					return News();
 				case "handover_code": return HandoverCode(p);
 				case "handover_regist": return HandoverRegist(p, Param(param, "handover_code"), now);
 				case "user_inquirycode":
 					if (p.InquiryCode == null) p.InquiryCode = random.Next(10000000, 100000000).ToString();
 					return Reply.Ok(new Dictionary<string, object> { { "inquirycode", p.InquiryCode } });
 				case "resource_list":
-					// no downloadable resources: an empty list under a fixed version
+					// the downloadable files under a fixed version
 					return Reply.Ok(new Dictionary<string, object> {
-						{ "latest_resource_root", string.Empty }, { "latest_version", "0" },
-						{ "latest_resource", new Dictionary<string, object>() }, { "change_resource", new Dictionary<string, object>() } });
+						{ "latest_resource_root", ResourceRoot }, { "latest_version", "0" },
+						{ "latest_resource", ResourceFiles.Select((file, i) => (file, i)).ToDictionary(e => e.i.ToString(), e => (object)e.file) },
+						{ "change_resource", new Dictionary<string, object>() } });
 				case "shop_list":
 				case "shop_ispurchase":
 					// nothing on sale (the store answers unpaid)
@@ -148,7 +157,6 @@ namespace GameServer
 			}
 			Dictionary<string, object> status = Status(p, now);
 			if (param.ContainsKey("queue")) status["consume_queue"] = new Dictionary<string, object>();
-			p.Initialized = true;
 			return Reply.Ok(status);
 		}
 

@@ -30,6 +30,10 @@ namespace GameServer
 		/// <summary>Clients below this app version get the app-version mark "ng".</summary>
 		public string MinAppVersion { get; set; }
 
+		/// <summary>The downloadable files that resource_list names (none unless set) and the URL they are under.</summary>
+		public List<string> ResourceFiles { get { return game.ResourceFiles; } }
+		public string ResourceRoot { get { return game.ResourceRoot; } set { game.ResourceRoot = value; } }
+
 		public Server(int port)
 		{
 			Port = port;

@@ -28,7 +28,8 @@ namespace Shanghai.Tests
 			end();
 		}
 
-		// The player's status takes every value of the server's main_status reply.
+		// The player's status takes every value of the server's main_status reply (init_flg 1 until
+		// the boot's news ends the first boot).
 		[Fact]
 		public void StatusTakesTheMainStatusReply()
 		{
@@ -37,6 +38,7 @@ namespace Shanghai.Tests
 				var status = new ShanghaiStatus();
 				status.SetMainStatus(new MainStatus(Send("main_status", "")));
 				Assert.True(status.InitFlg);
+				Send("main_news", "");
 				var reply = new MainStatus(Send("main_status", "&set=[{\"type\":\"piece_crystal\",\"value\":7},{\"type\":\"ex_point\",\"value\":1234}]"));
 				status.SetMainStatus(reply);
 				Assert.False(status.InitFlg);

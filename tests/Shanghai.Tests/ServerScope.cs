@@ -36,7 +36,7 @@ namespace Shanghai.Tests
 
 		// The game's options are a plain static singleton that keeps the data folder of its first
 		// use: a new device starts without one.
-		static void ForgetOptions()
+		internal static void ForgetOptions()
 		{
 			typeof(Obnedor.OptionManager).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Obnedor;
@@ -22,11 +23,6 @@ namespace Shanghai.Tests
 			Assert.True(condition());
 		}
 
-		static void Tap(string name)
-		{
-			UICamera.Tap(UnityEngine.Object.FindObjectsOfType<Transform>().Last(t => t.name == name).gameObject);
-		}
-
 		static void StartLogoScene()
 		{
 			Player.RegisterScene(0, "Logo", Program.BuildLogoScene);
@@ -38,37 +34,32 @@ namespace Shanghai.Tests
 			return UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name == "SkipLabel");
 		}
 
-		// Scene 0 boots the game: on a fresh device the terms popup holds the boot until it is
-		// accepted; then the server's status is stored, purchases are restored and the first-boot
-		// path plays the logo; two taps ask for Title. The next start skips the terms, fetches the
-		// stage records the server now holds and marks the tutorials finished.
+		// Scene 0 boots the game as README's start does (the example's entry point, its typed
+		// lines): on a fresh device the terms popup holds the boot until it is accepted; then the
+		// server's status is stored, purchases are restored and the first-boot path plays the logo
+		// and the trademark on to Title, without taps. The stop saves the prefs, so the next start
+		// skips the terms, fetches the stage records the server now holds and marks the tutorials
+		// finished.
 		[Fact]
 		public void LogoSceneBootsAndGoesToTitle()
 		{
 			using (new ServerScope())
 			{
-				StartLogoScene();
-				RunUntil(() => UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name == "AgreeButton"));
-				Player.RunFrame(1f / 30f);
-				Assert.False(LogoPlays());
-				Tap("AgreeButton");
-				RunUntil(LogoPlays);
+				Console.SetIn(new StringReader("wait 1\ntap AgreeButton\nwait 20\nquit\n"));
+				Assert.Equal(0, typeof(Program).Assembly.EntryPoint.Invoke(null, null));
+				Assert.Equal("Title", Player.lastSceneWithoutBuilder);
+				Assert.Equal("Logo", SceneBase.PrevSceneName);
+				Assert.True(PlayerPrefsManager.GetTermsCheck());
 				ShanghaiStatus status = UserDataUtil.GetShanghaiStatus();
 				Assert.True(status.InitFlg);
 				Assert.Equal(5, status.StaminaCnt);
 				Assert.True(status.MemberId > 0);
 				Assert.Equal(0, PlayerPrefsManager.GetPurchaseStage());
 				Assert.Equal(0, PlayerPrefs.GetInt("IsFinishTutorialTitle"));
-				Tap("Logo");
-				Tap("Logo");
-				RunUntil(() => Player.lastSceneWithoutBuilder != null);
-				Assert.Equal("Title", Player.lastSceneWithoutBuilder);
-				Assert.Equal("Logo", SceneBase.PrevSceneName);
 
 				bool cleared = false;
 				CommunicationUtil.StageInfo(r => cleared = true, "set", CommunicationUtil.CreateParam(new Dictionary<string, object> { { "area", 1 }, { "stage", 1 }, { "score", 5000 } }));
 				RunUntil(() => cleared);
-				PlayerPrefs.Save();
 				Player.Reset();
 				StartLogoScene();
 				RunUntil(LogoPlays);
@@ -79,6 +70,7 @@ namespace Shanghai.Tests
 				Assert.Equal(1, status.MaxStage);
 				Assert.Equal(2, UserDataUtil.GetDataManager().CurrentStage);
 				Assert.Equal(1, PlayerPrefs.GetInt("IsFinishTutorialTitle"));
+				RunUntil(() => Player.lastSceneWithoutBuilder == "Title");
 			}
 		}
 	}
