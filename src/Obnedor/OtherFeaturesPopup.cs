@@ -62,8 +62,7 @@ namespace Obnedor
 
         private void OnClickPrivacyPolicy(SimpleButton btn)
         {
-            // This opens the same page as TermsOfService.
-            OpenWebPage.TermsOfService();
+            OpenWebPage.PrivacyPolicy();
         }
 
         private void OnClickTermsOfService(SimpleButton btn)

@@ -40,6 +40,13 @@ namespace Obnedor
 			this.mainMenu.Init(this);
 
 			yield return StartCoroutine(FadeIn());
+
+			// A hand-over issued on this device (HandOverPopup) shows its code until it is taken over.
+			string handOverCode = PlayerPrefsManager.GetExecuteHandoverCode();
+			if (!string.IsNullOrEmpty(handOverCode))
+			{
+				PopupUtil.CreatePopup<HandOveringPopup>(true, true).HandOverCode = handOverCode;
+			}
 		}
 
 		/// <summary>

@@ -1,10 +1,11 @@
 // Stand-in for the store plugin's C# side, MobaFramework: the store's product list and product
-// details, payments, restoring past purchases, and the device id. It answers as for a player who
-// has bought nothing: the store lists no products, there is nothing to restore, and a payment is
-// cancelled. Answers go as string messages to the calling GameObject (by object or by name, as
-// UnitySendMessage does) on a later frame, to the `on...` methods of the game's IAndroid*Callback
-// interfaces. Only a test's own call may set other answers (the ...ForTest methods); after
-// Player.Reset() the store answers unpaid again.
+// details, payments, restoring past purchases, and the device id. The store lists a small
+// catalogue, as a store console would (the products that PaymentManager names, each with a title
+// and a price), and it answers as for a player who has bought nothing: there is nothing to
+// restore, and a payment is cancelled. Answers go as string messages to the calling GameObject
+// (by object or by name, as UnitySendMessage does) on a later frame, to the `on...` methods of the
+// game's IAndroid*Callback interfaces. Only a test's own call may set other answers (the
+// ...ForTest methods); after Player.Reset() the store lists its catalogue and answers unpaid again.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,7 +15,7 @@ using UnityEngine;
 public static class MobaFramework
 {
 	static int run;
-	static List<FWProductInfo> products = new List<FWProductInfo>();
+	static List<FWProductInfo> products = Catalogue();
 	static int restoreItemNum;
 	static bool paymentPurchased;
 	static readonly string uuid = Guid.NewGuid().ToString();
@@ -97,11 +98,25 @@ public static class MobaFramework
 		restoreItemNum = count;
 	}
 
+	// The products on sale: crystals by the 1, 6, 15, 20 and 75.
+	static List<FWProductInfo> Catalogue()
+	{
+		var list = new List<FWProductInfo>();
+		foreach (var (id, title, price) in new[] {
+			("google.jp.co.obtazo.shanghai.item001", "クリスタル１個", "¥100"),
+			("google.jp.co.obtazo.shanghai.item002", "クリスタル６個", "¥500"),
+			("google.jp.co.obtazo.shanghai.item003", "クリスタル１５個", "¥1,000"),
+			("google.jp.co.obtazo.shanghai.item004", "クリスタル２０個", "¥2,000"),
+			("google.jp.co.obtazo.shanghai.item005", "クリスタル７５個", "¥3,800") })
+			list.Add(new FWProductInfo { productId = id, title = title, price = price, priceLocale = price });
+		return list;
+	}
+
 	static void Touch()
 	{
 		if (run == NativeCallbacks.Run) return;
 		run = NativeCallbacks.Run;
-		products = new List<FWProductInfo>();
+		products = Catalogue();
 		restoreItemNum = 0;
 		paymentPurchased = false;
 	}

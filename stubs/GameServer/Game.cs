@@ -68,9 +68,9 @@ namespace GameServer
 					return Reply.Ok(new Dictionary<string, object> {
 						{ "latest_resource_root", string.Empty }, { "latest_version", "0" },
 						{ "latest_resource", new Dictionary<string, object>() }, { "change_resource", new Dictionary<string, object>() } });
-				case "shop_list":
+				case "shop_list": return ShopList();
 				case "shop_ispurchase":
-					// nothing on sale (the store answers unpaid)
+					// nothing bought (the store answers unpaid)
 					return Reply.Ok(new Dictionary<string, object>());
 				case "present_list": return PresentList(p, now);
 				case "present_singlereceive": return PresentReceive(p, Param(param, "presentid"), now);
@@ -321,6 +321,29 @@ namespace GameServer
 					{ "news_id", 1 }, { "subject", "Server" }, { "message", "The game server stand-in is running." },
 					{ "release_time", started.ToString("yyyyMMddHHmmss") }, { "url", string.Empty } } },
 			});
+		}
+
+		#endregion
+
+		#region shop
+
+		// The store's products (the billing stand-in's catalogue) and the crystals each one gives.
+		static readonly (string product, int crystals)[] ShopTable = {
+			("google.jp.co.obtazo.shanghai.item001", 1), ("google.jp.co.obtazo.shanghai.item002", 6), ("google.jp.co.obtazo.shanghai.item003", 15),
+			("google.jp.co.obtazo.shanghai.item004", 20), ("google.jp.co.obtazo.shanghai.item005", 75),
+		};
+
+		static Reply ShopList()
+		{
+			var data = new Dictionary<string, object>();
+			for (int i = 0; i < ShopTable.Length; i++)
+			{
+				data[i.ToString()] = new Dictionary<string, object> {
+					{ "item_id", (100 + i).ToString() }, { "item_type", "item" }, { "product_id", ShopTable[i].product },
+					{ "display", 1 }, { "link_item_id", "101" }, { "crystalnum", ShopTable[i].crystals },
+				};
+			}
+			return Reply.Ok(data);
 		}
 
 		#endregion

@@ -1,33 +1,113 @@
-// Stand-in for Unity's animation types (Animation, Animator, AnimationCurve) and ParticleSystem.
-// No clips or particles exist here: an Animation or particle system that is told to play has
-// nothing to play and is done at once; an Animator keeps its parameters and current state.
-// AnimationCurve evaluates its keys as Unity does.
+// Stand-in for Unity's animation types (Animation, AnimationClip, AnimationEvent, Animator,
+// AnimationCurve) and ParticleSystem. An Animation plays the clips that its prefab declares (each a
+// name, a length and events of a time and a function; nothing is drawn): Play starts a clip, which
+// advances with the frames' time, sends each event's function to its object when its time is
+// reached, and stops at its length. The default clip plays when the component is enabled, if it
+// plays automatically. It is a MonoBehaviour here so that the frames reach it. No particles exist:
+// a particle system that is told to play is done at once; an Animator keeps its parameters and
+// current state. AnimationCurve evaluates its keys as Unity does.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
-	public class AnimationState
+	[Serializable]
+	public class AnimationEvent
 	{
-		public string name;
-		public float normalizedTime;
+		public float time;
+		public string functionName;
 	}
 
-	public class Animation : Behaviour, IEnumerable
+	public class AnimationClip : Object
 	{
-		readonly List<AnimationState> states = new List<AnimationState>();
+		public float length;
+		public AnimationEvent[] events = new AnimationEvent[0];
+	}
 
-		// No clip has frames, so nothing stays playing.
-		public bool isPlaying { get { return false; } }
+	public class AnimationState
+	{
+		internal AnimationClip clip;
+		internal float time;
+		internal bool playing;
 
-		public bool Play() { return false; }
+		public string name { get { return clip.name; } }
 
-		public bool Play(string animation) { return false; }
+		public float normalizedTime
+		{
+			get { return clip.length > 0f ? time / clip.length : 0f; }
+			set { time = value * clip.length; }
+		}
+	}
 
-		public void Rewind() { foreach (var s in states) s.normalizedTime = 0f; }
+	public class Animation : MonoBehaviour, IEnumerable
+	{
+		public AnimationClip clip;
+		public bool playAutomatically = true;
+		[SerializeField] AnimationClip[] animations = new AnimationClip[0];
+		List<AnimationState> states;
 
-		public IEnumerator GetEnumerator() { return states.GetEnumerator(); }
+		List<AnimationState> States
+		{
+			get
+			{
+				if (states == null)
+				{
+					states = new List<AnimationState>();
+					foreach (var c in animations.Concat(new[] { clip }))
+						if (c != null && !states.Any(s => s.name == c.name)) states.Add(new AnimationState { clip = c });
+				}
+				return states;
+			}
+		}
+
+		public bool isPlaying { get { return States.Any(s => s.playing); } }
+
+		public bool Play() { return clip != null && Play(clip.name); }
+
+		// Starts the clip of that name (one already playing goes on) and stops the others.
+		public bool Play(string animation)
+		{
+			var state = States.FirstOrDefault(s => s.name == animation);
+			if (state == null) return false;
+			foreach (var s in States) if (s != state) s.playing = false;
+			if (!state.playing) state.time = 0f;
+			state.playing = true;
+			return true;
+		}
+
+		public void Rewind() { foreach (var s in States) s.time = 0f; }
+
+		public IEnumerator GetEnumerator() { return States.GetEnumerator(); }
+
+		void OnEnable()
+		{
+			if (playAutomatically) Play();
+		}
+
+		void OnDisable()
+		{
+			foreach (var s in States) s.playing = false;
+		}
+
+		// Sends the events whose time the clip passes in this frame; at its length the clip stops.
+		void Update()
+		{
+			foreach (var s in States.ToArray())
+			{
+				if (!s.playing) continue;
+				float from = s.time;
+				s.time += Time.deltaTime;
+				foreach (var e in s.clip.events)
+					if ((e.time > from || (from == 0f && e.time == 0f)) && e.time <= s.time) gameObject.SendMessage(e.functionName);
+				if (s.time >= s.clip.length)
+				{
+					s.playing = false;
+					s.time = 0f;
+				}
+			}
+		}
 	}
 
 	public struct AnimatorStateInfo

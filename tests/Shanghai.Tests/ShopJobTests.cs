@@ -62,7 +62,7 @@ namespace Shanghai.Tests
 			}
 		}
 
-		// The store lists no products, so the shop's product check finds fewer than five: the shop
+		// A store that lists no products: the shop's product check finds fewer than five, the shop
 		// closes and the "could not get the products" popup opens.
 		[Fact]
 		public void ShopWithoutStoreProductsClosesWithTheProductError()
@@ -70,6 +70,7 @@ namespace Shanghai.Tests
 			using (var scope = new ServerScope())
 			{
 				scope.BootCommonManager();
+				MobaFramework.SetProductsForTest();
 				ShopPopup shop = PopupUtil.CreatePopup<ShopPopup>();
 				RunUntil(() => shop == null);
 				SimplePopup popup = Find<SimplePopup>();
