@@ -31,7 +31,7 @@ namespace Shanghai.Tests
 		static void OpenMyPage()
 		{
 			var page = Open<MyPageSceneManager>("MyPage");
-			RunUntil(() => page.transform.Find("UserInfo/StageNo").GetComponent<UILabel>().text.Length > 0);
+			RunUntil(() => page.transform.Find("Root/Info/StageNo").GetComponent<UILabel>().text.Length > 0);
 		}
 
 		// Marks stages 1 to stage of the area cleared on the server (the debug call) and stores the
