@@ -125,10 +125,11 @@ namespace Shanghai.Tests
 				var stageSelect = Open<StageSelectVer2SceneManager>("StageSelectVer2");
 				RunUntil(() => stageSelect.isInitFinish);
 				ShanghaiStatus status = SetOnServer("piece_crystal", 150);
+				int crystals = status.CrystalCnt;
 				Tap("CrystalPiecePlusButton");
 				Tap("YesButton");
 				RunUntil(() => Find<FinishTradeCrystalPopup>() != null && !(Find<FinishTradeCrystalPopup>() is TradeCrystalPopup));
-				Assert.Equal(1, status.CrystalCnt);
+				Assert.Equal(crystals + 1, status.CrystalCnt);
 				Assert.Equal(50, status.CrystalPieceCnt);
 				Assert.Equal("50", stageSelect.transform.Find("StatusView/CrystalPiece/Count").GetComponent<UILabel>().text);
 				Tap("OkButton");
@@ -137,7 +138,7 @@ namespace Shanghai.Tests
 				Tap("CrystalPiecePlusButton");
 				RunUntil(() => Shown("Shortage"));
 				Assert.False(Shown("YesButton"));
-				Assert.Equal(1, FetchStatus().CrystalCnt);
+				Assert.Equal(crystals + 1, FetchStatus().CrystalCnt);
 			}
 		}
 
