@@ -70,6 +70,7 @@ namespace Obnedor
 			this.sm = new ShanghaiManager(0);
 			this.sm.hint.SetHintSettingData(this.dataManager.HintSettingData);
 			commonManager.TouchEffectManager.IsManual = true;
+			ShowShanghaiTips(null);
 
 			this.eventData = commonManager.GetNextSceneParam<Event2Data>(NextSceneParamKey.EventData, true);
 			this.StatusData = commonManager.GetNextSceneParam<Event2StatusDataTimeAttack>(NextSceneParamKey.EventStatus, true);

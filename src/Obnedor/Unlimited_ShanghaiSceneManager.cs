@@ -81,6 +81,7 @@ namespace Obnedor
 				this.hintUI.Init(this, this.dataManager.FriendInfo);
 			}
 			commonManager.TouchEffectManager.IsManual = true;
+			ShowShanghaiTips(null);
 
 			this.eventData = commonManager.GetNextSceneParam<Event2Data>(NextSceneParamKey.EventData, true);
 			this.eventStatus = commonManager.GetNextSceneParam<Event2StatusDataInfinity>(NextSceneParamKey.EventStatus, true);
