@@ -25,6 +25,11 @@ namespace GameServer
 		readonly DateTime started = Now();
 		int nextMember = 1, nextPresent = 1;
 
+		// the downloadable files that resource_list names (none unless the host names some) and the
+		// URL they are under
+		public readonly List<string> ResourceFiles = new List<string>();
+		public string ResourceRoot = string.Empty;
+
 		/// <summary>Japan time, as the game reads it.</summary>
 		public static DateTime Now()
 		{
@@ -57,20 +62,24 @@ namespace GameServer
 				case "main_nickname": return MainNickname(p, set, now);
 				case "main_loginbonus": return LoginBonus(p, now);
 				case "main_invite": return Invite(p, Param(param, "invite_code"), now);
-				case "main_news": return News();
+				case "main_news":
+					// the news ends the client's boot: a new player's first boot (init_flg 1) ends here
+					p.Initialized = true;
+					return News();
 				case "handover_code": return HandoverCode(p);
 				case "handover_regist": return HandoverRegist(p, Param(param, "handover_code"), now);
 				case "user_inquirycode":
 					if (p.InquiryCode == null) p.InquiryCode = random.Next(10000000, 100000000).ToString();
 					return Reply.Ok(new Dictionary<string, object> { { "inquirycode", p.InquiryCode } });
 				case "resource_list":
-					// no downloadable resources: an empty list under a fixed version
+					// the downloadable files under a fixed version
 					return Reply.Ok(new Dictionary<string, object> {
-						{ "latest_resource_root", string.Empty }, { "latest_version", "0" },
-						{ "latest_resource", new Dictionary<string, object>() }, { "change_resource", new Dictionary<string, object>() } });
-				case "shop_list":
+						{ "latest_resource_root", ResourceRoot }, { "latest_version", "0" },
+						{ "latest_resource", ResourceFiles.Select((file, i) => (file, i)).ToDictionary(e => e.i.ToString(), e => (object)e.file) },
+						{ "change_resource", new Dictionary<string, object>() } });
+				case "shop_list": return ShopList();
 				case "shop_ispurchase":
-					// nothing on sale (the store answers unpaid)
+					// nothing bought (the store answers unpaid)
 					return Reply.Ok(new Dictionary<string, object>());
 				case "present_list": return PresentList(p, now);
 				case "present_singlereceive": return PresentReceive(p, Param(param, "presentid"), now);
@@ -148,7 +157,6 @@ namespace GameServer
 			}
 			Dictionary<string, object> status = Status(p, now);
 			if (param.ContainsKey("queue")) status["consume_queue"] = new Dictionary<string, object>();
-			p.Initialized = true;
 			return Reply.Ok(status);
 		}
 
@@ -321,6 +329,29 @@ namespace GameServer
 					{ "news_id", 1 }, { "subject", "Server" }, { "message", "The game server stand-in is running." },
 					{ "release_time", started.ToString("yyyyMMddHHmmss") }, { "url", string.Empty } } },
 			});
+		}
+
+		#endregion
+
+		#region shop
+
+		// The store's products (the billing stand-in's catalogue) and the crystals each one gives.
+		static readonly (string product, int crystals)[] ShopTable = {
+			("google.jp.co.obtazo.shanghai.item001", 1), ("google.jp.co.obtazo.shanghai.item002", 6), ("google.jp.co.obtazo.shanghai.item003", 15),
+			("google.jp.co.obtazo.shanghai.item004", 20), ("google.jp.co.obtazo.shanghai.item005", 75),
+		};
+
+		static Reply ShopList()
+		{
+			var data = new Dictionary<string, object>();
+			for (int i = 0; i < ShopTable.Length; i++)
+			{
+				data[i.ToString()] = new Dictionary<string, object> {
+					{ "item_id", (100 + i).ToString() }, { "item_type", "item" }, { "product_id", ShopTable[i].product },
+					{ "display", 1 }, { "link_item_id", "101" }, { "crystalnum", ShopTable[i].crystals },
+				};
+			}
+			return Reply.Ok(data);
 		}
 
 		#endregion
