@@ -245,8 +245,8 @@ namespace Shanghai.Tests
 			}
 		}
 
-		// Time attack from the select: its first column's start costs a heart; the clear's result
-		// leads, once its animation has ended, to the reward popup, whose close goes back to the
+		// Time attack from the select: its first column's start costs a heart; a tap on the clear's
+		// result leads, once its animation has ended, to the reward popup, whose close goes back to the
 		// select with the time attack popup open again, for a second play in the same run.
 		[Fact]
 		public void TimeAttackClearLeadsToTheReward()
@@ -264,8 +264,7 @@ namespace Shanghai.Tests
 				RunUntil(() => Find<TimeAttackStageClearResultPopup>() != null);
 				RunUntil(() => scene.StatusData != null && scene.StatusData.best_time < int.MaxValue && Indicator.GetCount() == 0);
 				var result = Find<TimeAttackStageClearResultPopup>();
-				// Its animation, which the stand-in doesn't play, ends with this event.
-				result.OnAnimationFinished();
+				// A tap opens the reward once the result's animation has ended.
 				RunUntil(() =>
 				{
 					UICamera.Tap(result.transform.Find("Contents").gameObject);
