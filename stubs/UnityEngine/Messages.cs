@@ -1,5 +1,6 @@
 // Stand-in for Unity's message dispatch: finds a MonoBehaviour's method by name (public or
 // not, declared on its class or a base class) and calls it; an exception is logged, as in Unity.
+// A sent message whose method returns an IEnumerator runs as a coroutine, as in Unity.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -57,7 +58,7 @@ namespace UnityEngine
 			{
 				if (!(c is MonoBehaviour) || c.destroyed || Find(c.GetType(), name, value) == null) continue;
 				received = true;
-				Call(c, name, value);
+				if (Call(c, name, value) is System.Collections.IEnumerator routine) ((MonoBehaviour)c).StartCoroutine(routine);
 			}
 			return received;
 		}

@@ -2,7 +2,8 @@
 // builder for it (Player.RegisterScene); loading one with none is recorded in
 // Player.lastSceneWithoutBuilder. A load takes effect at the start of the next frame, as in
 // Unity: a single load destroys every object that is not DontDestroyOnLoad, runs the builder and
-// makes the scene active; an additive load adds an empty scene.
+// makes the scene active; an additive load adds an empty scene. Names match without regard to
+// case, as in Unity; a loaded scene bears its registered name.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -94,7 +95,7 @@ namespace UnityEngine.SceneManagement
 
 		static int IndexOf(string name)
 		{
-			foreach (var b in builders) if (b.Value.name == name) return b.Key;
+			foreach (var b in builders) if (string.Equals(b.Value.name, name, StringComparison.OrdinalIgnoreCase)) return b.Key;
 			return -1;
 		}
 
@@ -137,7 +138,7 @@ namespace UnityEngine.SceneManagement
 				if (!go.destroyed && go.transform.parent == null && !go.dontDestroyOnLoad) go.DestroyNow();
 			foreach (var s in scenes) s.loaded = false;
 			scenes.Clear();
-			active = Add(r.name, r.buildIndex);
+			active = Add(hasBuilder ? builders[r.buildIndex].name : r.name, r.buildIndex);
 			if (hasBuilder) builders[r.buildIndex].build();
 			else Player.lastSceneWithoutBuilder = r.name;
 		}

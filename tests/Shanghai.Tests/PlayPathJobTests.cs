@@ -1,0 +1,182 @@
+// Issue 17's tests: the constellation play path (title, stage select, play, clear, deadlock,
+// hint, resume, boss stages) through its scene managers and the popups they load.
+using System.Linq;
+using Obnedor;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using static Shanghai.Tests.GameScene;
+
+namespace Shanghai.Tests
+{
+	public class PlayPathJobTests
+	{
+		static void Register(int index, string name)
+		{
+			Player.RegisterScene(index, name, () => Object.Instantiate(Resources.Load<GameObject>("Test/Scenes/" + name)));
+		}
+
+		// A player with today's login bonus taken, their status fetched and the tutorials seen.
+		static CommonManager Boot(ServerScope scope)
+		{
+			var manager = scope.BootCommonManager();
+			int done = 0;
+			CommunicationUtil.MainLoginbonus(result => done++);
+			RunUntil(() => done == 1);
+			CommunicationUtil.CallGetMainStatus(() => done++);
+			RunUntil(() => done == 2);
+			foreach (PlayerPrefsManager.TutorialType type in System.Enum.GetValues(typeof(PlayerPrefsManager.TutorialType)))
+				PlayerPrefsManager.SetFinishTutorial(type, true);
+			OptionManager.Instance.Is3dView = false;
+			Register(11, "Title");
+			Register(12, "StageSelectVer2");
+			Register(13, "shanghai");
+			return manager;
+		}
+
+		static T Load<T>(string name) where T : SceneBase
+		{
+			SceneManager.LoadScene(name);
+			RunUntil(() => Find<T>() != null);
+			return Find<T>();
+		}
+
+		static bool Started(ShanghaiSceneBase scene)
+		{
+			return scene.GetComponentInChildren<GameParameterBase>().IsRoundStarted;
+		}
+
+		// Sets values on the server through a main_status call and takes its answer as the status.
+		static ShanghaiStatus SetOnServer(string key, int value)
+		{
+			bool done = false;
+			CommunicationUtil.MainStatus(result => {
+				UserDataUtil.GetShanghaiStatus().SetMainStatus(new MainStatus(result));
+				done = true;
+			}, CommunicationUtil.CreateParam(new System.Collections.Generic.Dictionary<string, object> { { key, value } }));
+			RunUntil(() => done);
+			return UserDataUtil.GetShanghaiStatus();
+		}
+
+		static StageSelectVer2SceneManager OpenStageSelect()
+		{
+			var stageSelect = Load<StageSelectVer2SceneManager>("StageSelectVer2");
+			RunUntil(() => stageSelect.isInitFinish);
+			return stageSelect;
+		}
+
+		// A tap on the sphere of that stage, as NGUI's camera sends it, once the map's animations
+		// have let go of the touch blocker.
+		static void TapStage(int stage)
+		{
+			var sphere = Find<StageSelectMapManager>().GetStageSphere(false, stage);
+			var blocker = Find<StageSelectVer2SceneManager>().transform.Find("TouchBlocker/Sprite").gameObject;
+			RunUntil(() => sphere.gameObject.activeInHierarchy && !blocker.activeSelf);
+			UICamera.Tap(sphere.gameObject);
+		}
+
+		// The server's record of a stage of the first area.
+		static StageInfo.StageData ServerRecord(int stage)
+		{
+			MFRequestData reply = null;
+			CommunicationUtil.StageInfo(result => reply = result, "get", CommunicationUtil.CreateParam(new System.Collections.Generic.Dictionary<string, object> { { "area", 1 }, { "stage", stage } }));
+			RunUntil(() => reply != null);
+			return new StageInfo(reply).StageDataList[0];
+		}
+
+		// Plays a stage from the stage select through its clear, its result and back.
+		static void ClearStage(int stage)
+		{
+			TapStage(stage);
+			RunUntil(() => Find<NormalStageSelectPopup>() != null);
+			Tap("YesButton");
+			ShanghaiSceneManager game = null;
+			RunUntil(() => (game = Find<ShanghaiSceneManager>()) != null && Started(game));
+			ClearBoard(game);
+			RunUntil(() => Find<NormalStageClearPopup>() != null);
+			Assert.Equal(stage, UserDataUtil.GetShanghaiStatus().MaxStage);
+			RunUntil(() => ServerRecord(stage).score > 0);
+			// Its OK button shows when the popup's animation ends, which the stand-in doesn't play.
+			Find<NormalStageClearPopup>().OnClose();
+			RunUntil(() => Find<ClearResultPopup>() != null);
+			Tap("OkButton");
+			Tap("OkButton");
+			RunUntil(() => Find<StageSelectVer2SceneManager>() != null && Find<StageSelectVer2SceneManager>().isInitFinish);
+		}
+
+		static void Frames(int n) { for (int i = 0; i < n; i++) Player.RunFrame(1f / 30f); }
+
+		// A pair taken on the first stage and the game left for the background keeps a continue
+		// record; on the title the normal mode asks to resume, and Yes reopens that board.
+		[Fact]
+		public void TitleResumesTheInterruptedBoard()
+		{
+			using (var scope = new ServerScope())
+			{
+				Boot(scope);
+				var game = Load<ShanghaiSceneManager>("shanghai");
+				RunUntil(() => Started(game));
+				var pair = game.GetComponentInChildren<GameParameterBase>().AutoPlayList.Take(2).ToList();
+				foreach (var seltaro in pair) UICamera.Tap(game.hdoList.First(h => h.seltaroObject == seltaro).gameObject);
+				int left = game.sm.getAliveSeltaroCount();
+				Player.Pause(true);
+
+				Load<TitleSceneManager>("Title");
+				Tap("NormalButton");
+				RunUntil(() => Find<ConfirmRestartGamePopup>() != null);
+				Tap("YesButton");
+				RunUntil(() => Find<ShanghaiSceneManager>() != null && Started(Find<ShanghaiSceneManager>()));
+				game = Find<ShanghaiSceneManager>();
+				Assert.Equal(left, game.sm.getAliveSeltaroCount());
+				Assert.True(pair.All(s => !game.sm.seltaroList[s.id].isAlive));
+			}
+		}
+
+		// A tap on the first stage shows its popup; Yes pays a heart on the server and plays that
+		// stage. With no hearts left the tap opens the shortage popup instead, and its Yes buys
+		// hearts with a crystal, then the stage popup follows.
+		[Fact]
+		public void StageTapPaysAHeartOrOffersARefill()
+		{
+			using (var scope = new ServerScope())
+			{
+				Boot(scope);
+				int hearts = UserDataUtil.GetShanghaiStatus().StaminaCnt;
+				OpenStageSelect();
+				TapStage(1);
+				RunUntil(() => Find<NormalStageSelectPopup>() != null);
+				Tap("YesButton");
+				var game = Find<ShanghaiSceneManager>();
+				RunUntil(() => (game = Find<ShanghaiSceneManager>()) != null && Started(game));
+				Assert.Equal(1, game.CurrentStageNum);
+				Assert.Equal(hearts - 1, UserDataUtil.GetShanghaiStatus().StaminaCnt);
+
+				SetOnServer("heart_payment", hearts - 1);
+				SetOnServer("crystal_free", 1);
+				OpenStageSelect();
+				TapStage(1);
+				RunUntil(() => Find<ShortageStaminaPopup>() != null);
+				Assert.Null(Find<NormalStageSelectPopup>());
+				Tap("YesButton");
+				RunUntil(() => Find<NormalStageSelectPopup>() != null);
+				Assert.Equal(0, UserDataUtil.GetShanghaiStatus().CrystalCnt);
+				Assert.True(UserDataUtil.GetShanghaiStatus().StaminaCnt > 0);
+			}
+		}
+
+		// Stages 1 and 2 played to their clear: each shows the clear popup and then the result
+		// popup, raises MaxStage and sends the score to the server; the stage select follows.
+		[Fact]
+		public void ClearedStagesRaiseMaxStageAndReachTheServer()
+		{
+			using (var scope = new ServerScope())
+			{
+				Boot(scope);
+				OpenStageSelect();
+				ClearStage(1);
+				ClearStage(2);
+				Assert.Equal(2, UserDataUtil.GetShanghaiStatus().MaxStage);
+			}
+		}
+	}
+}
