@@ -104,6 +104,21 @@ namespace Shanghai.Tests
 			RunUntil(() => Find<StageSelectVer2SceneManager>() != null && Find<StageSelectVer2SceneManager>().isInitFinish);
 		}
 
+		// Takes the board's pairs in the order of its solution, as many as the condition asks,
+		// each once the board takes taps again.
+		static void TakePairsWhile(ShanghaiSceneManager game, System.Func<bool> condition)
+		{
+			var parameter = game.GetComponentInChildren<GameParameterBase>();
+			var solution = parameter.AutoPlayList;
+			for (int i = 0; i + 1 < solution.Count && condition(); i += 2)
+			{
+				if (!solution[i].isAlive) continue;
+				RunUntil(() => parameter.IsSeltaroSelectable && !game.isShowPopup);
+				UICamera.Tap(game.hdoList.First(h => h.seltaroObject == solution[i]).gameObject);
+				UICamera.Tap(game.hdoList.First(h => h.seltaroObject == solution[i + 1]).gameObject);
+			}
+		}
+
 		static void Frames(int n) { for (int i = 0; i < n; i++) Player.RunFrame(1f / 30f); }
 
 		// A pair taken on the first stage and the game left for the background keeps a continue
@@ -176,6 +191,88 @@ namespace Shanghai.Tests
 				ClearStage(1);
 				ClearStage(2);
 				Assert.Equal(2, UserDataUtil.GetShanghaiStatus().MaxStage);
+			}
+		}
+
+		// The game's retry button opens the retry popup, whose Yes pays a heart and deals the
+		// stage again. At a deadlock the popup's unlock button offers the unlimited item; its Yes
+		// buys it for a crystal, the stage is unlocked on the server and the deadlock popup
+		// comes back.
+		[Fact]
+		public void RetryAndTheDeadlockUnlockDoTheirWork()
+		{
+			using (var scope = new ServerScope())
+			{
+				Boot(scope);
+				SetOnServer("crystal_free", 1);
+				int hearts = UserDataUtil.GetShanghaiStatus().StaminaCnt;
+				var game = Load<ShanghaiSceneManager>("shanghai");
+				RunUntil(() => Started(game));
+				int tiles = game.sm.getAliveSeltaroCount();
+				var pair = game.GetComponentInChildren<GameParameterBase>().AutoPlayList.Take(2).ToList();
+				foreach (var seltaro in pair) UICamera.Tap(game.hdoList.First(h => h.seltaroObject == seltaro).gameObject);
+				Assert.Equal(tiles - 2, game.sm.getAliveSeltaroCount());
+
+				// The retry button of the game's menu, as the menu sends it to the scene.
+				game.SendMessage("OnClickRetryButton");
+				RunUntil(() => Find<RetryPopup>() != null);
+				Tap("YesButton");
+				RunUntil(() => game.Counter.Retry.Current == 1);
+				Assert.Equal(tiles, game.sm.getAliveSeltaroCount());
+				Assert.Equal(hearts - 1, UserDataUtil.GetShanghaiStatus().StaminaCnt);
+
+				var parameter = game.GetComponentInChildren<GameParameterBase>();
+				RunUntil(() => parameter.IsSeltaroSelectable && !game.isShowPopup);
+				TakePairIntoDeadlock(game);
+				RunUntil(() => Find<NormalDeadlockPopup>() != null);
+				Tap("UnlockButton");
+				RunUntil(() => Find<UnlimitedItemPopup>() != null);
+				Tap("YesButton");
+				RunUntil(() => game.IsUnlockStage && Find<NormalDeadlockPopup>() != null);
+				Assert.Equal(0, UserDataUtil.GetShanghaiStatus().CrystalCnt);
+				Assert.Equal(1, ServerRecord(1).purchased);
+			}
+		}
+
+		// Once the free hints are used, a hint asks for its price: Yes pays a piece and shows the
+		// hint. With no pieces but a crystal, Yes offers to trade the crystal for pieces first,
+		// and the trade is made on the server.
+		[Fact]
+		public void PaidHintIsTakenWithPiecesOrACrystal()
+		{
+			using (var scope = new ServerScope())
+			{
+				Boot(scope);
+				SetOnServer("piece_crystal", 10);
+				var game = Load<ShanghaiSceneManager>("shanghai");
+				var parameter = game.GetComponentInChildren<GameParameterBase>();
+				RunUntil(() => parameter.IsSeltaroSelectable);
+				// The hint button, as its button sends it; a shown hint goes once its tiles are taken.
+				var hint = game.GetComponentInChildren<HintUIManager>();
+				for (int i = 0; i < 10 && game.Counter.Hint.RemainingFree > 0; i++)
+				{
+					hint.OnHint();
+					TakePairsWhile(game, () => game.HasValidityHintData);
+				}
+				Assert.Equal(0, game.Counter.Hint.RemainingFree);
+				int hints = game.Counter.Hint.Current;
+				hint.OnHint();
+				RunUntil(() => Find<UseCrystalOrCrystalPiecePopup>() != null);
+				Assert.Equal(hints, game.Counter.Hint.Current);
+				Tap("YesButton");
+				RunUntil(() => Find<UseCrystalOrCrystalPiecePopup>() == null && game.Counter.Hint.Current == hints + 1);
+				Assert.Equal(9, UserDataUtil.GetShanghaiStatus().CrystalPieceCnt);
+
+				TakePairsWhile(game, () => game.HasValidityHintData);
+				SetOnServer("piece_crystal", 0);
+				SetOnServer("crystal_free", 1);
+				RunUntil(() => parameter.IsSeltaroSelectable && !game.isShowPopup);
+				hint.OnHint();
+				Tap("YesButton");
+				RunUntil(() => Find<ExchangeCrystalPopup>() != null && Find<ExchangeCrystalPopup>().transform.Find("Contents").gameObject.activeSelf);
+				UICamera.Tap(Find<ExchangeCrystalPopup>().transform.Find("Contents/YesButton").gameObject);
+				RunUntil(() => UserDataUtil.GetShanghaiStatus().CrystalPieceCnt == 100);
+				Assert.Equal(0, UserDataUtil.GetShanghaiStatus().CrystalCnt);
 			}
 		}
 	}
