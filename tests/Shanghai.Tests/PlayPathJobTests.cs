@@ -1,5 +1,6 @@
 // Issue 17's tests: the constellation play path (title, stage select, play, clear, deadlock,
 // hint, resume, boss stages) through its scene managers and the popups they load.
+using System.Collections.Generic;
 using System.Linq;
 using Obnedor;
 using UnityEngine;
@@ -17,9 +18,9 @@ namespace Shanghai.Tests
 		}
 
 		// A player with today's login bonus taken, their status fetched and the tutorials seen.
-		static CommonManager Boot(ServerScope scope)
+		static void Boot(ServerScope scope)
 		{
-			var manager = scope.BootCommonManager();
+			scope.BootCommonManager();
 			int done = 0;
 			CommunicationUtil.MainLoginbonus(result => done++);
 			RunUntil(() => done == 1);
@@ -31,7 +32,6 @@ namespace Shanghai.Tests
 			Register(11, "Title");
 			Register(12, "StageSelectVer2");
 			Register(13, "shanghai");
-			return manager;
 		}
 
 		static T Load<T>(string name) where T : SceneBase
@@ -46,23 +46,48 @@ namespace Shanghai.Tests
 			return scene.GetComponentInChildren<GameParameterBase>().IsRoundStarted;
 		}
 
-		// Sets values on the server through a main_status call and takes its answer as the status.
-		static ShanghaiStatus SetOnServer(string key, int value)
+		// Sets a value on the server through a main_status call and takes its answer as the status.
+		static void SetOnServer(string key, int value)
 		{
 			bool done = false;
 			CommunicationUtil.MainStatus(result => {
 				UserDataUtil.GetShanghaiStatus().SetMainStatus(new MainStatus(result));
 				done = true;
-			}, CommunicationUtil.CreateParam(new System.Collections.Generic.Dictionary<string, object> { { key, value } }));
+			}, CommunicationUtil.CreateParam(new Dictionary<string, object> { { key, value } }));
 			RunUntil(() => done);
-			return UserDataUtil.GetShanghaiStatus();
+		}
+
+		// The first area's stages up to that one cleared on the server (its debug call), and the
+		// status fetched again.
+		static void ClearOnServer(int stage)
+		{
+			int done = 0;
+			Renvotor.DebugTool.SendStageClear(false, 1, stage, () => done++);
+			RunUntil(() => done == 1);
+			CommunicationUtil.CallGetMainStatus(() => done++);
+			RunUntil(() => done == 2);
+		}
+
+		// The server's record of a stage of the first area.
+		static StageInfo.StageData ServerRecord(int stage)
+		{
+			MFRequestData reply = null;
+			CommunicationUtil.StageInfo(result => reply = result, "get", CommunicationUtil.CreateParam(new Dictionary<string, object> { { "area", 1 }, { "stage", stage } }));
+			RunUntil(() => reply != null);
+			return new StageInfo(reply).StageDataList[0];
+		}
+
+		// The stage select, loaded or changed to, once it has started.
+		static StageSelectVer2SceneManager StageSelectStarted()
+		{
+			RunUntil(() => Find<StageSelectVer2SceneManager>() != null && Find<StageSelectVer2SceneManager>().isInitFinish);
+			return Find<StageSelectVer2SceneManager>();
 		}
 
 		static StageSelectVer2SceneManager OpenStageSelect()
 		{
-			var stageSelect = Load<StageSelectVer2SceneManager>("StageSelectVer2");
-			RunUntil(() => stageSelect.isInitFinish);
-			return stageSelect;
+			Load<StageSelectVer2SceneManager>("StageSelectVer2");
+			return StageSelectStarted();
 		}
 
 		// A tap on the sphere of that stage, as NGUI's camera sends it, once the map's animations
@@ -75,23 +100,21 @@ namespace Shanghai.Tests
 			UICamera.Tap(sphere.gameObject);
 		}
 
-		// The server's record of a stage of the first area.
-		static StageInfo.StageData ServerRecord(int stage)
+		// The stage's sphere tapped and its popup's Yes: the game scene that follows.
+		static ShanghaiSceneManager EnterStage(int stage)
 		{
-			MFRequestData reply = null;
-			CommunicationUtil.StageInfo(result => reply = result, "get", CommunicationUtil.CreateParam(new System.Collections.Generic.Dictionary<string, object> { { "area", 1 }, { "stage", stage } }));
-			RunUntil(() => reply != null);
-			return new StageInfo(reply).StageDataList[0];
+			TapStage(stage);
+			RunUntil(() => Find<NormalStageSelectPopup>() != null);
+			Tap("YesButton");
+			RunUntil(() => Find<ShanghaiSceneManager>() != null);
+			return Find<ShanghaiSceneManager>();
 		}
 
 		// Plays a stage from the stage select through its clear, its result and back.
 		static void ClearStage(int stage)
 		{
-			TapStage(stage);
-			RunUntil(() => Find<NormalStageSelectPopup>() != null);
-			Tap("YesButton");
-			ShanghaiSceneManager game = null;
-			RunUntil(() => (game = Find<ShanghaiSceneManager>()) != null && Started(game));
+			var game = EnterStage(stage);
+			RunUntil(() => Started(game));
 			ClearBoard(game);
 			RunUntil(() => Find<NormalStageClearPopup>() != null);
 			Assert.Equal(stage, UserDataUtil.GetShanghaiStatus().MaxStage);
@@ -101,11 +124,11 @@ namespace Shanghai.Tests
 			RunUntil(() => Find<ClearResultPopup>() != null);
 			Tap("OkButton");
 			Tap("OkButton");
-			RunUntil(() => Find<StageSelectVer2SceneManager>() != null && Find<StageSelectVer2SceneManager>().isInitFinish);
+			StageSelectStarted();
 		}
 
-		// Takes the board's pairs in the order of its solution, as many as the condition asks,
-		// each once the board takes taps again.
+		// Takes the board's pairs in the order of its solution while the condition holds, each
+		// once the board takes taps again.
 		static void TakePairsWhile(ShanghaiSceneManager game, System.Func<bool> condition)
 		{
 			var parameter = game.GetComponentInChildren<GameParameterBase>();
@@ -119,8 +142,6 @@ namespace Shanghai.Tests
 			}
 		}
 
-		static void Frames(int n) { for (int i = 0; i < n; i++) Player.RunFrame(1f / 30f); }
-
 		// A pair taken on the first stage and the game left for the background keeps a continue
 		// record; on the title the normal mode asks to resume, and Yes reopens that board.
 		[Fact]
@@ -132,7 +153,7 @@ namespace Shanghai.Tests
 				var game = Load<ShanghaiSceneManager>("shanghai");
 				RunUntil(() => Started(game));
 				var pair = game.GetComponentInChildren<GameParameterBase>().AutoPlayList.Take(2).ToList();
-				foreach (var seltaro in pair) UICamera.Tap(game.hdoList.First(h => h.seltaroObject == seltaro).gameObject);
+				TakePairsWhile(game, () => pair[0].isAlive);
 				int left = game.sm.getAliveSeltaroCount();
 				Player.Pause(true);
 
@@ -158,11 +179,8 @@ namespace Shanghai.Tests
 				Boot(scope);
 				int hearts = UserDataUtil.GetShanghaiStatus().StaminaCnt;
 				OpenStageSelect();
-				TapStage(1);
-				RunUntil(() => Find<NormalStageSelectPopup>() != null);
-				Tap("YesButton");
-				var game = Find<ShanghaiSceneManager>();
-				RunUntil(() => (game = Find<ShanghaiSceneManager>()) != null && Started(game));
+				var game = EnterStage(1);
+				RunUntil(() => Started(game));
 				Assert.Equal(1, game.CurrentStageNum);
 				Assert.Equal(hearts - 1, UserDataUtil.GetShanghaiStatus().StaminaCnt);
 
@@ -209,9 +227,7 @@ namespace Shanghai.Tests
 				var game = Load<ShanghaiSceneManager>("shanghai");
 				RunUntil(() => Started(game));
 				int tiles = game.sm.getAliveSeltaroCount();
-				var pair = game.GetComponentInChildren<GameParameterBase>().AutoPlayList.Take(2).ToList();
-				foreach (var seltaro in pair) UICamera.Tap(game.hdoList.First(h => h.seltaroObject == seltaro).gameObject);
-				Assert.Equal(tiles - 2, game.sm.getAliveSeltaroCount());
+				TakePairsWhile(game, () => game.sm.getAliveSeltaroCount() == tiles);
 
 				// The retry button of the game's menu, as the menu sends it to the scene.
 				game.SendMessage("OnClickRetryButton");
@@ -273,6 +289,74 @@ namespace Shanghai.Tests
 				UICamera.Tap(Find<ExchangeCrystalPopup>().transform.Find("Contents/YesButton").gameObject);
 				RunUntil(() => UserDataUtil.GetShanghaiStatus().CrystalPieceCnt == 100);
 				Assert.Equal(0, UserDataUtil.GetShanghaiStatus().CrystalCnt);
+			}
+		}
+
+		// With the first area's 105 stages cleared, the whitehole after them opens the next area:
+		// the stage select comes again with that area's background and its spheres.
+		[Fact]
+		public void WhiteholeAfterTheFirstAreaShowsTheNextArea()
+		{
+			using (var scope = new ServerScope())
+			{
+				Boot(scope);
+				ClearOnServer(105);
+				var stageSelect = OpenStageSelect();
+				TapStage(106);
+				RunUntil(() => stageSelect == null);
+				StageSelectStarted();
+				Assert.Equal(SELECTED_AREA.COW, UserDataUtil.GetShanghaiStatus().CurrentArea);
+				var map = Find<StageSelectMapManager>();
+				Assert.NotNull(map.transform.Find("StarChartBG/COW_BG(Clone)"));
+				Assert.Equal(101, map.GetComponentsInChildren<StageSphereBase>().Length);
+			}
+		}
+
+		// The first boss stage: its description opens before the board, and closing it starts the
+		// round; the cleared board raises MaxStage, and the boss popup sends the score.
+		[Fact]
+		public void BossStageShowsItsDescriptionPlaysAndClears()
+		{
+			using (var scope = new ServerScope())
+			{
+				Boot(scope);
+				ClearOnServer(24);
+				OpenStageSelect();
+				var game = EnterStage(25);
+				RunUntil(() => Find<DescriptionBossBattlePopup>() != null);
+				Assert.Equal(25, game.CurrentStageNum);
+				Assert.Equal(0, game.hdoList.Count(h => h.alpha > 0f));
+				Tap("CloseButton");
+				RunUntil(() => Find<DescriptionBossBattlePopup>() == null && game.GetComponentInChildren<GameParameterBase>().IsSeltaroSelectable);
+				ClearBoard(game);
+				RunUntil(() => UserDataUtil.GetShanghaiStatus().MaxStage == 25);
+				// The boss animation's last event, which the stand-in doesn't play.
+				Find<BossAnimationControl>().AnimationEnd();
+				RunUntil(() => Find<BossStageClearPopup>() != null);
+				RunUntil(() => ServerRecord(25).score > 0);
+			}
+		}
+
+		// A cleared stage played again and given up: the stage select opens again, its focus on
+		// that stage's sphere.
+		[Fact]
+		public void StageSelectOpensAgainAfterAStageWasPlayed()
+		{
+			using (var scope = new ServerScope())
+			{
+				Boot(scope);
+				ClearOnServer(3);
+				OpenStageSelect();
+				var game = EnterStage(2);
+				RunUntil(() => Started(game));
+				// The common menu's exit button, as CommonMenu sends it to the scene.
+				game.SendMessage("OnClickExitButton");
+				RunUntil(() => Find<GiveUpPopup>() != null);
+				Tap("YesButton");
+				RunUntil(() => game == null);
+				StageSelectStarted();
+				var sphere = Find<StageSelectMapManager>().GetStageSphere(false, 2);
+				Assert.NotNull(sphere.transform.Find("StageSphereFocus(Clone)"));
 			}
 		}
 	}
