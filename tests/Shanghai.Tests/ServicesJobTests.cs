@@ -367,11 +367,11 @@ namespace Shanghai.Tests
 
 				RunUntil(() => stageSelect.isInitFinish);
 				Assert.Equal(0, FetchStatus().StaminaCnt);
+				SetOnServer("crystal_free", 1);
 				UICamera.Tap(Find<CurrentStageSphere>().gameObject);
 				RunUntil(() => Find<ShortageStaminaPopup>() != null && Shown("YesButton"));
 				Assert.NotNull(Find<ShortageStaminaPopup>().GetComponentInChildren<AdVideoCheckButton>());
 
-				SetOnServer("crystal_free", 1);
 				Tap("YesButton");
 				RunUntil(() => Find<ShortageStaminaPopup>() == null);
 				Assert.Equal(5, status.StaminaCnt);
