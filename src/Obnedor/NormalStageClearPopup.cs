@@ -67,13 +67,12 @@ namespace Obnedor
 			if(temp%20 == 0 && xPos > -600 && xPos < 600 && particleStartFlag)
 				setParticle(xPos);
 			
-			particleArray.ForEach(x => {
+			new List<ParticleObject>(particleArray).ForEach(x => {
 				x._pos.y -= x.randPosition * t * fallSpeed;
 				x.trans.localPosition = x._pos;
 				if(x._pos.y < endPy)
 				{
 					NGUITools.Destroy(x._GO.gameObject);
-					// Removes items from the list it is iterating over.
 					particleArray.Remove(x);
 				}
 			});

@@ -45,13 +45,12 @@ namespace Shanghai.Tests
 					Assert.Equal(round, scene.Round);
 					Assert.Equal(total, scene.TotalScore);
 					Assert.Equal(total, result.TotalScore);
-					// Its OK button shows when the clear animation ends, which the stand-in doesn't play.
-					Find<BlackholeStageClearPopup>().OnClose();
+					Tap("OkButton");
 				}
 				Assert.Equal(shuffles + 1, scene.GetCurrentItemCount(MainGameOperationButton.ButtonType.Shuffle));
 				RunUntil(() => Find<GetEventItemPopup>() != null);
 				Assert.Equal((shuffles + 1).ToString(), Find<GetEventItemPopup>().transform.Find("Contents/To").GetComponent<UILabel>().text);
-				Tap("OkButton");
+				Tap(Find<GetEventItemPopup>(), "OkButton");
 				RunUntil(() => Find<GetEventItemPopup>() == null && Find<PrefecturePopup>() != null);
 				Assert.Equal(scene.ContinueRound + 3, PlayerPrefsManager.GetContinueEventRound());
 			}

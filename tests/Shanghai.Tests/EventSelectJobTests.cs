@@ -173,7 +173,7 @@ namespace Shanghai.Tests
 					Challenge(scene);
 					ClearBoard(scene);
 					RunUntil(() => Find<BlackholeStageClearPopup>() != null);
-					Find<BlackholeStageClearPopup>().OnClose();
+					Tap("OkButton");
 					RunUntil(() => Find<BlackholeStageClearPopup>() == null && Find<PrefecturePopup>() != null);
 					Assert.Equal(round, scene.Round);
 				}

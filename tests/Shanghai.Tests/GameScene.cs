@@ -56,6 +56,15 @@ namespace Shanghai.Tests
 			UICamera.Tap(UnityEngine.Object.FindObjectsOfType<Transform>().Last(t => t.name == name).gameObject);
 		}
 
+		// Taps the object of that name inside the given popup or view once it is shown there (a
+		// popup below may show one of the same name).
+		public static void Tap(Component within, string name)
+		{
+			Player.RunFrame(1f / 30f);
+			RunUntil(() => within.GetComponentsInChildren<Transform>().Any(t => t.name == name));
+			UICamera.Tap(within.GetComponentsInChildren<Transform>().Last(t => t.name == name).gameObject);
+		}
+
 		static void Tap(ShanghaiSceneBase scene, SeltaroObject seltaro)
 		{
 			UICamera.Tap(scene.hdoList.First(h => h.seltaroObject == seltaro).gameObject);

@@ -119,11 +119,10 @@ namespace Shanghai.Tests
 			RunUntil(() => Find<NormalStageClearPopup>() != null);
 			Assert.Equal(stage, UserDataUtil.GetShanghaiStatus().MaxStage);
 			RunUntil(() => ServerRecord(stage).score > 0);
-			// Its OK button shows when the popup's animation ends, which the stand-in doesn't play.
-			Find<NormalStageClearPopup>().OnClose();
+			Tap("OkButton");
 			RunUntil(() => Find<ClearResultPopup>() != null);
-			Tap("OkButton");
-			Tap("OkButton");
+			Tap(Find<ClearResultPopup>(), "OkButton");
+			Tap(Find<ClearResultPopup>(), "OkButton");
 			StageSelectStarted();
 		}
 
