@@ -250,8 +250,8 @@ namespace Shanghai.Tests
 		}
 
 		// Once the free hints are used, a hint asks for its price: Yes pays a piece and shows the
-		// hint. With no pieces but a crystal, Yes offers to trade the crystal for pieces first,
-		// and the trade is made on the server.
+		// hint. With no pieces but a crystal, Yes offers to trade the crystal for pieces first;
+		// the trade is made on the server, and its finish pays the hint with a piece.
 		[Fact]
 		public void PaidHintIsTakenWithPiecesOrACrystal()
 		{
@@ -286,8 +286,11 @@ namespace Shanghai.Tests
 				Tap("YesButton");
 				RunUntil(() => Find<ExchangeCrystalPopup>() != null && Find<ExchangeCrystalPopup>().transform.Find("Contents").gameObject.activeSelf);
 				UICamera.Tap(Find<ExchangeCrystalPopup>().transform.Find("Contents/YesButton").gameObject);
-				RunUntil(() => UserDataUtil.GetShanghaiStatus().CrystalPieceCnt == 100);
+				RunUntil(() => Find<FinishTradeCrystalPopup>() != null);
 				Assert.Equal(0, UserDataUtil.GetShanghaiStatus().CrystalCnt);
+				Tap(Find<FinishTradeCrystalPopup>(), "OkButton");
+				RunUntil(() => game.Counter.Hint.Current == hints + 2);
+				Assert.Equal(99, UserDataUtil.GetShanghaiStatus().CrystalPieceCnt);
 			}
 		}
 
