@@ -44,15 +44,6 @@ namespace Shanghai.Tests
 			get { return Find<BlackholeSelectModeScrollView>().transform.Find("WrapContent").GetChild(0); }
 		}
 
-		// Taps the child of that name once it is shown (a frame on, at the earliest), as GameScene.Tap does.
-		static void TapIn(Transform parent, string name)
-		{
-			GameObject button = parent.Find(name).gameObject;
-			Player.RunFrame(1f / 30f);
-			RunUntil(() => button.activeInHierarchy);
-			UICamera.Tap(button);
-		}
-
 		// The server's crystal count is set, as a purchase would, and the status read back.
 		static void SetCrystals(int crystals)
 		{
@@ -67,7 +58,7 @@ namespace Shanghai.Tests
 		// Infinity from its column's try: the select popup's start leads to its scene.
 		static Unlimited_ShanghaiSceneManager StartInfinity()
 		{
-			TapIn(InfinityColumn, "TryButton");
+			Tap(InfinityColumn, "TryButton");
 			RunUntil(() => Find<BlackholeInfinitySelectPopup>() != null);
 			Tap("StartButton");
 			WaitForScene("Unlimited_Shanghai");
@@ -78,10 +69,10 @@ namespace Shanghai.Tests
 		// heart and leads to its scene, whose help popup starts the round.
 		static Speed_ShanghaiSceneManager StartTimeAttack()
 		{
-			TapIn(TimeAttackColumn, "TryButton");
+			Tap(TimeAttackColumn, "TryButton");
 			RunUntil(() => Find<BlackholeTimeAttackSelectPopup>() != null);
 			var column = Find<BlackholeTimeAttackSelectPopup>().GetComponentsInChildren<BlackholeTimeAttackSelectPopupModeColumn>().First();
-			TapIn(column.transform, "StartButton");
+			Tap(column.transform, "StartButton");
 			WaitForScene("Speed_Shanghai");
 			var scene = Find<Speed_ShanghaiSceneManager>();
 			Tap("StartButton");
@@ -113,23 +104,25 @@ namespace Shanghai.Tests
 				PassBeginnerStages();
 				OpenEventSelect();
 				Assert.Equal(2, Find<BlackholeSelectModeScrollView>().transform.Find("WrapContent").childCount);
+				// The time-attack column counts down to the ranking's close.
+				Assert.Matches(@"\d+:\d\d", TimeAttackColumn.Find("Timer").GetComponent<UILabel>().text);
 
-				TapIn(InfinityColumn, "RankingButton");
+				Tap(InfinityColumn, "RankingButton");
 				RunUntil(() => Find<RankingV2Popup>() != null && Indicator.GetCount() == 0);
 				Assert.True(Find<RankingV2Popup>().transform.Find("Contents/InfinityView").gameObject.activeSelf);
 				Tap("CloseButton");
 				RunUntil(() => Find<RankingV2Popup>() == null);
-				TapIn(InfinityColumn, "DetailButton");
+				Tap(InfinityColumn, "DetailButton");
 				RunUntil(() => Find<BlackholeInfinityHelpPopup>() != null);
 				Tap("CloseButton");
 				RunUntil(() => Find<BlackholeInfinityHelpPopup>() == null);
 
-				TapIn(TimeAttackColumn, "RankingButton");
+				Tap(TimeAttackColumn, "RankingButton");
 				RunUntil(() => Find<RankingV2Popup>() != null && Indicator.GetCount() == 0);
 				Assert.True(Find<RankingV2Popup>().transform.Find("Contents/TimeAttackView").gameObject.activeSelf);
 				Tap("CloseButton");
 				RunUntil(() => Find<RankingV2Popup>() == null);
-				TapIn(TimeAttackColumn, "DetailButton");
+				Tap(TimeAttackColumn, "DetailButton");
 				RunUntil(() => Find<BlackholeTimeAttackHelpPopup>() != null);
 			}
 		}
@@ -143,11 +136,11 @@ namespace Shanghai.Tests
 				scope.BootCommonManager();
 				OpenEventSelect();
 
-				TapIn(InfinityColumn, "TryButton");
+				Tap(InfinityColumn, "TryButton");
 				RunUntil(() => Find<NotSelectBlackholePopup>() != null);
 				Tap("CloseButton");
 				RunUntil(() => Find<NotSelectBlackholePopup>() == null);
-				TapIn(TimeAttackColumn, "TryButton");
+				Tap(TimeAttackColumn, "TryButton");
 				RunUntil(() => Find<NotSelectTimeAttackPopup>() != null);
 				Assert.Null(Find<BlackholeTimeAttackSelectPopup>());
 			}
@@ -197,7 +190,7 @@ namespace Shanghai.Tests
 				Tap("CloseButton");
 				WaitForScene("BlackholeSelect");
 				RunUntil(() => Find<BlackholeSelectModeScrollView>().transform.Find("WrapContent").childCount == 2);
-				TapIn(InfinityColumn, "TryButton");
+				Tap(InfinityColumn, "TryButton");
 				RunUntil(() => Find<ShortTimeInfinityPopup>() != null);
 				Tap("ShortTimeButton");
 				Tap("YesButton");
@@ -233,7 +226,7 @@ namespace Shanghai.Tests
 				WaitForScene("BlackholeSelect");
 				RunUntil(() => Find<BlackholeSelectModeScrollView>().transform.Find("WrapContent").childCount == 2);
 
-				TapIn(InfinityColumn, "TryButton");
+				Tap(InfinityColumn, "TryButton");
 				RunUntil(() => Find<ConfirmRestartInfinityPopup>() != null);
 				Tap("ContinueButton");
 				WaitForScene("Unlimited_Shanghai");
@@ -278,7 +271,7 @@ namespace Shanghai.Tests
 				WaitForScene("BlackholeSelect");
 				RunUntil(() => Find<BlackholeTimeAttackSelectPopup>() != null);
 				var column = Find<BlackholeTimeAttackSelectPopup>().GetComponentsInChildren<BlackholeTimeAttackSelectPopupModeColumn>().First();
-				TapIn(column.transform, "StartButton");
+				Tap(column.transform, "StartButton");
 				// With four hearts left and an ad ready, the second start goes by a video instead.
 				RunUntil(() => Find<AdVideoRecoverStaminaPopup>() != null);
 				Tap("YesButton");

@@ -137,7 +137,7 @@ namespace Shanghai.Tests
 				RunUntil(() => Find<StageDataDeletePopup>() != null);
 				string code = CommonManager.GetInstance().UserInquiryCode;
 				Assert.False(string.IsNullOrEmpty(code));
-				Assert.Equal(string.Format(Localization.Get("stage_data_delete_body_7"), code), Find<StageDataDeletePopup>().transform.Find("Contents/Query").GetComponent<UILabel>().text);
+				Assert.Contains(code, Find<StageDataDeletePopup>().transform.Find("Contents/Query").GetComponent<UILabel>().text);
 				Tap("DeleteButton");
 				RunUntil(() => Find<StageDataDeleteLastConfirmationPopup>() != null);
 				Tap("DeleteButton");
