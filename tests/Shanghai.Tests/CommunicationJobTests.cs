@@ -13,22 +13,6 @@ namespace Shanghai.Tests
 	// in-process server.
 	public class CommunicationJobTests
 	{
-		// Sends one main_status "set" through CommunicationUtil, as the game's popups do.
-		static void SetOnServer(string key, int value)
-		{
-			bool done = false;
-			CommunicationUtil.MainStatus(r => done = true, CommunicationUtil.CreateParam(new Dictionary<string, object> { { key, value } }));
-			RunUntil(() => done);
-		}
-
-		static ShanghaiStatus FetchStatus()
-		{
-			bool done = false;
-			CommunicationUtil.CallGetMainStatus(() => done = true);
-			RunUntil(() => done);
-			return UserDataUtil.GetShanghaiStatus();
-		}
-
 		// Another player's device uses this player's invite code; both get a present of a crystal.
 		static void InvitedBy(ServerScope scope, string uuid, string inviteCode)
 		{

@@ -44,17 +44,6 @@ namespace Shanghai.Tests
 			get { return Find<BlackholeSelectModeScrollView>().transform.Find("WrapContent").GetChild(0); }
 		}
 
-		// The server's crystal count is set, as a purchase would, and the status read back.
-		static void SetCrystals(int crystals)
-		{
-			bool done = false;
-			CommunicationUtil.MainStatus(result => {
-				UserDataUtil.GetShanghaiStatus().SetMainStatus(new MainStatus(result));
-				done = true;
-			}, CommunicationUtil.CreateParam(new Dictionary<string, object> { { "crystal_free", crystals } }));
-			RunUntil(() => done);
-		}
-
 		// Infinity from its column's try: the select popup's start leads to its scene.
 		static Unlimited_ShanghaiSceneManager StartInfinity()
 		{
@@ -157,7 +146,7 @@ namespace Shanghai.Tests
 			{
 				var manager = scope.BootCommonManager();
 				PassBeginnerStages();
-				SetCrystals(1);
+				SetOnServer("crystal_free", 1);
 				OpenEventSelect();
 				var scene = StartInfinity();
 

@@ -37,6 +37,28 @@ namespace Shanghai.Tests
 			Assert.True(condition());
 		}
 
+		// Sends one main_status "set" through CommunicationUtil and stores the reply, as a purchase
+		// or a reward would.
+		public static ShanghaiStatus SetOnServer(string key, int value)
+		{
+			bool done = false;
+			CommunicationUtil.MainStatus(result => {
+				UserDataUtil.GetShanghaiStatus().SetMainStatus(new MainStatus(result));
+				done = true;
+			}, CommunicationUtil.CreateParam(new System.Collections.Generic.Dictionary<string, object> { { key, value } }));
+			RunUntil(() => done);
+			return UserDataUtil.GetShanghaiStatus();
+		}
+
+		// The status as the server has it, stored as the game stores it.
+		public static ShanghaiStatus FetchStatus()
+		{
+			bool done = false;
+			CommunicationUtil.CallGetMainStatus(() => done = true);
+			RunUntil(() => done);
+			return UserDataUtil.GetShanghaiStatus();
+		}
+
 		public static T Find<T>() where T : UnityEngine.Object
 		{
 			return UnityEngine.Object.FindObjectOfType<T>();

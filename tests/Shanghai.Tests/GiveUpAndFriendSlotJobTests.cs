@@ -46,17 +46,6 @@ namespace Shanghai.Tests
 			}
 		}
 
-		// The server's crystal count is set, as a purchase would, and the status read back.
-		static void SetCrystals(int crystals)
-		{
-			bool done = false;
-			CommunicationUtil.MainStatus(result => {
-				UserDataUtil.GetShanghaiStatus().SetMainStatus(new MainStatus(result));
-				done = true;
-			}, CommunicationUtil.CreateParam(new Dictionary<string, object> { { "crystal_free", crystals } }));
-			RunUntil(() => done);
-		}
-
 		// A slot costs 3 crystals: with none, the offer leads to the lack-of-crystals popup; with 5,
 		// to the confirm popup, whose yes buys the slot on the server and spends the 3 crystals.
 		[Fact]
@@ -76,7 +65,7 @@ namespace Shanghai.Tests
 				Tap("NoButton");
 				RunUntil(() => Find<FriendSlotIncreaceLackCrystalPopup>() == null);
 
-				SetCrystals(5);
+				SetOnServer("crystal_free", 5);
 				Tap("SlotButton");
 				Tap("YesButton");
 				RunUntil(() => Find<FriendSlotIncreaceConfirmPopup>() != null);

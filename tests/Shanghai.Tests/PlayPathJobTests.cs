@@ -46,17 +46,6 @@ namespace Shanghai.Tests
 			return scene.GetComponentInChildren<GameParameterBase>().IsRoundStarted;
 		}
 
-		// Sets a value on the server through a main_status call and takes its answer as the status.
-		static void SetOnServer(string key, int value)
-		{
-			bool done = false;
-			CommunicationUtil.MainStatus(result => {
-				UserDataUtil.GetShanghaiStatus().SetMainStatus(new MainStatus(result));
-				done = true;
-			}, CommunicationUtil.CreateParam(new Dictionary<string, object> { { key, value } }));
-			RunUntil(() => done);
-		}
-
 		// The first area's stages up to that one cleared on the server (its debug call), and the
 		// status fetched again.
 		static void ClearOnServer(int stage)

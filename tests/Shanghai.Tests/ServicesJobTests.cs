@@ -11,28 +11,6 @@ namespace Shanghai.Tests
 	// hand-over and links, through the game's screens on the server, billing and ad stand-ins.
 	public class ServicesJobTests
 	{
-		// Sends one main_status "set" through CommunicationUtil and stores the reply, as a purchase
-		// or a reward would.
-		static ShanghaiStatus SetOnServer(string key, int value)
-		{
-			bool done = false;
-			CommunicationUtil.MainStatus(result => {
-				UserDataUtil.GetShanghaiStatus().SetMainStatus(new MainStatus(result));
-				done = true;
-			}, CommunicationUtil.CreateParam(new Dictionary<string, object> { { key, value } }));
-			RunUntil(() => done);
-			return UserDataUtil.GetShanghaiStatus();
-		}
-
-		// The status as the server has it, stored as the game stores it.
-		static ShanghaiStatus FetchStatus()
-		{
-			bool done = false;
-			CommunicationUtil.CallGetMainStatus(() => done = true);
-			RunUntil(() => done);
-			return UserDataUtil.GetShanghaiStatus();
-		}
-
 		// The plain message popup on screen (not one of its subclasses), or null.
 		static SimplePopup Message()
 		{
