@@ -405,15 +405,8 @@ namespace Obnedor
 			dic.Add("stage_index", this.stageDataIndex);
 			dic.Add("tiles_num", this.tilesNum);
 			dic.Add("play_date", this.playDate.ToString(PLAY_DATE_FORMAT));
-			dic.Add("random_seed", this.SaveRandSeed);
-			dic.Add("timer", this.roundTimer.timeCount);
-			dic.Add("score", this.ScoreTotal);
-			dic.Add("seltaro_combo", this.ScoreSeltaroCount);
 			dic.Add("is_deadlocked", this.IsDeadlocked);
-			dic.Add("undoList", this.undoBuffer.Select(p => new List<int> { p.seltaro1.seltaroObject.id, p.seltaro2.seltaroObject.id }).ToList());
-			dic.Add("get_score_history", string.Join(",", this.getScoreHistory.Reverse()));
-			dic.Add("prev_category", string.Join(",", this.prevCategory.Reverse()));
-			dic.Add("prev_score_seltaro_type", string.Join(",", this.prevScoreSeltaroType.Reverse()));
+			AddBoardData(dic);
 
 			this.dataManager.ContinueSpeedJson = ShanghaiTools.NormalizeDictionaryForMiniJSON(dic);
 			this.dataManager.WriteSaveDataSpeedContinueData();
@@ -438,51 +431,9 @@ namespace Obnedor
 				return;
 			}
 
-			var pairs = ShanghaiTools.ToList<List<object>>(dict["undoList"]);
-			pairs.Reverse();
-			foreach (var ids in pairs)
-			{
-				var hdo1 = this.hdoList.Find(x => x.seltaroObject.id == ObnedorTools.ToInt(ids[0], 0));
-				var hdo2 = this.hdoList.Find(x => x.seltaroObject.id == ObnedorTools.ToInt(ids[1], 0));
-				hdo1.Kill(false);
-				hdo2.Kill(false);
-				this.undoBuffer.Push(new SeltaroDisplayObjectPair(hdo1, hdo2));
-			}
-			foreach (var s in SplitValues(dict["get_score_history"])) this.getScoreHistory.Push(s);
-			foreach (var s in SplitValues(dict["prev_category"])) this.prevCategory.Push((ushort)s);
-			foreach (var s in SplitValues(dict["prev_score_seltaro_type"])) this.prevScoreSeltaroType.Push((uint)s);
-			this.ScoreSeltaroCount = ObnedorTools.ToInt(dict["seltaro_combo"], 0);
-			if (this.prevCategory.Count > 0) this.ScoreCategory = this.prevCategory.Peek();
-			if (this.prevScoreSeltaroType.Count > 0) this.ScoreSeltaroType = this.prevScoreSeltaroType.Peek();
-
-			this.sm.updateSelectable();
-			UpdateCurrentScore(ObnedorTools.ToInt(dict["score"], 0));
+			ResumeBoard(dict);
 			RefreshQuestionHais();
-			this.gcShowSeltaroView.SetColliderEnabled(false);
-			this.isSeltaroSelectable = true;
-			this.isRoundStarted = true;
 			this.roundTimer.TimerStart(ObnedorTools.ToFloat(dict["timer"]), 0f);
-		}
-
-		void Update()
-		{
-			if (!this.isRoundStarted)
-			{
-				return;
-			}
-			// The clock stands still while any popup is open.
-			if (commonManager.popupRoot.transform.childCount > 0)
-			{
-				this.roundTimer.TimerStop(false);
-			}
-			else
-			{
-				this.isShowPopup = false;
-				if (!this.roundTimer.isTimer)
-				{
-					this.roundTimer.TimerReStart();
-				}
-			}
 		}
 	}
 }

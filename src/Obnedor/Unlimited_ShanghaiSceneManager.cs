@@ -641,14 +641,7 @@ namespace Obnedor
 
 			if (this.isRoundStarted)
 			{
-				dic.Add("random_seed", this.SaveRandSeed);
-				dic.Add("timer", this.roundTimer.timeCount);
-				dic.Add("score", this.ScoreTotal);
-				dic.Add("seltaro_combo", this.ScoreSeltaroCount);
-				dic.Add("undoList", this.undoBuffer.Select(p => new List<int> { p.seltaro1.seltaroObject.id, p.seltaro2.seltaroObject.id }).ToList());
-				dic.Add("get_score_history", string.Join(",", this.getScoreHistory.Reverse()));
-				dic.Add("prev_category", string.Join(",", this.prevCategory.Reverse()));
-				dic.Add("prev_score_seltaro_type", string.Join(",", this.prevScoreSeltaroType.Reverse()));
+				AddBoardData(dic);
 			}
 
 			this.dataManager.ContinueBHJson = ShanghaiTools.NormalizeDictionaryForMiniJSON(dic);
@@ -689,59 +682,11 @@ namespace Obnedor
 					return;
 				}
 				ResumeBoard(dict);
+				RefreshFuseHais();
+				GetPriorHintData();
 				this.roundTimer.TimerStart(ObnedorTools.ToFloat(dict["timer"]), 0f);
 			}
 			this.dataManager.ContinueBHJson = null;
-		}
-
-		private void ResumeBoard(Dictionary<string, object> dict)
-		{
-			var pairs = ShanghaiTools.ToList<List<object>>(dict["undoList"]);
-			// Saved newest first; pushing the reversed list restores the stack.
-			pairs.Reverse();
-			foreach (var ids in pairs)
-			{
-				var hdo1 = this.hdoList.Find(x => x.seltaroObject.id == ObnedorTools.ToInt(ids[0], 0));
-				var hdo2 = this.hdoList.Find(x => x.seltaroObject.id == ObnedorTools.ToInt(ids[1], 0));
-				hdo1.Kill(false);
-				hdo2.Kill(false);
-				this.undoBuffer.Push(new SeltaroDisplayObjectPair(hdo1, hdo2));
-			}
-			foreach (var s in SplitValues(dict["get_score_history"])) this.getScoreHistory.Push(s);
-			foreach (var s in SplitValues(dict["prev_category"])) this.prevCategory.Push((ushort)s);
-			foreach (var s in SplitValues(dict["prev_score_seltaro_type"])) this.prevScoreSeltaroType.Push((uint)s);
-			this.ScoreSeltaroCount = ObnedorTools.ToInt(dict["seltaro_combo"], 0);
-			if (this.prevCategory.Count > 0) this.ScoreCategory = this.prevCategory.Peek();
-			if (this.prevScoreSeltaroType.Count > 0) this.ScoreSeltaroType = this.prevScoreSeltaroType.Peek();
-
-			this.sm.updateSelectable();
-			UpdateCurrentScore(ObnedorTools.ToInt(dict["score"], 0));
-			RefreshFuseHais();
-			this.gcShowSeltaroView.SetColliderEnabled(false);
-			this.isSeltaroSelectable = true;
-			this.isRoundStarted = true;
-			GetPriorHintData();
-		}
-
-		void Update()
-		{
-			if (!this.isRoundStarted)
-			{
-				return;
-			}
-			// The round timer stands still while any popup is open.
-			if (commonManager.popupRoot.transform.childCount > 0)
-			{
-				this.roundTimer.TimerStop(false);
-			}
-			else
-			{
-				this.isShowPopup = false;
-				if (!this.roundTimer.isTimer)
-				{
-					this.roundTimer.TimerReStart();
-				}
-			}
 		}
 	}
 }
