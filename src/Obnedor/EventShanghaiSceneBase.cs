@@ -15,6 +15,12 @@ namespace Obnedor
 		[SerializeField]
 		private GameObject touchBlocker;
 
+		[SerializeField]
+		private AudioClip[] gameSE;
+
+		[SerializeField]
+		protected AudioClip selectSeltaroSnd;
+
 		public void EnableTouchBlocker(bool isEnabled)
 		{
 			if (this.touchBlocker != null)
@@ -43,6 +49,67 @@ namespace Obnedor
 				SaveContinueData();
 			}
 		}
+
+		/// <summary>
+		/// 1枚目を選ぶ。同じ絵柄の2枚目ならその組を取って得点を出し、モードごとの処理（OnPairTaken）へ。違う絵柄なら選び直す。
+		/// </summary>
+		public override bool OnSelectSeltaro(SeltaroDisplayObject seltaro)
+		{
+			if (!this.isRoundStarted || !this.isSeltaroSelectable || this.isShowPopup)
+			{
+				return false;
+			}
+
+			this.OnAnyUserAction();
+			SEManager se = commonManager.GetOptionManager<SEManager>();
+
+			if (this.selectedSeltaroObject == null)
+			{
+				this.selectedSeltaroObject = seltaro;
+				seltaro.SetSelect(true);
+				se.PlayOneShot(this.selectSeltaroSnd);
+				seltaro.SelectScalAnimation(this.scoreRoot, true);
+				return true;
+			}
+
+			var first = this.selectedSeltaroObject;
+			if (first != seltaro && first.seltaroObject.type.ID == seltaro.seltaroObject.type.ID)
+			{
+				this.undoBuffer.Push(new SeltaroDisplayObjectPair(first, seltaro));
+				first.Kill(false);
+				seltaro.Kill(false);
+				this.selectedSeltaroObject = null;
+				this.sm.updateSelectable();
+				SeltaroPanelUpdate();
+				this.hdoList.ForEach(obj => { obj.CheckShadowFlag(); });
+
+				this.gcSeltaroDisappearanceEffect.CalcPatternIndex();
+				this.gcSeltaroDisappearanceEffect.Show(first.gameObject);
+				this.gcSeltaroDisappearanceEffect.Show(seltaro.gameObject);
+				se.PlayOneShot(this.gameSE[this.gcSeltaroDisappearanceEffect.CurrentPatternIndex]);
+				first.SelectScalAnimation(this.scoreRoot, false);
+				seltaro.SelectScalAnimation(this.scoreRoot, false);
+
+				int score = this.gcScore.CalclateAndPushScore(first.seltaroObject);
+				this.gcScore.ShowScoreAndUpdateBar(score, first, seltaro);
+
+				OnPairTaken();
+				return true;
+			}
+
+			// A different tile moves the selection.
+			first.SetSelect(false);
+			this.selectedSeltaroObject = seltaro;
+			seltaro.SetSelect(true);
+			seltaro.SelectScalAnimation(this.scoreRoot, true);
+			se.PlayOneShot(this.selectSeltaroSnd);
+			return false;
+		}
+
+		/// <summary>
+		/// 組を取ったあとのモードごとの処理：牌の表示の更新と、クリアや手詰まりの判定
+		/// </summary>
+		protected abstract void OnPairTaken();
 
 		private void OutSideClick()
 		{

@@ -19,12 +19,6 @@ namespace Obnedor
 		/// </summary>
 		private const int MAX_FLOOR = 15;
 
-		[SerializeField]
-		private AudioClip[] gameSE;
-
-		[SerializeField]
-		private AudioClip selectSeltaroSnd;
-
 		private Event2Data eventData;
 
 		/// <summary>
@@ -202,61 +196,14 @@ namespace Obnedor
 			}
 		}
 
-		public override bool OnSelectSeltaro(SeltaroDisplayObject seltaro)
+		protected override void OnPairTaken()
 		{
-			if (!this.isRoundStarted || !this.isSeltaroSelectable || this.isShowPopup)
-			{
-				return false;
-			}
-
-			this.OnAnyUserAction();
-			SEManager se = commonManager.GetOptionManager<SEManager>();
-
-			if (this.selectedSeltaroObject == null)
-			{
-				this.selectedSeltaroObject = seltaro;
-				seltaro.SetSelect(true);
-				se.PlayOneShot(this.selectSeltaroSnd);
-				seltaro.SelectScalAnimation(this.scoreRoot, true);
-				return true;
-			}
-
-			var first = this.selectedSeltaroObject;
-			if (first != seltaro && first.seltaroObject.type.ID == seltaro.seltaroObject.type.ID)
-			{
-				this.undoBuffer.Push(new SeltaroDisplayObjectPair(first, seltaro));
-				first.Kill(false);
-				seltaro.Kill(false);
-				this.selectedSeltaroObject = null;
-				ClearHint();
-				this.sm.updateSelectable();
-				SeltaroPanelUpdate();
-				this.hdoList.ForEach(obj => { obj.CheckShadowFlag(); });
-
-				this.gcSeltaroDisappearanceEffect.CalcPatternIndex();
-				this.gcSeltaroDisappearanceEffect.Show(first.gameObject);
-				this.gcSeltaroDisappearanceEffect.Show(seltaro.gameObject);
-				se.PlayOneShot(this.gameSE[this.gcSeltaroDisappearanceEffect.CurrentPatternIndex]);
-				first.SelectScalAnimation(this.scoreRoot, false);
-				seltaro.SelectScalAnimation(this.scoreRoot, false);
-
-				int score = this.gcScore.CalclateAndPushScore(first.seltaroObject);
-				this.gcScore.ShowScoreAndUpdateBar(score, first, seltaro);
-
-				UpdateTowerProgress();
-				RefreshFuseHais();
-				GetPriorHintData();
-				UpdateButtonLabel();
-				CheckStatus();
-				return true;
-			}
-
-			first.SetSelect(false);
-			this.selectedSeltaroObject = seltaro;
-			seltaro.SetSelect(true);
-			seltaro.SelectScalAnimation(this.scoreRoot, true);
-			se.PlayOneShot(this.selectSeltaroSnd);
-			return false;
+			ClearHint();
+			UpdateTowerProgress();
+			RefreshFuseHais();
+			GetPriorHintData();
+			UpdateButtonLabel();
+			CheckStatus();
 		}
 
 		/// <summary>

@@ -35,12 +35,6 @@ namespace Obnedor
 		[SerializeField]
 		private UICustomFontLabel shuffleButtonLabel;
 
-		[SerializeField]
-		private AudioClip[] gameSE;
-
-		[SerializeField]
-		private AudioClip selectSeltaroSnd;
-
 		private Event2Data eventData;
 
 		private Event2StatusDataInfinity eventStatus;
@@ -172,61 +166,13 @@ namespace Obnedor
 			if (callback != null) callback();
 		}
 
-		public override bool OnSelectSeltaro(SeltaroDisplayObject seltaro)
+		protected override void OnPairTaken()
 		{
-			if (!this.isRoundStarted || !this.isSeltaroSelectable || this.isShowPopup)
-			{
-				return false;
-			}
-
-			this.OnAnyUserAction();
-			SEManager se = commonManager.GetOptionManager<SEManager>();
-
-			if (this.selectedSeltaroObject == null)
-			{
-				this.selectedSeltaroObject = seltaro;
-				seltaro.SetSelect(true);
-				se.PlayOneShot(this.selectSeltaroSnd);
-				seltaro.SelectScalAnimation(this.scoreRoot, true);
-				return true;
-			}
-
-			var first = this.selectedSeltaroObject;
-			if (first != seltaro && first.seltaroObject.type.ID == seltaro.seltaroObject.type.ID)
-			{
-				this.undoBuffer.Push(new SeltaroDisplayObjectPair(first, seltaro));
-				first.Kill(false);
-				seltaro.Kill(false);
-				this.selectedSeltaroObject = null;
-				ClearHint();
-				this.sm.updateSelectable();
-				SeltaroPanelUpdate();
-				this.hdoList.ForEach(obj => { obj.CheckShadowFlag(); });
-
-				this.gcSeltaroDisappearanceEffect.CalcPatternIndex();
-				this.gcSeltaroDisappearanceEffect.Show(first.gameObject);
-				this.gcSeltaroDisappearanceEffect.Show(seltaro.gameObject);
-				se.PlayOneShot(this.gameSE[this.gcSeltaroDisappearanceEffect.CurrentPatternIndex]);
-				first.SelectScalAnimation(this.scoreRoot, false);
-				seltaro.SelectScalAnimation(this.scoreRoot, false);
-
-				int score = this.gcScore.CalclateAndPushScore(first.seltaroObject);
-				this.gcScore.ShowScoreAndUpdateBar(score, first, seltaro);
-
-				RefreshFuseHais();
-				GetPriorHintData();
-				UpdateButtonLabel();
-				CheckStatus();
-				return true;
-			}
-
-			// A different tile moves the selection.
-			first.SetSelect(false);
-			this.selectedSeltaroObject = seltaro;
-			seltaro.SetSelect(true);
-			seltaro.SelectScalAnimation(this.scoreRoot, true);
-			se.PlayOneShot(this.selectSeltaroSnd);
-			return false;
+			ClearHint();
+			RefreshFuseHais();
+			GetPriorHintData();
+			UpdateButtonLabel();
+			CheckStatus();
 		}
 
 		private void CheckStatus()
