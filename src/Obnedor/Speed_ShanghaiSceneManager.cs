@@ -249,9 +249,7 @@ namespace Obnedor
 				return;
 			}
 
-			var list = this.sm.getSelectableSeltaroList(true);
-			bool isDeadlock = list.Length <= 1 || list.Select(x => x.type.ID).Distinct().Count() >= list.Length;
-			if (isDeadlock)
+			if (this.sm.isDeadlocked)
 			{
 				this.IsDeadlocked = true;
 				StartCoroutine(DelayRetry());

@@ -183,10 +183,7 @@ namespace Obnedor
 				return;
 			}
 
-			var list = this.sm.getSelectableSeltaroList(true);
-			// Deadlocked when fewer than two tiles are free or no two free tiles match.
-			bool isDeadlock = list.Length <= 1 || list.Select(x => x.type.ID).Distinct().Count() >= list.Length;
-			if (isDeadlock)
+			if (this.sm.isDeadlocked)
 			{
 				this.IsDeadlocked = true;
 				StartCoroutine(DelayDeadlock());
