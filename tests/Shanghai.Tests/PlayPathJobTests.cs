@@ -57,13 +57,14 @@ namespace Shanghai.Tests
 			RunUntil(() => done == 2);
 		}
 
-		// The server's record of a stage of the first area.
-		static StageInfo.StageData ServerRecord(int stage)
+		// The server's record of a stage of the first area; null while it has none (the game's
+		// upload may still be under way).
+		static StageInfo.StageData? ServerRecord(int stage)
 		{
 			MFRequestData reply = null;
 			CommunicationUtil.StageInfo(result => reply = result, "get", CommunicationUtil.CreateParam(new Dictionary<string, object> { { "area", 1 }, { "stage", stage } }));
 			RunUntil(() => reply != null);
-			return new StageInfo(reply).StageDataList[0];
+			return reply.data == null ? null : new StageInfo(reply).StageDataList[0];
 		}
 
 		// The stage select, loaded or changed to, once it has started.
@@ -107,7 +108,7 @@ namespace Shanghai.Tests
 			ClearBoard(game);
 			RunUntil(() => Find<NormalStageClearPopup>() != null);
 			Assert.Equal(stage, UserDataUtil.GetShanghaiStatus().MaxStage);
-			RunUntil(() => ServerRecord(stage).score > 0);
+			RunUntil(() => ServerRecord(stage)?.score > 0);
 			Tap("OkButton");
 			RunUntil(() => Find<ClearResultPopup>() != null);
 			Tap(Find<ClearResultPopup>(), "OkButton");
@@ -234,7 +235,7 @@ namespace Shanghai.Tests
 				Tap("YesButton");
 				RunUntil(() => game.IsUnlockStage && Find<NormalDeadlockPopup>() != null);
 				Assert.Equal(0, UserDataUtil.GetShanghaiStatus().CrystalCnt);
-				Assert.Equal(1, ServerRecord(1).purchased);
+				Assert.Equal(1, ServerRecord(1).Value.purchased);
 			}
 		}
 
@@ -324,7 +325,7 @@ namespace Shanghai.Tests
 				// The boss animation's last event, which the stand-in doesn't play.
 				Find<BossAnimationControl>().AnimationEnd();
 				RunUntil(() => Find<BossStageClearPopup>() != null);
-				RunUntil(() => ServerRecord(25).score > 0);
+				RunUntil(() => ServerRecord(25)?.score > 0);
 			}
 		}
 
