@@ -1,7 +1,8 @@
 // Stand-in for Unity's WWW (real HTTP through HttpClient; file:// reads the file), AssetBundle and
-// Caching. A WWW is a yield instruction: a coroutine that yields it resumes once it is done. A
-// downloaded asset bundle holds no assets (bundles can't be read here); with no bundle on the
-// server the download fails with the server's error.
+// Caching. A WWW is a yield instruction: a coroutine that yields it resumes once it is done, which
+// is at the earliest in the frame after the one that made it, as in Unity (the engine, not the
+// transfer, says a request is done). A downloaded asset bundle holds no assets (bundles can't be
+// read here); with no bundle on the server the download fails with the server's error.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,6 +20,7 @@ namespace UnityEngine
 		static readonly HttpClient client = new HttpClient();
 
 		readonly CancellationTokenSource cancel = new CancellationTokenSource();
+		readonly int frame = Time.frameCount;
 		readonly Task task;
 		byte[] data = new byte[0];
 		string failure;
@@ -83,7 +85,7 @@ namespace UnityEngine
 
 		public string url { get; }
 
-		public bool isDone { get { return task.IsCompleted; } }
+		public bool isDone { get { return task.IsCompleted && Time.frameCount > frame; } }
 
 		public float progress { get { return isDone ? 1f : 0f; } }
 
