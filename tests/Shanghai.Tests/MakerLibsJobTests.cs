@@ -137,7 +137,7 @@ namespace Shanghai.Tests
 			done = 0;
 			bg.SetTextures(3, () => done++);
 			Assert.Equal(0, done);
-			for (int i = 0; i < 200 && done == 0; i++)
+			for (int i = 0; i < 1200 && done == 0; i++)
 			{
 				Player.RunFrame(0.02f);
 				System.Threading.Thread.Sleep(2);

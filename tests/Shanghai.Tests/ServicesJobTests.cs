@@ -64,6 +64,8 @@ namespace Shanghai.Tests
 				RunUntil(() => Message() == null);
 				Assert.Equal(0, FetchStatus().CrystalCnt);
 				Assert.NotNull(Find<ShopPopup>());
+				// the shop's own status refresh after the failed purchase
+				RunUntil(() => Indicator.GetCount() == 0);
 			}
 		}
 
