@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Obnedor.UniLib;
@@ -110,6 +111,56 @@ namespace Obnedor
 		/// 組を取ったあとのモードごとの処理：牌の表示の更新と、クリアや手詰まりの判定
 		/// </summary>
 		protected abstract void OnPairTaken();
+
+		/// <summary>
+		/// 組を取ったあとの判定：牌がなくなればクリア（OnBoardCleared）、取れる組がなければ手詰まり（DelayDeadlock）
+		/// </summary>
+		protected void CheckStatus()
+		{
+			if (this.sm.getAliveSeltaroCount() <= 0)
+			{
+				OnBoardCleared();
+				return;
+			}
+
+			if (this.sm.isDeadlocked)
+			{
+				this.IsDeadlocked = true;
+				StartCoroutine(DelayDeadlock());
+			}
+		}
+
+		/// <summary>
+		/// ラウンドの牌を取りきったときのモードごとの処理
+		/// </summary>
+		protected abstract void OnBoardCleared();
+
+		/// <summary>
+		/// 手詰まり：盤面を暗くしてから手詰まりのポップアップを開く
+		/// </summary>
+		protected virtual IEnumerator DelayDeadlock()
+		{
+			EnableTouchBlocker(true);
+			this.isSeltaroSelectable = false;
+			this.GameOverFadeOut.alpha = 0;
+			this.GameOverFadeOut.gameObject.SetActive(true);
+			TweenAlpha.Begin(this.GameOverFadeOut.gameObject, 0.9f, 0.5f);
+
+			yield return new WaitForSeconds(1.1f);
+			OpenDeadlockPopup();
+			EnableTouchBlocker(false);
+		}
+
+		/// <summary>
+		/// モードの手詰まりのポップアップを開いたあと：時間を止め、手詰まりのBGMにする
+		/// </summary>
+		protected virtual void OpenDeadlockPopup()
+		{
+			this.roundTimer.TimerStop(false);
+
+			this.bgmManager.StopBGM(false);
+			this.bgmManager.StartBGM(BGMManager.BGMType.Tezumari, false, false);
+		}
 
 		private void OutSideClick()
 		{

@@ -241,25 +241,10 @@ namespace Obnedor
 			CheckStatus();
 		}
 
-		private void CheckStatus()
-		{
-			if (this.sm.getAliveSeltaroCount() <= 0)
-			{
-				ShowStageClearWindow();
-				return;
-			}
-
-			if (this.sm.isDeadlocked)
-			{
-				this.IsDeadlocked = true;
-				StartCoroutine(DelayRetry());
-			}
-		}
-
 		/// <summary>
 		/// 手詰まり：リトライ（ハート）するか、あきらめるか
 		/// </summary>
-		private IEnumerator DelayRetry()
+		protected override IEnumerator DelayDeadlock()
 		{
 			EnableTouchBlocker(true);
 			this.isSeltaroSelectable = false;
@@ -291,7 +276,7 @@ namespace Obnedor
 		/// <summary>
 		/// クリア：時間を100分の1秒に直してランクを決め、リザルトへ
 		/// </summary>
-		private void ShowStageClearWindow()
+		protected override void OnBoardCleared()
 		{
 			this.isCleared = true;
 			this.isRoundStarted = false;

@@ -219,41 +219,10 @@ namespace Obnedor
 			this.tower.SetSceneState(ModelBgSurvivalScene.SurvivalSceneState.Move, this.Round, null, completion);
 		}
 
-		private void CheckStatus()
-		{
-			if (this.sm.getAliveSeltaroCount() <= 0)
-			{
-				RoundClear();
-				return;
-			}
-
-			if (this.sm.isDeadlocked)
-			{
-				this.IsDeadlocked = true;
-				StartCoroutine(DelayDeadlock());
-			}
-		}
-
-		private IEnumerator DelayDeadlock()
-		{
-			EnableTouchBlocker(true);
-			this.isSeltaroSelectable = false;
-			this.GameOverFadeOut.alpha = 0;
-			this.GameOverFadeOut.gameObject.SetActive(true);
-			TweenAlpha.Begin(this.GameOverFadeOut.gameObject, 0.9f, 0.5f);
-
-			yield return new WaitForSeconds(1.1f);
-			OpenDeadlockPopup();
-			EnableTouchBlocker(false);
-		}
-
-		private void OpenDeadlockPopup()
+		protected override void OpenDeadlockPopup()
 		{
 			PopupUtil.CreatePopup<SurvivalDeadlockPopup>(true, true);
-			this.roundTimer.TimerStop(false);
-
-			this.bgmManager.StopBGM(false);
-			this.bgmManager.StartBGM(BGMManager.BGMType.Tezumari, false, false);
+			base.OpenDeadlockPopup();
 		}
 
 		private void TapHidenCollider()
@@ -266,7 +235,7 @@ namespace Obnedor
 		/// <summary>
 		/// ラウンドクリア：1階上がる。頂上に着いたら勝ち。
 		/// </summary>
-		private void RoundClear()
+		protected override void OnBoardCleared()
 		{
 			this.isRoundStarted = false;
 			this.isSeltaroSelectable = false;

@@ -175,41 +175,10 @@ namespace Obnedor
 			CheckStatus();
 		}
 
-		private void CheckStatus()
-		{
-			if (this.sm.getAliveSeltaroCount() <= 0)
-			{
-				ShowStageClearWindow();
-				return;
-			}
-
-			if (this.sm.isDeadlocked)
-			{
-				this.IsDeadlocked = true;
-				StartCoroutine(DelayDeadlock());
-			}
-		}
-
-		private IEnumerator DelayDeadlock()
-		{
-			EnableTouchBlocker(true);
-			this.isSeltaroSelectable = false;
-			this.GameOverFadeOut.alpha = 0;
-			this.GameOverFadeOut.gameObject.SetActive(true);
-			TweenAlpha.Begin(this.GameOverFadeOut.gameObject, 0.9f, 0.5f);
-
-			yield return new WaitForSeconds(1.1f);
-			OpenDeadlockPopup();
-			EnableTouchBlocker(false);
-		}
-
-		private void OpenDeadlockPopup()
+		protected override void OpenDeadlockPopup()
 		{
 			PopupUtil.CreatePopup<BlackholeDeadlockPopup>(true, true);
-			this.roundTimer.TimerStop(false);
-
-			this.bgmManager.StopBGM(false);
-			this.bgmManager.StartBGM(BGMManager.BGMType.Tezumari, false, false);
+			base.OpenDeadlockPopup();
 		}
 
 		private void TapHidenCollider()
@@ -222,7 +191,7 @@ namespace Obnedor
 		/// <summary>
 		/// ラウンドクリア：トータルスコアを加算して次の県へ
 		/// </summary>
-		private void ShowStageClearWindow()
+		protected override void OnBoardCleared()
 		{
 			this.isRoundStarted = false;
 			this.isSeltaroSelectable = false;
