@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Obnedor.UniLib;
+using ShanghaiLib;
 using UnityEngine;
 
 namespace Obnedor
@@ -21,6 +22,21 @@ namespace Obnedor
 
 		[SerializeField]
 		protected AudioClip selectSeltaroSnd;
+
+		/// <summary>
+		/// 盤（牌の一覧、上海の盤面とヒントの設定）を用意し、タッチの演出を手動にする
+		/// </summary>
+		protected void InitBoard()
+		{
+			this.hdoList = new List<SeltaroDisplayObject>();
+			this.sm = new ShanghaiManager(0);
+			this.sm.hint.SetHintSettingData(this.dataManager.HintSettingData);
+			if (this.hintUI != null)
+			{
+				this.hintUI.Init(this, this.dataManager.FriendInfo);
+			}
+			commonManager.TouchEffectManager.IsManual = true;
+		}
 
 		public void EnableTouchBlocker(bool isEnabled)
 		{
@@ -111,6 +127,117 @@ namespace Obnedor
 		/// 組を取ったあとのモードごとの処理：牌の表示の更新と、クリアや手詰まりの判定
 		/// </summary>
 		protected abstract void OnPairTaken();
+
+		/// <summary>
+		/// 残った牌の絵柄を入れ替える。取れる組が出るまで引き直す。
+		/// </summary>
+		public void OnShuffle()
+		{
+			if (this.Counter.Shuffle.RemainingFree <= 0)
+			{
+				return;
+			}
+			this.Counter.Shuffle.Current++;
+
+			var alive = this.hdoList.Where(x => x.seltaroObject.isAlive).ToList();
+			var types = alive.Select(x => x.seltaroObject.type).ToList();
+			for (int retry = 0; retry < 100; retry++)
+			{
+				// Fisher-Yates over the remaining faces.
+				for (int i = types.Count - 1; i > 0; i--)
+				{
+					int j = UnityEngine.Random.Range(0, i + 1);
+					var t = types[i];
+					types[i] = types[j];
+					types[j] = t;
+				}
+				for (int i = 0; i < alive.Count; i++)
+				{
+					alive[i].seltaroObject.type = types[i];
+					alive[i].seltaroObject.displayType = types[i];
+				}
+				var free = this.sm.getSelectableSeltaroList(true);
+				if (free.Select(x => x.type.ID).Distinct().Count() < free.Length)
+				{
+					break;
+				}
+			}
+
+			foreach (var hdo in alive)
+			{
+				// Turning the face down and up again redraws it from the new type.
+				hdo.isFuse = true;
+				hdo.isFuse = false;
+			}
+			RefreshFuseHais();
+			ClearHint();
+			GetPriorHintData();
+			ResumeFromDeadlock();
+			CheckStatus();
+		}
+
+		/// <summary>
+		/// 一手戻す：最後に取った組を盤に戻し、得点と履歴も戻す。戻す組がないか回数が残っていなければ false
+		/// </summary>
+		protected bool UndoPair()
+		{
+			if (this.undoBuffer.Count == 0 || this.Counter.Undo.RemainingFree <= 0)
+			{
+				return false;
+			}
+
+			if (this.selectedSeltaroObject != null)
+			{
+				this.selectedSeltaroObject.SetSelect(false);
+				this.selectedSeltaroObject = null;
+			}
+
+			var pair = this.undoBuffer.Pop();
+			pair.seltaro1.Respone();
+			pair.seltaro2.Respone();
+			this.sm.updateSelectable();
+			this.Counter.Undo.Current++;
+
+			if (this.getScoreHistory.Count > 0)
+			{
+				UpdateCurrentScore(this.ScoreTotal - this.getScoreHistory.Pop());
+			}
+			this.ScoreSeltaroCount--;
+			this.ScoreSeltaroCombo = 1;
+			if (this.prevCategory.Count > 0) this.ScoreCategory = this.prevCategory.Pop();
+			if (this.prevScoreSeltaroType.Count > 0) this.ScoreSeltaroType = this.prevScoreSeltaroType.Pop();
+
+			ClearHint();
+			GetPriorHintData();
+			SeltaroPanelUpdate();
+			RefreshFuseHais();
+			commonManager.GetOptionManager<SEManager>().PlayOneShot(this.selectSeltaroSnd);
+			ResumeFromDeadlock();
+			return true;
+		}
+
+		/// <summary>
+		/// 中断：続きを保存して選択画面へ
+		/// </summary>
+		public virtual void ExitOnTheWay()
+		{
+			SaveContinueData();
+			SceneChange("BlackholeSelect");
+		}
+
+		private void OnClickExitButton()
+		{
+			if (this.isShowPopup)
+			{
+				return;
+			}
+			this.isShowPopup = true;
+
+			SimpleTwoButtonPopup popup = PopupUtil.CreatePopup<SimpleTwoButtonPopup>(true, true);
+			popup.Title = Localization.Get("popup_give_up_title_1");
+			popup.Body = Localization.Get("popup_side_story_giveup_body");
+			popup.OnLeftButtonCloseFinish = () => { ExitOnTheWay(); };
+		}
 
 		/// <summary>
 		/// 組を取ったあとの判定：牌がなくなればクリア（OnBoardCleared）、取れる組がなければ手詰まり（DelayDeadlock）
@@ -264,6 +391,29 @@ namespace Obnedor
 			this.gcShowSeltaroView.SetColliderEnabled(false);
 			this.isSeltaroSelectable = true;
 			this.isRoundStarted = true;
+		}
+
+		/// <summary>
+		/// 続きデータに盤面（配置の種）があれば同じ配置を作り直し、ラウンドの途中から再開する。作り直せなければ isContinue は false
+		/// </summary>
+		protected void ResumeRound(Dictionary<string, object> dict)
+		{
+			this.isContinue = dict.ContainsKey("random_seed");
+			if (!this.isContinue)
+			{
+				return;
+			}
+			this.SaveRandSeed = ObnedorTools.ToInt(dict["random_seed"], 0);
+			if (!CreateSeltaroView(this.SaveRandSeed))
+			{
+				// The board can't be rebuilt: the round starts again.
+				this.isContinue = false;
+				return;
+			}
+			ResumeBoard(dict);
+			RefreshFuseHais();
+			GetPriorHintData();
+			this.roundTimer.TimerStart(ObnedorTools.ToFloat(dict["timer"]), 0f);
 		}
 
 		void Update()

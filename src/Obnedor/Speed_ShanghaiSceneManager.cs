@@ -300,23 +300,13 @@ namespace Obnedor
 				this.playDate.ToString(PLAY_DATE_FORMAT), rank, time < prevBestTime, crystal);
 		}
 
-		private void OnClickExitButton()
+		/// <summary>
+		/// 中断：続きを保存して選択画面へ（タイムアタックの選択ポップアップを開く）
+		/// </summary>
+		public override void ExitOnTheWay()
 		{
-			if (this.isShowPopup)
-			{
-				return;
-			}
-			this.isShowPopup = true;
-
-			SimpleTwoButtonPopup popup = PopupUtil.CreatePopup<SimpleTwoButtonPopup>(true, true);
-			popup.Title = Localization.Get("popup_give_up_title_1");
-			popup.Body = Localization.Get("popup_side_story_giveup_body");
-			popup.OnLeftButtonCloseFinish = () =>
-			{
-				SaveContinueData();
-				commonManager.AddNextSceneParam(NextSceneParamKey.BlackholeSelectShowPopup, "time_attack", true);
-				SceneChange("BlackholeSelect");
-			};
+			commonManager.AddNextSceneParam(NextSceneParamKey.BlackholeSelectShowPopup, "time_attack", true);
+			base.ExitOnTheWay();
 		}
 
 		/// <summary>

@@ -67,14 +67,7 @@ namespace Obnedor
 
 			EnableTouchBlocker(true);
 
-			this.hdoList = new List<SeltaroDisplayObject>();
-			this.sm = new ShanghaiManager(0);
-			this.sm.hint.SetHintSettingData(this.dataManager.HintSettingData);
-			if (this.hintUI != null)
-			{
-				this.hintUI.Init(this, this.dataManager.FriendInfo);
-			}
-			commonManager.TouchEffectManager.IsManual = true;
+			InitBoard();
 			ShowShanghaiTips(null);
 
 			this.eventData = commonManager.GetNextSceneParam<Event2Data>(NextSceneParamKey.EventData, true);
@@ -317,90 +310,11 @@ namespace Obnedor
 		}
 
 		/// <summary>
-		/// 残った牌の絵柄を入れ替える。取れる組が出るまで引き直す。
-		/// </summary>
-		public void OnShuffle()
-		{
-			if (this.Counter.Shuffle.RemainingFree <= 0)
-			{
-				return;
-			}
-			this.Counter.Shuffle.Current++;
-
-			var alive = this.hdoList.Where(x => x.seltaroObject.isAlive).ToList();
-			var types = alive.Select(x => x.seltaroObject.type).ToList();
-			for (int retry = 0; retry < 100; retry++)
-			{
-				// Fisher-Yates over the remaining faces.
-				for (int i = types.Count - 1; i > 0; i--)
-				{
-					int j = UnityEngine.Random.Range(0, i + 1);
-					var t = types[i];
-					types[i] = types[j];
-					types[j] = t;
-				}
-				for (int i = 0; i < alive.Count; i++)
-				{
-					alive[i].seltaroObject.type = types[i];
-					alive[i].seltaroObject.displayType = types[i];
-				}
-				var free = this.sm.getSelectableSeltaroList(true);
-				if (free.Select(x => x.type.ID).Distinct().Count() < free.Length)
-				{
-					break;
-				}
-			}
-
-			foreach (var hdo in alive)
-			{
-				// Turning the face down and up again redraws it from the new type.
-				hdo.isFuse = true;
-				hdo.isFuse = false;
-			}
-			RefreshFuseHais();
-			ClearHint();
-			GetPriorHintData();
-			ResumeFromDeadlock();
-			CheckStatus();
-		}
-
-		/// <summary>
 		/// DeadlockPopupのやり直しボタン（SendMessage）
 		/// </summary>
 		public void UndoLastMinuteGetSeltaroBGM()
 		{
-			if (this.undoBuffer.Count == 0 || this.Counter.Undo.RemainingFree <= 0)
-			{
-				return;
-			}
-
-			if (this.selectedSeltaroObject != null)
-			{
-				this.selectedSeltaroObject.SetSelect(false);
-				this.selectedSeltaroObject = null;
-			}
-
-			var pair = this.undoBuffer.Pop();
-			pair.seltaro1.Respone();
-			pair.seltaro2.Respone();
-			this.sm.updateSelectable();
-			this.Counter.Undo.Current++;
-
-			if (this.getScoreHistory.Count > 0)
-			{
-				UpdateCurrentScore(this.ScoreTotal - this.getScoreHistory.Pop());
-			}
-			this.ScoreSeltaroCount--;
-			this.ScoreSeltaroCombo = 1;
-			if (this.prevCategory.Count > 0) this.ScoreCategory = this.prevCategory.Pop();
-			if (this.prevScoreSeltaroType.Count > 0) this.ScoreSeltaroType = this.prevScoreSeltaroType.Pop();
-
-			ClearHint();
-			GetPriorHintData();
-			SeltaroPanelUpdate();
-			RefreshFuseHais();
-			commonManager.GetOptionManager<SEManager>().PlayOneShot(this.selectSeltaroSnd);
-			ResumeFromDeadlock();
+			UndoPair();
 		}
 
 		/// <summary>
@@ -474,15 +388,6 @@ namespace Obnedor
 		}
 
 		/// <summary>
-		/// 中断：続きを保存して選択画面へ
-		/// </summary>
-		public void ExitOnTheWay()
-		{
-			SaveContinueData();
-			SceneChange("BlackholeSelect");
-		}
-
-		/// <summary>
 		/// 回のはじめに戻す（待ち時間短縮後の再挑戦もここから）
 		/// </summary>
 		public override void ResetParam()
@@ -504,20 +409,6 @@ namespace Obnedor
 				return;
 			}
 			UndoLastMinuteGetSeltaroBGM();
-		}
-
-		private void OnClickExitButton()
-		{
-			if (this.isShowPopup)
-			{
-				return;
-			}
-			this.isShowPopup = true;
-
-			SimpleTwoButtonPopup popup = PopupUtil.CreatePopup<SimpleTwoButtonPopup>(true, true);
-			popup.Title = Localization.Get("popup_give_up_title_1");
-			popup.Body = Localization.Get("popup_side_story_giveup_body");
-			popup.OnLeftButtonCloseFinish = () => { ExitOnTheWay(); };
 		}
 
 		private void OpenConfirmCreateSeltaroPopup(Action callback)
@@ -582,22 +473,7 @@ namespace Obnedor
 			this.Counter.Shuffle.Current = ObnedorTools.ToInt(dict["shuffle_num"], 0);
 			this.Counter.Shuffle.freeCount = ObnedorTools.ToInt(dict["max_shuffle"], 0);
 
-			this.isContinue = dict.ContainsKey("random_seed");
-			if (this.isContinue)
-			{
-				this.SaveRandSeed = ObnedorTools.ToInt(dict["random_seed"], 0);
-				if (!CreateSeltaroView(this.SaveRandSeed))
-				{
-					// The board can't be rebuilt: start the round again from the prefecture.
-					this.isContinue = false;
-					this.dataManager.ContinueBHJson = null;
-					return;
-				}
-				ResumeBoard(dict);
-				RefreshFuseHais();
-				GetPriorHintData();
-				this.roundTimer.TimerStart(ObnedorTools.ToFloat(dict["timer"]), 0f);
-			}
+			ResumeRound(dict);
 			this.dataManager.ContinueBHJson = null;
 		}
 	}
