@@ -11,64 +11,25 @@ namespace Shanghai
 	/// the AssetBundleHolder. A bundle whose file is still being downloaded is waited for.
 	/// QueueLength counts the bundles still waiting, not the one loading.
 	/// </summary>
-	public class AssetBundleLoader : MonoBehaviour
+	public class AssetBundleLoader : SerialLoader<AssetBundleLoader, AssetBundleLoader.Request>
 	{
-		private class Request
+		public class Request
 		{
 			public string bundleName;
 			public string path;
 			public Action<bool> onLoaded;
 		}
 
-		private static readonly Queue<Request> queue = new Queue<Request>();
-		private static AssetBundleLoader instance;
-		private static Request current;
-
-		public static int QueueLength
-		{
-			get { return instance != null ? queue.Count : 0; }
-		}
-
-		public static bool isLoading
-		{
-			get { return instance != null && current != null; }
-		}
-
-		public static float currentProgress { get; private set; }
-
 		/// <summary>
 		/// Queues the bundle stored at path; onLoaded receives whether it is in the holder.
 		/// </summary>
 		public static void Load(string bundleName, string path, Action<bool> onLoaded)
 		{
-			if (instance == null)
-			{
-				queue.Clear();
-				current = null;
-				GameObject go = new GameObject("AssetBundleLoader");
-				DontDestroyOnLoad(go);
-				instance = go.AddComponent<AssetBundleLoader>();
-			}
-			queue.Enqueue(new Request { bundleName = bundleName, path = path, onLoaded = onLoaded });
-			if (current == null)
-			{
-				instance.Next();
-			}
+			Enqueue(new Request { bundleName = bundleName, path = path, onLoaded = onLoaded });
 		}
 
-		private void Next()
+		protected override IEnumerator Run(Request request)
 		{
-			if (queue.Count == 0)
-			{
-				return;
-			}
-			current = queue.Dequeue();
-			StartCoroutine(LoadBundle(current));
-		}
-
-		private IEnumerator LoadBundle(Request request)
-		{
-			currentProgress = 0f;
 			// Answers always come on a later frame, as a load from storage would.
 			do
 			{
@@ -92,16 +53,7 @@ namespace Shanghai
 					}
 				}
 			}
-			currentProgress = 1f;
-			current = null;
-			if (request.onLoaded != null)
-			{
-				request.onLoaded(isLoaded);
-			}
-			if (current == null)
-			{
-				Next();
-			}
+			Finish(request.onLoaded, isLoaded);
 		}
 	}
 }

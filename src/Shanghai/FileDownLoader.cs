@@ -10,50 +10,21 @@ namespace Shanghai
 	/// Downloads files onto the device one at a time, in the order asked. QueueLength counts the
 	/// files still waiting, not the one loading; currentProgress is that one's progress (0 to 1).
 	/// </summary>
-	public class FileDownLoader : MonoBehaviour
+	public class FileDownLoader : SerialLoader<FileDownLoader, FileDownLoader.Request>
 	{
-		private class Request
+		public class Request
 		{
 			public string url;
 			public string path;
 			public Action<bool> onFinished;
 		}
 
-		private static readonly Queue<Request> queue = new Queue<Request>();
-		private static FileDownLoader instance;
-		private static Request current;
-
-		public static int QueueLength
-		{
-			get { return instance != null ? queue.Count : 0; }
-		}
-
-		public static bool isLoading
-		{
-			get { return instance != null && current != null; }
-		}
-
-		public static float currentProgress { get; private set; }
-
 		/// <summary>
 		/// Queues a download of url to path; onFinished receives whether the file was saved.
 		/// </summary>
 		public static void Download(string url, string path, Action<bool> onFinished)
 		{
-			if (instance == null)
-			{
-				// The loader went with the world (or never existed), and its work with it.
-				queue.Clear();
-				current = null;
-				GameObject go = new GameObject("FileDownLoader");
-				DontDestroyOnLoad(go);
-				instance = go.AddComponent<FileDownLoader>();
-			}
-			queue.Enqueue(new Request { url = url, path = path, onFinished = onFinished });
-			if (current == null)
-			{
-				instance.Next();
-			}
+			Enqueue(new Request { url = url, path = path, onFinished = onFinished });
 		}
 
 		/// <summary>
@@ -93,19 +64,8 @@ namespace Shanghai
 			}
 		}
 
-		private void Next()
+		protected override IEnumerator Run(Request request)
 		{
-			if (queue.Count == 0)
-			{
-				return;
-			}
-			current = queue.Dequeue();
-			StartCoroutine(Load(current));
-		}
-
-		private IEnumerator Load(Request request)
-		{
-			currentProgress = 0f;
 			bool isSaved = false;
 			using (WWW www = new WWW(request.url))
 			{
@@ -132,16 +92,7 @@ namespace Shanghai
 					Obnedor.DeviceConsole.Log("-SH-:FileDownLoader::Load " + request.url + " : " + www.error);
 				}
 			}
-			currentProgress = 1f;
-			current = null;
-			if (request.onFinished != null)
-			{
-				request.onFinished(isSaved);
-			}
-			if (current == null)
-			{
-				Next();
-			}
+			Finish(request.onFinished, isSaved);
 		}
 	}
 }
