@@ -1496,7 +1496,7 @@ namespace Obnedor
 			
 			yield return new WaitForSeconds(0.95f);
 			
-			yield return base.StartCoroutine(base.NewStage(null));
+			yield return base.StartCoroutine(NewStage(null));
 			GetPriorHintData ();
 			
 			DrawRankUpLabel.text = string.Format("{0}/{1}", BossStageCnt, BossDataColumn.Count);
@@ -1522,7 +1522,7 @@ namespace Obnedor
 
 			yield return new WaitForSeconds(0.95f);
 			
-			yield return base.StartCoroutine(base.NewStage(null));
+			yield return base.StartCoroutine(NewStage(null));
 			GetPriorHintData ();
 			
 			DrawRankUpLabel.text = string.Format("{0}/{1}", BossStageCnt, BossDataColumn.Count);
@@ -1589,9 +1589,11 @@ namespace Obnedor
 				else
 				{
 					// After the final round, the remaining tiles are removed and the full boss
-					// animation plays before the clear result is built.
+					// animation plays; its end (AnimationEnd) opens the clear popup with the result
+					// built below.
 					hdoList.ForEach(obj => { obj.Kill(false); });
 					BossAnimation.GotoPlayAll();
+					BossAnimation.GetComponent<Animation>().Play();
 				}
 			}
 			

@@ -304,28 +304,35 @@ namespace Shanghai.Tests
 			}
 		}
 
-		// The first boss stage: its description opens before the board, and closing it starts the
-		// round; the cleared board raises MaxStage, and the boss popup sends the score.
+		// A boss stage of three rounds: its description opens before the board, and closing it
+		// starts the round; each cleared board deals the next round, the last raises MaxStage,
+		// and the boss animation's end opens the boss popup, which sends the score.
 		[Fact]
-		public void BossStageShowsItsDescriptionPlaysAndClears()
+		public void BossStageShowsItsDescriptionPlaysItsRoundsAndClears()
 		{
 			using (var scope = new ServerScope())
 			{
 				Boot(scope);
-				ClearOnServer(24);
+				ClearOnServer(44);
 				OpenStageSelect();
-				var game = EnterStage(25);
+				var game = EnterStage(45);
 				RunUntil(() => Find<DescriptionBossBattlePopup>() != null);
-				Assert.Equal(25, game.CurrentStageNum);
+				Assert.Equal(45, game.CurrentStageNum);
 				Assert.Equal(0, game.hdoList.Count(h => h.alpha > 0f));
 				Tap("CloseButton");
-				RunUntil(() => Find<DescriptionBossBattlePopup>() == null && game.GetComponentInChildren<GameParameterBase>().IsSeltaroSelectable);
+				var parameter = game.GetComponentInChildren<GameParameterBase>();
+				for (int round = 2; round <= 3; round++)
+				{
+					RunUntil(() => parameter.IsSeltaroSelectable && game.hdoList.Any(h => h.isAlive));
+					ClearBoard(game);
+					RunUntil(() => game.BossStageCnt == round && game.hdoList.Any(h => h.isAlive));
+				}
+				RunUntil(() => parameter.IsSeltaroSelectable);
 				ClearBoard(game);
-				RunUntil(() => UserDataUtil.GetShanghaiStatus().MaxStage == 25);
-				// The boss animation's last event, which the stand-in doesn't play.
-				Find<BossAnimationControl>().AnimationEnd();
+				Assert.Equal(45, UserDataUtil.GetShanghaiStatus().MaxStage);
+				Assert.Null(Find<BossStageClearPopup>());
 				RunUntil(() => Find<BossStageClearPopup>() != null);
-				RunUntil(() => ServerRecord(25)?.score > 0);
+				RunUntil(() => ServerRecord(45)?.score > 0);
 			}
 		}
 
