@@ -321,14 +321,11 @@ namespace Shanghai.Tests
 				Assert.Equal(0, game.hdoList.Count(h => h.alpha > 0f));
 				Tap("CloseButton");
 				var parameter = game.GetComponentInChildren<GameParameterBase>();
-				for (int round = 2; round <= 3; round++)
+				for (int round = 1; round <= 3; round++)
 				{
-					RunUntil(() => parameter.IsSeltaroSelectable && game.hdoList.Any(h => h.isAlive));
+					RunUntil(() => game.BossStageCnt == round && parameter.IsSeltaroSelectable && game.hdoList.Any(h => h.isAlive));
 					ClearBoard(game);
-					RunUntil(() => game.BossStageCnt == round && game.hdoList.Any(h => h.isAlive));
 				}
-				RunUntil(() => parameter.IsSeltaroSelectable);
-				ClearBoard(game);
 				Assert.Equal(45, UserDataUtil.GetShanghaiStatus().MaxStage);
 				Assert.Null(Find<BossStageClearPopup>());
 				RunUntil(() => Find<BossStageClearPopup>() != null);
