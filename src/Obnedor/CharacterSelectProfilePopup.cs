@@ -19,9 +19,7 @@ namespace Obnedor
 		
 		public void Init(int charaId)
 		{
-			// Localization keys and sprite numbers use charaId plus one, so character 1 reads the
-			// entries numbered 2.
-			int index = charaId + 1;
+			int index = charaId;
 			
 			Title = Localization.Get(string.Format("mypage_avatarchara_name_{0}", index));
 			label1.text = Localization.Get(string.Format("mypage_avatarchara_info_{0}_1", index));

@@ -116,7 +116,8 @@ namespace Shanghai.Tests
 			}
 		}
 
-		// A new player's try on either column gets that event's "not yet" popup instead.
+		// A new player's try on either column gets that event's "not yet" popup instead, naming the
+		// stage (15) that opens it.
 		[Fact]
 		public void NewPlayerGetsTheNotYetPopups()
 		{
@@ -127,10 +128,12 @@ namespace Shanghai.Tests
 
 				Tap(InfinityColumn, "TryButton");
 				RunUntil(() => Find<NotSelectBlackholePopup>() != null);
+				Assert.Contains("15", Find<NotSelectBlackholePopup>().Body);
 				Tap("CloseButton");
 				RunUntil(() => Find<NotSelectBlackholePopup>() == null);
 				Tap(TimeAttackColumn, "TryButton");
 				RunUntil(() => Find<NotSelectTimeAttackPopup>() != null);
+				Assert.Contains("15", Find<NotSelectTimeAttackPopup>().Body);
 				Assert.Null(Find<BlackholeTimeAttackSelectPopup>());
 			}
 		}

@@ -122,9 +122,9 @@ namespace Shanghai.Tests
 			}
 		}
 
-		// A player past the first area deletes the stage data from MyPage: the popup shows the
-		// inquiry code, the last confirmation deletes the records on the server and the game goes
-		// back to Logo.
+		// A player past the first area deletes the stage data from MyPage: the popup asks and shows
+		// the inquiry code, the last confirmation asks again and deletes the records on the server,
+		// and the game goes back to Logo.
 		[Fact]
 		public void StageDataDeleteShowsTheCodeDeletesAndGoesBackToLogo()
 		{
@@ -138,8 +138,10 @@ namespace Shanghai.Tests
 				string code = CommonManager.GetInstance().UserInquiryCode;
 				Assert.False(string.IsNullOrEmpty(code));
 				Assert.Contains(code, Find<StageDataDeletePopup>().transform.Find("Contents/Query").GetComponent<UILabel>().text);
+				RunUntil(() => Find<StageDataDeletePopup>().Body.Length > 0);
 				Tap("DeleteButton");
 				RunUntil(() => Find<StageDataDeleteLastConfirmationPopup>() != null);
+				RunUntil(() => Find<StageDataDeleteLastConfirmationPopup>().Body.Length > 0);
 				Tap("DeleteButton");
 				RunUntil(() => Popup<SimplePopup>() != null);
 				Assert.Equal(Localization.Get("stage_data_delete_complete_body"), Popup<SimplePopup>().Body);

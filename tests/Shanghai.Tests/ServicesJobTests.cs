@@ -290,7 +290,8 @@ namespace Shanghai.Tests
 		}
 
 		// On my page: an emptied nickname can't be decided and nothing is sent; a new one is sent
-		// and shown. The character select's choice is kept on the server and shown as the avatar.
+		// and shown. The character select shows character 1's own profile; its choice is kept on the
+		// server and shown as the avatar.
 		[Fact]
 		public void NicknameChangesAndACharacterIsSelected()
 		{
@@ -315,6 +316,11 @@ namespace Shanghai.Tests
 
 				Tap("CharacterSelectButton");
 				RunUntil(() => Shown("SelectButton"));
+				Tap(Find<CharacterSelectPopup>().GetComponentsInChildren<CharacterSelectPopupCharacterColumn>().First(c => c.charaId == 1), "ProfileButton");
+				RunUntil(() => Find<CharacterSelectProfilePopup>() != null);
+				Assert.Equal(Localization.Get("mypage_avatarchara_name_1"), Find<CharacterSelectProfilePopup>().Title);
+				Tap(Find<CharacterSelectProfilePopup>(), "CloseButton");
+				RunUntil(() => Find<CharacterSelectProfilePopup>() == null);
 				Tap("SelectButton");
 				RunUntil(() => Find<SimpleMiniPopup>() != null);
 				Assert.Equal(3, data.FriendInfo.base_chara);
