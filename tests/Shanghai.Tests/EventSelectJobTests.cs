@@ -26,7 +26,7 @@ namespace Shanghai.Tests
 		{
 			foreach (var (index, name) in new[] { (11, "Unlimited_Shanghai"), (12, "Speed_Shanghai"), (13, "Survival_Shanghai") })
 			{
-				Player.RegisterScene(index, name, () => Object.Instantiate(Resources.Load<GameObject>("Test/Scenes/" + name)));
+				RegisterScene(index, name);
 			}
 			var scene = Open<BlackholeSelectSceneManager>("BlackholeSelect");
 			RunUntil(() => !scene.transform.Find("TouchBlocker").gameObject.activeSelf);

@@ -20,10 +20,16 @@ namespace Shanghai.Tests
 		public static T Open<T>(string name) where T : SceneBase
 		{
 			OptionManager.Instance.Is3dView = false;
-			Player.RegisterScene(10, name, () => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Test/Scenes/" + name)));
+			RegisterScene(10, name);
 			SceneManager.LoadScene(name);
 			RunUntil(() => Find<T>() != null);
 			return Find<T>();
+		}
+
+		// Builds the scene of that name, when it is loaded, from its plain test scene.
+		public static void RegisterScene(int index, string name)
+		{
+			Player.RegisterScene(index, name, () => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Test/Scenes/" + name)));
 		}
 
 		// Runs frames at 30 fps until the condition holds (the server answers on its own thread).

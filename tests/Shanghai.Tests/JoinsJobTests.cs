@@ -2,6 +2,7 @@ using Obnedor;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Shanghai.Tests.GameScene;
 
 namespace Shanghai.Tests
 {
@@ -13,11 +14,6 @@ namespace Shanghai.Tests
 		{
 			for (int i = 0; i < 600 && !until(); i++) { Frames(1); System.Threading.Thread.Sleep(2); }
 			Assert.True(until());
-		}
-
-		static void RegisterScene(int index, string name)
-		{
-			Player.RegisterScene(index, name, () => Object.Instantiate(Resources.Load<GameObject>("Test/Scenes/" + name)));
 		}
 
 		// A player past the beginner stages on the stage select, today's login bonus taken.

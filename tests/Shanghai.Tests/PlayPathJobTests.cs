@@ -12,11 +12,6 @@ namespace Shanghai.Tests
 {
 	public class PlayPathJobTests
 	{
-		static void Register(int index, string name)
-		{
-			Player.RegisterScene(index, name, () => Object.Instantiate(Resources.Load<GameObject>("Test/Scenes/" + name)));
-		}
-
 		// A player with today's login bonus taken, their status fetched and the tutorials seen.
 		static void Boot(ServerScope scope)
 		{
@@ -29,9 +24,9 @@ namespace Shanghai.Tests
 			foreach (PlayerPrefsManager.TutorialType type in System.Enum.GetValues(typeof(PlayerPrefsManager.TutorialType)))
 				PlayerPrefsManager.SetFinishTutorial(type, true);
 			OptionManager.Instance.Is3dView = false;
-			Register(11, "Title");
-			Register(12, "StageSelectVer2");
-			Register(13, "shanghai");
+			RegisterScene(11, "Title");
+			RegisterScene(12, "StageSelectVer2");
+			RegisterScene(13, "shanghai");
 		}
 
 		static T Load<T>(string name) where T : SceneBase
