@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
 using Obnedor;
 using UnityEngine;
 using Xunit;
@@ -13,16 +11,6 @@ namespace Shanghai.Tests
 	// in-process server.
 	public class CommunicationJobTests
 	{
-		// Another player's device uses this player's invite code; both get a present of a crystal.
-		static void InvitedBy(ServerScope scope, string uuid, string inviteCode)
-		{
-			using (var http = new HttpClient())
-			{
-				var body = new StringContent("uuid=" + uuid + "&appver=1.0.0&invite_code=" + inviteCode, Encoding.UTF8);
-				Assert.Contains("\"2000\"", http.PostAsync("http://127.0.0.1:" + scope.Server.Port + "/main_invite", body).Result.Content.ReadAsStringAsync().Result);
-			}
-		}
-
 		// A new present flags the status; the gift box then fetches the list, and one present
 		// received raises the crystals and is kept as received. A later present is fetched and
 		// merged with the kept list, which the server no longer sends.

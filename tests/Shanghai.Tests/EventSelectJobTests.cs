@@ -14,11 +14,7 @@ namespace Shanghai.Tests
 		// Clears the first area's stage 15 on the server, as a player past the beginner stages has.
 		static void PassBeginnerStages()
 		{
-			int done = 0;
-			Renvotor.DebugTool.SendStageClear(false, 1, 15, () => done++);
-			RunUntil(() => done == 1);
-			CommunicationUtil.CallGetMainStatus(() => done++);
-			RunUntil(() => done == 2);
+			ClearStages(1, 15);
 		}
 
 		// The event select, with the mode scenes it leads to.

@@ -65,6 +65,33 @@ namespace Shanghai.Tests
 			return UserDataUtil.GetShanghaiStatus();
 		}
 
+		// Marks stages 1 to stage of the area cleared on the server (the debug call) and stores the
+		// status it then answers.
+		public static void ClearStages(int area, int stage)
+		{
+			bool done = false;
+			Renvotor.DebugTool.SendStageClear(false, area, stage, () => done = true);
+			RunUntil(() => done);
+			FetchStatus();
+		}
+
+		// A request of another player's device (by its uuid) to the server; the reply's text.
+		public static string Post(ServerScope scope, string code, string uuid, string param = "")
+		{
+			using (var http = new System.Net.Http.HttpClient())
+			{
+				var body = new System.Net.Http.StringContent("uuid=" + uuid + "&appver=1.0.0" + param, System.Text.Encoding.UTF8);
+				return http.PostAsync("http://127.0.0.1:" + scope.Server.Port + "/" + code, body).Result.Content.ReadAsStringAsync().Result;
+			}
+		}
+
+		// Another player's device (by its uuid) enters this player's invite code: each of the two
+		// gets a present of a crystal.
+		public static void InvitedBy(ServerScope scope, string uuid, string inviteCode)
+		{
+			Assert.Contains("\"2000\"", Post(scope, "main_invite", uuid, "&invite_code=" + inviteCode));
+		}
+
 		public static T Find<T>() where T : UnityEngine.Object
 		{
 			return UnityEngine.Object.FindObjectOfType<T>();

@@ -34,17 +34,6 @@ namespace Shanghai.Tests
 			RunUntil(() => page.transform.Find("Root/Info/StageNo").GetComponent<UILabel>().text.Length > 0);
 		}
 
-		// Marks stages 1 to stage of the area cleared on the server (the debug call) and stores the
-		// status it then answers.
-		static void ClearStages(int area, int stage)
-		{
-			int done = 0;
-			Renvotor.DebugTool.SendStageClear(false, area, stage, () => done++);
-			RunUntil(() => done == 1);
-			CommunicationUtil.CallGetMainStatus(() => done++);
-			RunUntil(() => done == 2);
-		}
-
 		// The common menu opens from the scene's menu button; its BGM and SE buttons and its 3D,
 		// tile scale and difficulty switches turn each setting over, and the next start reads them
 		// back (the prefs and the options file).

@@ -41,17 +41,6 @@ namespace Shanghai.Tests
 			return scene.GetComponentInChildren<GameParameterBase>().IsRoundStarted;
 		}
 
-		// The first area's stages up to that one cleared on the server (its debug call), and the
-		// status fetched again.
-		static void ClearOnServer(int stage)
-		{
-			int done = 0;
-			Renvotor.DebugTool.SendStageClear(false, 1, stage, () => done++);
-			RunUntil(() => done == 1);
-			CommunicationUtil.CallGetMainStatus(() => done++);
-			RunUntil(() => done == 2);
-		}
-
 		// The server's record of a stage of the first area; null while it has none (the game's
 		// upload may still be under way).
 		static StageInfo.StageData? ServerRecord(int stage)
@@ -287,7 +276,7 @@ namespace Shanghai.Tests
 			using (var scope = new ServerScope())
 			{
 				Boot(scope);
-				ClearOnServer(105);
+				ClearStages(1, 105);
 				var stageSelect = OpenStageSelect();
 				TapStage(106);
 				RunUntil(() => stageSelect == null);
@@ -308,7 +297,7 @@ namespace Shanghai.Tests
 			using (var scope = new ServerScope())
 			{
 				Boot(scope);
-				ClearOnServer(44);
+				ClearStages(1, 44);
 				OpenStageSelect();
 				var game = EnterStage(45);
 				RunUntil(() => Find<DescriptionBossBattlePopup>() != null);
@@ -336,7 +325,7 @@ namespace Shanghai.Tests
 			using (var scope = new ServerScope())
 			{
 				Boot(scope);
-				ClearOnServer(3);
+				ClearStages(1, 3);
 				OpenStageSelect();
 				var game = EnterStage(2);
 				RunUntil(() => Started(game));

@@ -29,23 +29,6 @@ namespace Shanghai.Tests
 			return FetchStatus();
 		}
 
-		// A request of another player's device (by its uuid) to the server; the reply's text.
-		static string Post(ServerScope scope, string code, string uuid, string param = "")
-		{
-			using (var http = new System.Net.Http.HttpClient())
-			{
-				var body = new System.Net.Http.StringContent("uuid=" + uuid + "&appver=1.0.0" + param, System.Text.Encoding.UTF8);
-				return http.PostAsync("http://127.0.0.1:" + scope.Server.Port + "/" + code, body).Result.Content.ReadAsStringAsync().Result;
-			}
-		}
-
-		// Another player's device (by its uuid) enters this player's invite code: each of the two
-		// gets a present of a crystal.
-		static void InvitedBy(ServerScope scope, string uuid, string inviteCode)
-		{
-			Assert.Contains("\"2000\"", Post(scope, "main_invite", uuid, "&invite_code=" + inviteCode));
-		}
-
 		// The shop shows a frame for the store's catalogue (and the crystal-piece frame) with the
 		// store's prices; a purchase on the unpaid store ends in the cancelled path, no crystal given.
 		[Fact]
