@@ -93,6 +93,12 @@ namespace Shanghai.Tests
 			RunUntil(() => Find<NormalStageClearPopup>() != null);
 			Assert.Equal(stage, UserDataUtil.GetShanghaiStatus().MaxStage);
 			RunUntil(() => ServerRecord(stage)?.score > 0);
+			CloseClearPopups();
+		}
+
+		// The clear popup's OK, then the result popup's two, back to the stage select.
+		static void CloseClearPopups()
+		{
 			Tap("OkButton");
 			RunUntil(() => Find<ClearResultPopup>() != null);
 			Tap(Find<ClearResultPopup>(), "OkButton");
@@ -290,7 +296,8 @@ namespace Shanghai.Tests
 
 		// A boss stage of three rounds: its description opens before the board, and closing it
 		// starts the round; each cleared board deals the next round, the last raises MaxStage,
-		// and the boss animation's end opens the boss popup, which sends the score.
+		// and the boss animation's end opens the boss popup, which sends the score and counts it
+		// up; its OK leads back to the stage select.
 		[Fact]
 		public void BossStageShowsItsDescriptionPlaysItsRoundsAndClears()
 		{
@@ -314,6 +321,8 @@ namespace Shanghai.Tests
 				Assert.Null(Find<BossStageClearPopup>());
 				RunUntil(() => Find<BossStageClearPopup>() != null);
 				RunUntil(() => ServerRecord(45)?.score > 0);
+				RunUntil(() => Find<BossStageClearPopup>().GetComponentInChildren<CountUpLabel>(true).GetComponent<UILabel>()?.text == ServerRecord(45).Value.score.ToString());
+				CloseClearPopups();
 			}
 		}
 
