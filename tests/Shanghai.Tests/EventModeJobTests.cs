@@ -58,7 +58,8 @@ namespace Shanghai.Tests
 
 		// The help popup starts the first floor; a cleared board climbs one (Round 1) and the next
 		// floor's board follows. Giving up at a deadlock ends the run: the floors left and the
-		// score go to the game-over popup, the best floor is kept and the score reaches the server.
+		// score go to the game-over popup, which marks the new record; the best floor is kept and
+		// the score reaches the server.
 		[Fact]
 		public void SurvivalCountsRoundsUntilGameOver()
 		{
@@ -85,6 +86,7 @@ namespace Shanghai.Tests
 				Assert.Equal("14", popup.transform.Find("Contents/Round").GetComponent<UILabel>().text);
 				Assert.Equal(score.ToString(), popup.transform.Find("Contents/TotalScore").GetComponent<UILabel>().text);
 				Assert.Equal(14, manager.GetOptionManager<DataManager>().PlayData.Survival.BestFloor);
+				RunUntil(() => popup.transform.Find("Contents/NewRecord").gameObject.activeSelf);
 				RunUntil(() => manager.GetOptionManager<DataManager>().EventStatus.GetStatusSurvival()?.daily_score == score);
 				RunUntil(() => Indicator.GetCount() == 0);
 			}

@@ -226,6 +226,28 @@ namespace Shanghai.Tests
 			}
 		}
 
+		// The clear popup's give-up, and the Yes of the popup it opens, keep the run after the
+		// cleared round and leave for the select.
+		[Fact]
+		public void InfinityClearPopupGivesUpToTheSelect()
+		{
+			using (var scope = new ServerScope())
+			{
+				var data = scope.BootCommonManager().GetOptionManager<DataManager>();
+				PassBeginnerStages();
+				OpenEventSelect();
+				var scene = StartInfinity();
+				Challenge(scene);
+				ClearBoard(scene);
+				RunUntil(() => Find<BlackholeStageClearPopup>() != null);
+				Tap("GiveUpButton");
+				RunUntil(() => Find<SimpleTwoButtonPopup>() != null);
+				Tap("YesButton");
+				WaitForScene("BlackholeSelect");
+				Assert.Equal(1, System.Convert.ToInt32(data.ContinueBHJson["round"]));
+			}
+		}
+
 		// Time attack from the select: its first column's start costs a heart; a tap on the clear's
 		// result leads, once its animation has ended, to the reward popup, whose close goes back to the
 		// select with the time attack popup open again, for a second play in the same run.
@@ -289,8 +311,9 @@ namespace Shanghai.Tests
 		}
 
 		// Back from survival, the select opens survival's popup (survival has no column); its start
-		// is free on the day's first play. Fifteen cleared floors win: the win popup, a tap, the
-		// reward popup, whose close leads back to the select with survival's popup open again.
+		// is free on the day's first play. Fifteen cleared floors win: the win popup, whose clip
+		// shows the scores and the new record, a tap, the reward popup, whose close leads back to
+		// the select with survival's popup open again.
 		[Fact]
 		public void SurvivalRoundsLeadToTheWinAndReward()
 		{
@@ -317,6 +340,8 @@ namespace Shanghai.Tests
 					Assert.Equal(round, scene.Round);
 				}
 				RunUntil(() => Find<SurvivalWinPopup>() != null);
+				var win = Find<SurvivalWinPopup>().transform;
+				RunUntil(() => win.Find("Contents/Labels").gameObject.activeSelf && win.Find("Contents/NewRecord").gameObject.activeSelf);
 				int score = parameter.ScoreTotal;
 				RunUntil(() => manager.GetOptionManager<DataManager>().EventStatus.GetStatusSurvival().daily_score == score && Indicator.GetCount() == 0);
 				UICamera.Tap(Find<SurvivalWinPopup>().transform.Find("Contents").gameObject);

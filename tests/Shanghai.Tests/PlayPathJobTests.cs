@@ -297,7 +297,7 @@ namespace Shanghai.Tests
 		// A boss stage of three rounds: its description opens before the board, and closing it
 		// starts the round; each cleared board deals the next round, the last raises MaxStage,
 		// and the boss animation's end opens the boss popup, which sends the score and counts it
-		// up; its OK leads back to the stage select.
+		// up; its OK leads back to the stage select, where the boss's sphere opens its story.
 		[Fact]
 		public void BossStageShowsItsDescriptionPlaysItsRoundsAndClears()
 		{
@@ -323,6 +323,16 @@ namespace Shanghai.Tests
 				RunUntil(() => ServerRecord(45)?.score > 0);
 				RunUntil(() => Find<BossStageClearPopup>().GetComponentInChildren<CountUpLabel>(true).GetComponent<UILabel>()?.text == ServerRecord(45).Value.score.ToString());
 				CloseClearPopups();
+
+				// The cleared boss sphere's story button opens the boss's story.
+				var story = Find<StageSelectMapManager>().GetStageSphere(false, 45).transform.Find("StoryButton").gameObject;
+				RunUntil(() => story.activeInHierarchy);
+				UICamera.Tap(story);
+				RunUntil(() => Find<StoryPopup>() != null);
+				// The first close stops the story's scroll, the second closes it.
+				Tap(Find<StoryPopup>(), "CloseButton");
+				Tap(Find<StoryPopup>(), "CloseButton");
+				RunUntil(() => Find<StoryPopup>() == null);
 			}
 		}
 

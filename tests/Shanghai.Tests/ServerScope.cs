@@ -35,10 +35,14 @@ namespace Shanghai.Tests
 		}
 
 		// The game's options are a plain static singleton that keeps the data folder of its first
-		// use: a new device starts without one.
+		// use: a new device starts without one. The event statuses are static too, and a new
+		// device has none.
 		internal static void ForgetOptions()
 		{
 			typeof(Obnedor.OptionManager).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+			Obnedor.Event2Status.infinity = null;
+			Obnedor.Event2Status.survival = null;
+			Obnedor.Event2Status.timeAttack.Clear();
 		}
 
 		// Boots the game's persistent manager from its resources (Lib/CommonManager, the popup,

@@ -52,6 +52,25 @@ namespace Shanghai.Tests
 			}
 		}
 
+		// The buy button of the popup that asks for a crystal opens the shop; once the shop is
+		// closed, the popup takes taps again.
+		[Fact]
+		public void UseCrystalPopupBuyButtonOpensTheShop()
+		{
+			using (var scope = new ServerScope())
+			{
+				scope.BootCommonManager();
+				var popup = PopupUtil.CreatePopup<UseCrystalOrCrystalPiecePopup>();
+				popup.Init(1, 0);
+				Tap(popup, "BuyButton");
+				RunUntil(() => Object.FindObjectsOfType<ShopFrame>().Length == 6 && Indicator.GetCount() == 0);
+				Tap(Find<ShopPopup>(), "CloseButton");
+				RunUntil(() => Find<ShopPopup>() == null);
+				Tap(popup, "NoButton");
+				RunUntil(() => Find<UseCrystalOrCrystalPiecePopup>() == null);
+			}
+		}
+
 		// Points earned on the offerwall (opened from the shop's crystal-piece frame) are spent at
 		// Tapjoy and added to the pieces on the server; the trade popup shows the pieces before and
 		// after.
