@@ -216,6 +216,8 @@ namespace Shanghai.Tests
 
 				Tap(InfinityColumn, "TryButton");
 				RunUntil(() => Find<ConfirmRestartInfinityPopup>() != null);
+				var label = Find<ConfirmRestartInfinityPopup>().transform.Find("Contents/ContinueButton/Label").GetComponent<UILabel>();
+				RunUntil(() => label.text == Localization.Get("popup_continue"));
 				Tap("ContinueButton");
 				WaitForScene("Unlimited_Shanghai");
 				scene = Find<Unlimited_ShanghaiSceneManager>();

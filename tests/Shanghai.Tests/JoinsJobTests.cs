@@ -91,6 +91,8 @@ namespace Shanghai.Tests
 				UICamera.Tap(Object.FindObjectOfType<GiveUpUseAutoplayPopup>().transform.Find("Contents/AutoplayButton").gameObject);
 				Wait(() => Object.FindObjectOfType<AutoplayQuitPopup>() != null);
 				Assert.Equal(0, scene.RestSeltaroAmount);
+				var replay = Object.FindObjectOfType<AutoplayQuitPopup>().transform.Find("Contents/ReplayButton/Label").GetComponent<UILabel>();
+				Wait(() => replay.text == Localization.Get("autoplay_quit_popup_replay"));
 			}
 		}
 	}

@@ -329,8 +329,11 @@ namespace Shanghai.Tests
 				RunUntil(() => story.activeInHierarchy);
 				UICamera.Tap(story);
 				RunUntil(() => Find<StoryPopup>() != null);
-				// The first close stops the story's scroll, the second closes it.
+				// The first close (a skip) stops the story's scroll, the second closes it.
+				var close = Find<StoryPopup>().transform.Find("Contents/CloseButton/Label").GetComponent<UILabel>();
+				RunUntil(() => close.text == Localization.Get("popup_skip"));
 				Tap(Find<StoryPopup>(), "CloseButton");
+				Assert.Equal(Localization.Get("close"), close.text);
 				Tap(Find<StoryPopup>(), "CloseButton");
 				RunUntil(() => Find<StoryPopup>() == null);
 			}
