@@ -346,7 +346,7 @@ namespace Shanghai.Tests
 				RunUntil(() => win.Find("Contents/Labels").gameObject.activeSelf && win.Find("Contents/NewRecord").gameObject.activeSelf);
 				int score = parameter.ScoreTotal;
 				RunUntil(() => manager.GetOptionManager<DataManager>().EventStatus.GetStatusSurvival().daily_score == score && Indicator.GetCount() == 0);
-				UICamera.Tap(Find<SurvivalWinPopup>().transform.Find("Contents").gameObject);
+				UICamera.Tap(win.Find("Contents").gameObject);
 				RunUntil(() => Find<SurvivalRewardPopup>() != null);
 				Assert.Equal(score.ToString(), Find<SurvivalRewardPopup>().transform.Find("Contents/TodayBestScore").GetComponent<UILabel>().text);
 

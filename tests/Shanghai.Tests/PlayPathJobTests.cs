@@ -321,7 +321,9 @@ namespace Shanghai.Tests
 				Assert.Null(Find<BossStageClearPopup>());
 				RunUntil(() => Find<BossStageClearPopup>() != null);
 				RunUntil(() => ServerRecord(45)?.score > 0);
-				RunUntil(() => Find<BossStageClearPopup>().GetComponentInChildren<CountUpLabel>(true).GetComponent<UILabel>()?.text == ServerRecord(45).Value.score.ToString());
+				string score = ServerRecord(45).Value.score.ToString();
+				var counted = Find<BossStageClearPopup>().GetComponentInChildren<CountUpLabel>(true).GetComponent<UILabel>();
+				RunUntil(() => counted.text == score);
 				CloseClearPopups();
 
 				// The cleared boss sphere's story button opens the boss's story.
