@@ -211,8 +211,9 @@ public class CameraAnimation : MonoBehaviour
 		float rotCount     = timeCount % timeLength;
 		//平面の切り替え
 		Vector3 rotate = DefaultRotaion + new Vector3(0, (timeCount / LapLength), 0);
-		// Steps past every full view already elapsed, e.g. 40 seconds gives current 2 with 10
-		// seconds left.
+		timeCount += startTimeOffset;
+		// Steps past every full view already elapsed, the start offset included, so the time
+		// left never exceeds the current view length.
 		while(timeCount > PlaneViewTime[currentViewTime])
 		{
 			timeCount -= PlaneViewTime[currentViewTime];
@@ -234,7 +235,7 @@ public class CameraAnimation : MonoBehaviour
 		ControlMaterial[nextMaterial].color = ClearColor;
 		Effect[currentEffect].SetActive(true);
 		//各々時計の初期化
-		this.timeCount	= startTimeOffset + timeCount;
+		this.timeCount	= timeCount;
 		isInitialize 	= true;
 	}
 
