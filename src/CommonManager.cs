@@ -380,9 +380,9 @@ public class CommonManager : ManagerBase
         {
             foreach (var obj in objs)
             {
-                // FindObjectsOfType returns components, so this cast to GameObject yields null for
-                // each element and the loaded prefab path is taken.
-                var o = obj as GameObject;
+                // FindObjectsOfType returns components, so the owning game object is taken from
+                // each element.
+                var o = ((Component)obj).gameObject;
                 if (o != null)
                 {
                     if (o.tag == "PopupGUI")
@@ -485,11 +485,18 @@ public class CommonManager : ManagerBase
 	}
 
     /// <summary>
-    /// Clears the singleton and reloads scene 0. Persistent objects are not destroyed here, and the
-    /// collected root list is not used.
+    /// Destroys the persistent objects this manager created, clears the singleton and reloads
+    /// scene 0. The collected root list is not used.
     /// </summary>
     public static void ResetApp()
 	{
+		if (instance != null)
+		{
+			if (instance.popupRoot != null) Destroy(instance.popupRoot.transform.root.gameObject);
+			if (instance.CurrentTimeManager != null) Destroy(instance.CurrentTimeManager.gameObject);
+			if (instance.fadeInOutRoot != null) Destroy(instance.fadeInOutRoot);
+			Destroy(instance.gameObject);
+		}
 		instance = null;
 
         var objs = FindObjectsOfType(typeof(Transform));
