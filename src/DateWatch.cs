@@ -34,9 +34,9 @@ public class DateWatch : MonoBehaviour {
 	public void SetDate(System.DateTime startDate, bool autoStart = true)
 	{
 		_startDate = new System.DateTime(startDate.Ticks);
-		// The baseline is the start date's ticks, so the first suspend-mode update adds the gap
-		// between that date and DateUtil.Now.
-		oldMilliSecond = _startDate.Ticks;
+		// The baseline is the current DateUtil.Now ticks, so suspend-mode updates add only the
+		// time elapsed since this call.
+		oldMilliSecond = Obnedor.DateUtil.Now.Ticks;
 		deltaTime = 0;
 		if(autoStart){
 			OnStart();
@@ -58,12 +58,11 @@ public class DateWatch : MonoBehaviour {
 		switch(timeMode)
 		{
 		case TimeMode.DeltaTime:
-			// Adds seconds to a millisecond total, so these modes run the clock 1000 times slower
-			// than suspend mode.
-			deltaTime += Time.deltaTime;
+			// Converts seconds to milliseconds before adding to the millisecond total.
+			deltaTime += Time.deltaTime * 1000.0;
 		break;
 		case TimeMode.SmoothDeltaTime:
-			deltaTime += Time.smoothDeltaTime;
+			deltaTime += Time.smoothDeltaTime * 1000.0;
 		break;
 		case TimeMode.DeltaTimeWithSuspend:
 			
