@@ -141,8 +141,9 @@ public class FittingSeltaroPanel{
 
 			//既に下の処理が目的とする状態にある場合はアニメーションを行わない。
 			var tmpResultScale = nowScale - goalScale;
-			// Skips only when the scale already matches, even if the position differs.
-			if(tmpResultScale.x==0.0f && tmpResultScale.y==0.0f){
+			var tmpResultPos = nowPos - goalPos;
+			// Skips only when both the scale and the position already match.
+			if(tmpResultScale.x==0.0f && tmpResultScale.y==0.0f && tmpResultPos.x==0.0f && tmpResultPos.y==0.0f){
 				return;
 			}
 

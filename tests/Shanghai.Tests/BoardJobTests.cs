@@ -132,6 +132,35 @@ namespace Shanghai.Tests
 			Assert.All(sm.seltaroList, x => Assert.Equal(!x.isSelectable, x.isFuse));
 		}
 
+		// Fitting the panel to the view centres the tiles still alive; with the scale already at its
+		// cap, tiles taken from one side still move the panel to the new centre.
+		[Fact]
+		public void FittingRecentresTheBoardOnTheTilesLeft()
+		{
+			TestWorld.Start();
+			var panel = new GameObject("Panel");
+			var list = new List<SeltaroDisplayObject>();
+			for (int i = 0; i < 4; i++)
+			{
+				var tile = new GameObject("Tile" + i);
+				tile.transform.SetParent(panel.transform, false);
+				tile.transform.localPosition = new Vector3(i * 86f, 0, 0);
+				var hdo = tile.AddComponent<SeltaroDisplayObject>();
+				hdo.seltaroObject = new SeltaroObject();
+				list.Add(hdo);
+			}
+			FittingSeltaroPanel.SetParam(1.0f, 0.3f, 0f, new Vector2(86f, 108f));
+			FittingSeltaroPanel.SetSeltaroList(list);
+			FittingSeltaroPanel.Fitting(panel, new Vector2(2000f, 2000f), false, false);
+			Assert.Equal(-129f, panel.transform.localPosition.x, 3);
+
+			list[0].seltaroObject.isAlive = false;
+			list[1].seltaroObject.isAlive = false;
+			FittingSeltaroPanel.Fitting(panel, new Vector2(2000f, 2000f), true, false);
+			for (int i = 0; i < 30; i++) Player.RunFrame(1f / 30f);
+			Assert.Equal(-215f, panel.transform.localPosition.x, 3);
+		}
+
 		// Points per pair: base (7 suits, 9 dragons) x pairs so far x category combo, plus 50 for
 		// the same tile twice; 48 tiles rank S from 4100, A from 3000.
 		[Fact]
