@@ -24,7 +24,7 @@ public class ObjectRotation : MonoBehaviour {
 		{
 			// Rotates by speed[i] times deltaTime degrees each frame, so speed is degrees per
 			// second.
-			mesh[i].transform.Rotate (new Vector3 (0f, speed[i], 0f), Time.deltaTime);
+			mesh[i].transform.Rotate (new Vector3 (0f, speed[i] * Time.deltaTime, 0f));
 		}
 	}
 }

@@ -49,6 +49,8 @@ namespace UnityEngine
 
 		public void Rotate(Vector3 axis, float angle) { localRotation = localRot * Quaternion.AngleAxis(angle, axis); }
 
+		public void Rotate(Vector3 eulers) { localRotation = localRot * Quaternion.Euler(eulers); }
+
 		// ---- hierarchy ----
 
 		public Transform parent
