@@ -87,8 +87,8 @@ namespace Obnedor
 			{
 						string SendStack = this.getStack ();
 						// The default of 100 marks the progress as complete. The double is written
-						// with its default string form.
-						SendStack += SEND_ACHIEVEMENT_PROGRESS + "," + stKey + "," + comp + ",";
+						// with its invariant-culture string form.
+						SendStack += SEND_ACHIEVEMENT_PROGRESS + "," + stKey + "," + comp.ToString (System.Globalization.CultureInfo.InvariantCulture) + ",";
 						this.setStack (SendStack);
 				}
 
