@@ -38,6 +38,13 @@ namespace Obnedor {
 					break;
 				}
 
+				if (!isTurnLeft) {
+					SortFourPairs(leftPlayList, preSelect);
+					if (distanceSort) {
+						SortDistance(leftPlayList, hdoList, currentPos);
+					}
+				}
+
 				preSelect = leftPlayList[0];
 				leftPlayList.RemoveAt(0);
 
