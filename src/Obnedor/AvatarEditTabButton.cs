@@ -80,7 +80,7 @@ public class AvatarEditTabButton : SimpleButton {
             // Restarting the tween from zero replays the glow on every focus.
             glowUI.ta.tweenFactor = 0.0f;
         }
-        else if ( isFocus || force ) {
+        else if ( !focus && ( isFocus || force ) ) {
             //フォーカス解除
 
             isFocus = false;
