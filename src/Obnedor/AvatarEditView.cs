@@ -192,9 +192,9 @@ public class AvatarEditView : UIBase {
 
         // 位置の初期設定
         Vector2 basePos = baseColumn.GetSize();
-        // Starts one column left of the template, since the first step of the loop adds a column
-        // width back.
-        Vector3 topLeftPos = new Vector3( baseColumn.lpos.x - basePos.x - this.columnMargin,
+        // Starts at the template's position; the loop steps one column width after placing each
+        // item.
+        Vector3 topLeftPos = new Vector3( baseColumn.lpos.x,
                 baseColumn.lpos.y,  baseColumn.lpos.z );
 
         // 作成していくが、見えないものは全非表示、見えるやつはちゃんと設定位置に持っていく
