@@ -73,7 +73,7 @@ namespace Obnedor
         private static Vector3[] CalculateIconPositionPC(Transform prev, Transform current)
         {
             Vector3 vec1 = prev.position - current.position;
-            Vector3 vec2 = new Vector3(current.position.x + vec1.x, current.position.y + vec1.y, 0);
+            Vector3 vec2 = new Vector3(current.position.x - vec1.x, current.position.y - vec1.y, 0);
             Vector3 vec3 = vec2 - prev.position;
 
             Vector3 orient = new Vector3(vec3.y * 1, vec3.x * -1, 0);
