@@ -124,7 +124,7 @@ namespace Obnedor
             
             // The -90 aligns the arrow sprite's art direction with the aim rotation.
             arrow.rz = vec.ToAimQuaternion().eulerAngles.z - 90;
-            arrow.gpos = stageSphere.position + trans.parent.parent.TransformPoint(stageSphereRadious * vec);
+            arrow.gpos = stageSphere.position + trans.parent.parent.TransformVector(stageSphereRadious * vec);
         }
 
         public AvatarSprite AddIcon(AvatarItemData iconData)
@@ -157,6 +157,7 @@ namespace Obnedor
         {
             baseDepth = rootDepth;
             UpdateDepth();
+            nicknameLabel.depth = baseDepth + icons.Count + 1;
             return baseDepth;
         }
 

@@ -40,6 +40,8 @@ namespace UnityEngine
 
 		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
 
+		public Vector3 TransformVector(Vector3 v) { return rotation * Vector3.Scale(lossyScale, v); }
+
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			var s = lossyScale;
