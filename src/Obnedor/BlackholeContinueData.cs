@@ -153,7 +153,7 @@ public class BlackholeContinueData
     if (data.ContainsKey("round")) Round = data["round"].ToInt(0);
     if (data.ContainsKey("continue_round")) ContinueRound = data["continue_round"].ToInt(0);
     if (data.ContainsKey("stacking_count")) StackingCount = data["stacking_count"].ToInt(0);
-    if (data.ContainsKey("set_24_rate")) Set24Rate = data["set_24_rate"].ToInt(0) * 1000;
+    if (data.ContainsKey("set_24_rate")) Set24Rate = System.Convert.ToSingle(data["set_24_rate"], System.Globalization.CultureInfo.InvariantCulture);
     if (data.ContainsKey("dat_file"))
     {
       // MiniJSON reads JSON integers as long, so each value is cast from long to byte.
@@ -213,8 +213,8 @@ public class BlackholeContinueData
     if (data.ContainsKey("get_score_history"))
     {
       // The string was written bottom-first, so pushing in order puts the newest value back on
-      // top. E.g. "10,20,30" leaves 30 on top.
-      string[] historyList = data["get_score_history"].ToString().Split(',');
+      // top. E.g. "10,20,30" leaves 30 on top; an empty string leaves the stack empty.
+      string[] historyList = data["get_score_history"].ToString().Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
       foreach (string history in historyList)
       {
         GetScoreHistory.Push(history.ToInt(0));
