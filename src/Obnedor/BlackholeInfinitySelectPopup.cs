@@ -191,6 +191,7 @@ public class BlackholeInfinitySelectPopup : StageSelectPopup
             },
             (MFResponseCode code) => {
                 // error
+                isPushStart = false;
                 SimplePopup popup = PopupUtil.CreatePopup<SimplePopup>(true, true);
                 popup.Title = Localization.Get("popup_get_product_error_title");
                 popup.Body = Localization.Get("error_code") + " : " + code.code;

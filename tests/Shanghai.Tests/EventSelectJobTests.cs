@@ -250,6 +250,39 @@ namespace Shanghai.Tests
 			}
 		}
 
+		// A start that the server refuses (its wait between plays is on) shows the error; once the
+		// wait is over, the same popup's start leads to the round.
+		[Fact]
+		public void InfinityStartWorksAgainAfterARefusedStart()
+		{
+			using (var scope = new ServerScope())
+			{
+				var data = scope.BootCommonManager().GetOptionManager<DataManager>();
+				PassBeginnerStages();
+				OpenEventSelect();
+				Tap(InfinityColumn, "TryButton");
+				RunUntil(() => Find<BlackholeInfinitySelectPopup>() != null);
+				var infinity = data.EventList.list.First(e => e.type == "infinity");
+				void SetStatus(string key)
+				{
+					bool done = false;
+					data.SendEvent2Status("set", CommunicationUtil.CreateParam(new Dictionary<string, object> { { "id", infinity.id }, { "type", infinity.type }, { key, 1 } }), () => done = true, code => done = true);
+					RunUntil(() => done);
+				}
+
+				SetStatus("reset_wait_countdown");
+				Tap("StartButton");
+				RunUntil(() => Find<ResendPopup>() != null);
+				Tap("RetryButton");
+				RunUntil(() => Find<ResendPopup>() == null && Find<SimplePopup>() != null);
+				Tap("OkButton");
+				RunUntil(() => Indicator.GetCount() == 0);
+				SetStatus("short_time");
+				Tap("StartButton");
+				WaitForScene("Unlimited_Shanghai");
+			}
+		}
+
 		// Time attack from the select: its first column's start costs a heart; a tap on the clear's
 		// result leads, once its animation has ended, to the reward popup, whose close goes back to the
 		// select with the time attack popup open again, for a second play in the same run.
