@@ -27,10 +27,14 @@ namespace Obnedor
             if (StageData != null)
             {
                 bool isActive = StageData.isCurrent || StageData.isCleared || StageData.isLock;
-                // The collider is only ever disabled here, never re-enabled on a later update.
+                // The collider is disabled while inactive and re-enabled on a later update.
                 if (!isActive)
                 {
                     sphereCollider.enabled = false;
+                }
+                else
+                {
+                    sphereCollider.enabled = true;
                 }
             }
         }
