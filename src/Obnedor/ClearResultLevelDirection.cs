@@ -16,6 +16,7 @@ namespace Obnedor {
     
 		private int getLevelPoint;
 		private int countUpExp;
+		private float countUpRemainder;
 
 		/// <summary>
 		/// Setting this resets the bar to the total before this clear, so assign it only after the
@@ -53,9 +54,12 @@ namespace Obnedor {
 
 		private IEnumerator MoveExpBar() {
 			while(true) {
-				// At 100 per second and 60 fps this adds (int)1.66 = 1 per frame; a frame faster
-				// than 100 fps adds 0 and the bar stalls.
-				this.countUpExp += (int)(ADD_EXP_GAUGE * Time.deltaTime);
+				// Adds 100 per second in whole points; the fraction of a point carries over
+				// to later frames.
+				this.countUpRemainder += ADD_EXP_GAUGE * Time.deltaTime;
+				int addExp = (int)this.countUpRemainder;
+				this.countUpRemainder -= addExp;
+				this.countUpExp += addExp;
 
 				if (this.countUpExp >= this.levelView.NextLevelNeedExp && !this.levelView.IsMaxLevel) {
 					// Stops after one level; the count restarts at the new level's floor, so
