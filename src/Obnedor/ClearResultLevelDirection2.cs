@@ -23,6 +23,7 @@ namespace Obnedor {
 		private int countUpExp;
 		private int finishExp;
 		private bool moveExp = true;
+		private float countUpRemainder;
 
 		public int GetLevelPoint {
 			get {
@@ -66,7 +67,10 @@ namespace Obnedor {
 
 		private IEnumerator MoveExpBar() {
 			while(this.moveExp) {
-				this.countUpExp += (int)(ADD_EXP_GAUGE * Time.deltaTime);
+				this.countUpRemainder += ADD_EXP_GAUGE * Time.deltaTime;
+				int addExp = (int)this.countUpRemainder;
+				this.countUpRemainder -= addExp;
+				this.countUpExp += addExp;
 
 				// A true result means a level threshold was crossed; the loop then ends and leaves
 				// the rest to the level view's callback.
