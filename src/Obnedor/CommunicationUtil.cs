@@ -378,6 +378,7 @@ namespace Obnedor
 				{
 					Indicator.OpenTimeOutPopup(true, () =>
 					{
+						isFinishedCommunication = true;
 						CallGetMainStatus(callback);
 					});
 				});
