@@ -158,6 +158,13 @@ namespace Obnedor
 
         void SendGetEventStatus()
         {
+            EventList.EventData eventData = GetEventData();
+            if (eventData == null)
+            {
+                isPushButton = false;
+                return;
+            }
+
             Indicator.Show();
             Indicator.SetCallback(() =>
             {
@@ -166,7 +173,7 @@ namespace Obnedor
 
             Dictionary<string, object> dic = new Dictionary<string, object>()
             {
-                { "id", GetEventData().id }
+                { "id", eventData.id }
             };
 
             if (CommonManager.GetInstance().type == Renvotor.DebugTool.ConnectionType.ConfirmRestartBlackholePopup_SendGetEventStatus)
@@ -216,6 +223,13 @@ namespace Obnedor
 
         void SendSetEventStatus()
         {
+            EventList.EventData eventData = GetEventData();
+            if (eventData == null)
+            {
+                isPushButton = false;
+                return;
+            }
+
             Indicator.Show();
             Indicator.SetCallback(() =>
             {
@@ -226,7 +240,7 @@ namespace Obnedor
             // continue data is deleted.
             Dictionary<string, object> dic = new Dictionary<string, object>()
             {
-                { "id", GetEventData().id },
+                { "id", eventData.id },
                 { "reset_wait_countdown", 1 },
                 { "is_playing", 0 }
             };
