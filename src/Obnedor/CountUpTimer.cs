@@ -70,6 +70,7 @@ namespace Obnedor{
 
 		public void Reset(){
 			countUp = startTime;
+			if(isTimer) callTime = SaveTime;
 			oldMilliSecond = System.DateTime.Now.Ticks;
 		}
 
