@@ -22,6 +22,10 @@ namespace Obnedor
         //初期サイズ
         private int defaultCrystalFrameWidth;
 
+        //当たり判定の初期値
+        private Vector3 defaultColliderSize;
+        private Vector3 defaultColliderCenter;
+
         //初回処理済みにしておく
         bool isFinishInit = false;
 
@@ -65,6 +69,11 @@ namespace Obnedor
         {
             UISprite crystalFrameSprite = transform.FindChild("CristalFrame").GetComponent<UISprite>();
             this.defaultCrystalFrameWidth = crystalFrameSprite.width;
+            if (this.buttonCollider != null)
+            {
+                this.defaultColliderSize = this.buttonCollider.size;
+                this.defaultColliderCenter = this.buttonCollider.center;
+            }
         }
 
         private void AdjustCristalFrameWidth(int digit)
@@ -85,10 +94,9 @@ namespace Obnedor
                 //当たり判定も付随して拡張させる
                 //拡張される幅は右側だけだから、半分しかチェンジしません。原点の座標もズレがちなのでこれもズラさないと、スプライト枠の右にまで
                 float addCristalSize = stretchWidthCrystalFrame * (digit - 1);
-                // The collider grows from its current size, so each update of two or more digits
-                // makes it larger again.
-                this.buttonCollider.size = new Vector3(buttonCollider.size.x + addCristalSize, buttonCollider.size.y, buttonCollider.size.z);
-                this.buttonCollider.center = new Vector3(buttonCollider.center.x + (addCristalSize * 0.5f), buttonCollider.center.y, buttonCollider.center.z);
+                // The collider grows from its initial size, so repeated updates give the same result.
+                this.buttonCollider.size = new Vector3(defaultColliderSize.x + addCristalSize, defaultColliderSize.y, defaultColliderSize.z);
+                this.buttonCollider.center = new Vector3(defaultColliderCenter.x + (addCristalSize * 0.5f), defaultColliderCenter.y, defaultColliderCenter.z);
             }
         }
 
