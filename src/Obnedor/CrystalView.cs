@@ -16,6 +16,12 @@ namespace Obnedor
 
         private int defaultCrystalFrameWidth;
 
+        private Vector3 defaultColliderSize;
+
+        private Vector3 defaultColliderCenter;
+
+        private bool hasDefaultColliderValues;
+
 
         public int CrystalCount
         {
@@ -56,9 +62,15 @@ namespace Obnedor
                 //当たり判定も付随して拡張させる
                 //拡張される幅は右側だけだから、半分しかチェンジしません。原点の座標もズレがちなのでこれもズラさないと、スプライト枠の右にまで
                 float addCristalSize = stretchWidthCrystalFrame * (digit - 1);
-                // Growth adds to the current collider size, so it builds up over repeated updates.
-                this.buttonCollider.size = new Vector3(buttonCollider.size.x + addCristalSize, buttonCollider.size.y, buttonCollider.size.z);
-                this.buttonCollider.center = new Vector3(buttonCollider.center.x + (addCristalSize * 0.5f), buttonCollider.center.y, buttonCollider.center.z);
+                // Growth is applied to the collider's initial size and center, so repeated updates do not build up.
+                if (!this.hasDefaultColliderValues)
+                {
+                    this.defaultColliderSize = buttonCollider.size;
+                    this.defaultColliderCenter = buttonCollider.center;
+                    this.hasDefaultColliderValues = true;
+                }
+                this.buttonCollider.size = new Vector3(defaultColliderSize.x + addCristalSize, defaultColliderSize.y, defaultColliderSize.z);
+                this.buttonCollider.center = new Vector3(defaultColliderCenter.x + (addCristalSize * 0.5f), defaultColliderCenter.y, defaultColliderCenter.z);
             }
         }
 
