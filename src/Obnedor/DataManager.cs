@@ -669,6 +669,18 @@ namespace Obnedor
 							// closure from firing it a second time.
 							failedCallback = null;
 						}
+						else
+						{
+							Action onCloseExit = () =>
+							{
+								if( failedCallback != null )
+								{
+									failedCallback((MFResponseCode)result.responseCode);
+								}
+								failedCallback = null;
+							};
+							PopupUtil.CommunicationError(result, false, onCloseExit, "");
+						}
 					}
 					else
 					{
@@ -763,6 +775,18 @@ namespace Obnedor
 								SendFriendList(method, param, successCallback, failedCallback);
 							};
 							PopupUtil.CommunicationError(result, true, retryAct, "");
+						}
+						else
+						{
+							Action onCloseExit = () =>
+							{
+								if( failedCallback != null )
+								{
+									failedCallback((MFResponseCode)result.responseCode);
+								}
+								failedCallback = null;
+							};
+							PopupUtil.CommunicationError(result, false, onCloseExit, "");
 						}
 					}
 					catch (Exception ex)
