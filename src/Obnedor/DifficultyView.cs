@@ -47,13 +47,13 @@ namespace Obnedor
 		/// </summary>
 		private void UpdateView()
 		{
-			// Only the first Difficulty stars are turned on; stars past that are never turned off,
-			// so a lower value leaves extra stars shown.
+			// Only the first Difficulty stars are turned on; stars past that are turned off.
 			for(int i = 0; i < this.levelStarSprites.Length; ++i)
 			{
 				if(i >= this.Difficulty)
 				{
-					break;
+					this.levelStarSprites[i].gameObject.SetActive(false);
+					continue;
 				}
 				this.levelStarSprites[i].gameObject.SetActive(true);
 			}
