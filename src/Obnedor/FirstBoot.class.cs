@@ -344,8 +344,7 @@ namespace Obnedor
             }
 
             // キャラクター経験値加算
-            int stageCount = (end - start) + 1;  // エンドタイトルではなく、クリアしたステージ数を取得する
-            SendMainStatus(stageCount, addExp, callback);
+            SendMainStatus(addCrystalPiece, addExp, callback);
         }
 
         /// <summary>
