@@ -171,10 +171,9 @@ namespace Obnedor
                 friend_slot_area_max = ObnedorTools.ToInt(tempDic["friend_slot_area_max"]);
                 friend_slot_max = ObnedorTools.ToInt(tempDic["friend_slot_max"]);
 
-                // An empty saved item string splits into one empty entry, which is passed to ToInt
-                // as a single element.
+                // An empty saved item string yields no entries, so the item list stays empty.
                 item = new List<int>();
-                string[] itemStr = tempDic["item"].ToString().Split(',');
+                string[] itemStr = tempDic["item"].ToString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 if (itemStr != null && itemStr.Length > 0)
                 {
                     foreach (string value in itemStr)
