@@ -92,10 +92,14 @@ namespace Obnedor
                 FriendUserInfoColumn column = null;
                 for (int i = 0; i < friendList.list.Count; ++i)
                 {
+                    if (friendList.list[i] == null)
+                    {
+                        continue;
+                    }
                     column = CreateColumn(friendList.list[i]);
                     // Row i sits at -(height + margin) * i. With height 48 and margin 8, the third
                     // row is at -112.
-                    column.ly = (columnHeight + columnMargin) * i * -1;
+                    column.ly = (columnHeight + columnMargin) * list.Count * -1;
                     list.Add(column);
                 }
             }
@@ -152,6 +156,10 @@ namespace Obnedor
         public void AddFriend(int member_id)
         {
             FriendList.FriendUserData userData = friendList.GetUserData(member_id);
+            if (userData == null)
+            {
+                return;
+            }
             FriendUserInfoColumn column = CreateColumn(userData);
 
             float columnHeight = baseColumn.GetHeight();
