@@ -119,7 +119,7 @@ namespace Obnedor
 				{
 					// Boss stages and continues do not open the tile view from the intro
 					// animation.
-					if (!this.isContinue && !this.stageData.IsBossAndNotClear)
+					if (!this.isContinue && (this.stageData == null || !this.stageData.IsBossAndNotClear))
 					{
 						this.modelBg.OnFinishAnimEvent = delegate()
 						{
@@ -171,7 +171,8 @@ namespace Obnedor
 			{
 				totalStageNum += 5;
 			}
-			int stageNum = this.stageData.StageNum + totalStageNum - 1;
+			// Without stage data the first stage of the area is used.
+			int stageNum = (this.stageData != null ? this.stageData.StageNum : 1) + totalStageNum - 1;
 			if (currentArea == SELECTED_AREA.MOUSE)
 			{
 				// Clamped at zero so the array index never goes negative.
