@@ -118,11 +118,11 @@ namespace Obnedor {
 			if(shStatus.InitFlg){
 				FirstBoot boot = GetComponent<FirstBoot>();
 
+				isFinishCommunication = false;
+
 				boot.Boot(delegate {
 					PlayAnimation();
 				});
-
-				isFinishCommunication = true;
 			}else{
 				PlayerPrefsManager.SetAllFinishTutorial(true);	
 				PlayAnimation();

@@ -158,6 +158,7 @@ namespace Shanghai.Tests
 
 		// An old save with two purchases: the first boot restores them (stages and the crystal
 		// cap), then offers the takeover of the old save, whose Yes brings its stages and crystals.
+		// Until then the logo's taps skip nothing.
 		[Fact]
 		public void OldSaveWithPurchasesIsRestoredThenOfferedTheTakeover()
 		{
@@ -181,6 +182,11 @@ namespace Shanghai.Tests
 				Tap("OkButton");
 				RunUntil(() => Popup<SimpleTwoButtonPopup>() != null);
 				Assert.Equal(Localization.Get("popup_hand_over_game_data_title"), Popup<SimpleTwoButtonPopup>().Title);
+				// Taps on the logo wait for the takeover to end.
+				Tap("Logo");
+				Tap("Logo");
+				for (int i = 0; i < 10; i++) Player.RunFrame(1f / 30f);
+				Assert.Null(Player.lastSceneWithoutBuilder);
 				Tap("YesButton");
 				RunUntil(() => Popup<SimplePopup>() != null);
 				Assert.Equal(Localization.Get("popup_get_crystal_title"), Popup<SimplePopup>().Title);
