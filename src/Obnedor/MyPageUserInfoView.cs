@@ -49,7 +49,7 @@ public class MyPageUserInfoView : MonoBehaviour
         levelView.SkipAnim( LevelPoint );
 
         // 最遠エリア名
-        SELECTED_AREA area = UserDataUtil.GetSelectedArea( userData.max_area );
+        SELECTED_AREA area = UserDataUtil.GetSelectedArea( userData != null ? userData.max_area : 0 );
         areaNameLabel.text = StageDataUtil.GetAreaName( area );
         areaSprite.spriteName = StageDataUtil.GetConstellationSpriteName( area );
 
