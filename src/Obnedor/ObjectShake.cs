@@ -197,12 +197,11 @@ namespace Obnedor
 
 			if (decrement)
 			{
-				// Multiplies the bounds, not the offset from rest, so a nonzero rest position is
-				// scaled toward the origin too.
+				// Multiplies each bound's offset from rest, so the midpoint stays at the rest position.
 				if (pingPong > 0.4f && pingPong < 0.5f)
 				{
-					minVec *= decrementMultiplier;
-					maxVec *= decrementMultiplier;
+					minVec = originalPosition + (minVec - originalPosition) * decrementMultiplier;
+					maxVec = originalPosition + (maxVec - originalPosition) * decrementMultiplier;
 				}
 			}
 			return false;
