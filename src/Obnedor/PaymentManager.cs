@@ -157,6 +157,10 @@ namespace Obnedor
                     this.state = PaymentManager.State.FailedInitialize;
                 }
             }
+            else if (this.isCheckProductList)
+            {
+                this.state = PaymentManager.State.Initialized;
+            }
 
             DeviceConsole.Log("-OZ-:MobaFramework.GetProductList finished");
 
@@ -478,6 +482,7 @@ namespace Obnedor
         public void onProductRequestException(string message)
         {
             DeviceConsole.Log("-OZ-:onProductRequestException : " + nullCheckString(message));
+            this.state = State.FailedInitialize;
             this.actionMessage = this.GetErrormessageByExceptionmessage(message);
             if (this.ErrorForce != null)
             {
