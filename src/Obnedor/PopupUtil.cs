@@ -50,7 +50,7 @@ namespace Obnedor
 			
 			if( autoPanelDepthUpdate ){
 				// depthを更新
-				basePanelDepth += 3;
+				basePanelDepth = (basePanelDepth == int.MinValue ? 0 : basePanelDepth) + 3;
 				UIPanel[] panels = popup.GetComponentsInChildren<UIPanel>(true);
 				if( panels != null && 0 < panels.Length ){
 					foreach( UIPanel panel in panels ){
