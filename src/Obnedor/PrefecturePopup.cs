@@ -203,17 +203,17 @@ namespace Obnedor
         {
             var patern = 0;
             //　沖縄のみでエフェクト入り本文表示
-            if (Round + scene.ContinueRound == 52)
+            if (No == MAX_ROUND)
             {
                 patern = 3;
             }
             //　島根県のみで松江ジメジメエフェクト本文表示
-            else if (Round + scene.ContinueRound == 27)
+            else if (No == 27)
             {
                 patern = 2;
             }
             //　なまえ入りのエフェクトと名前表示
-            else if(Round + scene.ContinueRound > 1 || Round + scene.ContinueRound > 52)
+            else if(No > 1)
             {
                 patern =1 ;
             }
