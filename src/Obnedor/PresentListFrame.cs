@@ -46,7 +46,7 @@ namespace Obnedor {
 
 			dateLabel.text = Localization.Get("indefinite");
 			if (!string.IsNullOrEmpty (Present.endTime)) {
-				DateTime now = DateUtil.ParseExact(Present.registTime, "yyyyMMddHHmmss", DateTimeFormatInfo.InvariantInfo);
+				DateTime now = DateUtil.Now;
 				DateTime end = DateUtil.ParseExact(Present.endTime, "yyyyMMddHHmmss", DateTimeFormatInfo.InvariantInfo);
 				TimeSpan span = end - now;
 				dateLabel.text = string.Format(Localization.Get("remaining_day"), Mathf.Ceil((float)span.TotalDays));
