@@ -259,9 +259,14 @@ namespace Obnedor
             scrollView.ResetPosition();
 
 
-            int same = 1;
             // Example: page 3 starts at index 20 and shows indices 20 to 29.
             int startPos = (pageView.CurrentPage - 1) * UPDATE_INTERVAL_MINUTE;
+            int same = Math.Max(startPos, 1);
+            while (same > 1 && same <= eventRanking.RankingList.Count
+                && eventRanking.RankingList[same - 1].bestScore == eventRanking.RankingList[same - 2].bestScore)
+            {
+                --same;
+            }
             for (int i = startPos; i < eventRanking.RankingList.Count; ++i)
             {
                 if (i >= startPos + UPDATE_INTERVAL_MINUTE)
