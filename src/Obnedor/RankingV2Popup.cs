@@ -965,7 +965,7 @@ namespace Obnedor {
 
             var list = dataManager.EventList.GetRewardList(id, type_str, pattern);
 
-            if (list == null)
+            if (list == null || list.Count == 0)
             {
                 Debug.Log("Get reward list failed.");
                 rewardLabel.text = string.Empty;
@@ -997,8 +997,8 @@ namespace Obnedor {
 
             rewardLabel.text = txt;
 
-            // The final tier's border is taken as the best rank that still earns a reward. An
-            // empty but non-null list would throw here.
+            // The final tier's border is taken as the best rank that still earns a reward. The
+            // list is known to be non-empty here.
             maxRanking = list[list.Count - 1].border_ranking;
             numberLabel.text = "Best" + maxRanking.ToString();
         }
