@@ -67,7 +67,7 @@ namespace Obnedor
         LatestResource.Add(str);
       }
 
-      latestResource = data["change_resource"] as Dictionary<string, object>;
+      latestResource = data.ContainsKey("change_resource") ? data["change_resource"] as Dictionary<string, object> : null;
       // change_resource is optional; when it is absent ChangeResource stays empty.
       if (latestResource != null)
       {
