@@ -385,7 +385,7 @@ namespace Obnedor
 			var isHard = commonManager.IsHard;
 
 			csvManager.UpdateCurrentStage();
-			var isAreaClear = commonManager.GetCurrentStageCleared(isHard);
+			var isAreaClear = IsAreaClear(isHard);
 
 			var originalStageList = csvManager.GetCurrentZodiacStageDataList(false);
 			var invisibleStageList = csvManager.GetCurrentZodiacStageDataList(true);

@@ -177,7 +177,8 @@ namespace Shanghai.Tests
 		}
 
 		// Stages 1 and 2 played to their clear: each shows the clear popup and then the result
-		// popup, raises MaxStage and sends the score to the server; the stage select follows.
+		// popup, raises MaxStage and sends the score to the server; the stage select follows, its
+		// map's arrow showing the touch mark at the new current stage.
 		[Fact]
 		public void ClearedStagesRaiseMaxStageAndReachTheServer()
 		{
@@ -186,6 +187,9 @@ namespace Shanghai.Tests
 				Boot(scope);
 				OpenStageSelect();
 				ClearStage(1);
+				var arrow = Find<StageSelectVer2SceneManager>().transform.Find("Map/Normal/GoTouchHere");
+				RunUntil(() => arrow.gameObject.activeSelf);
+				Assert.True(arrow.Find("Touch").gameObject.activeSelf);
 				ClearStage(2);
 				Assert.Equal(2, UserDataUtil.GetShanghaiStatus().MaxStage);
 			}
