@@ -49,8 +49,15 @@ namespace Obnedor
 
 		private void VisibleCurrentArrow(string objName)
 		{
-			// Throws if the named child is missing; this only activates the chosen child and hides
-			// none of the others.
+			// Throws if the named child is missing; this activates the chosen child and hides
+			// the other arrow sprites.
+			foreach (Transform child in gameObject.transform)
+			{
+				if (child.name == "Arrow" || child.name == "Touch" || child.name == "NextArea")
+				{
+					child.gameObject.SetActive(child.name == objName);
+				}
+			}
 			var touchSprite = gameObject.transform.FindChild(objName).GetComponent<UISprite>();
 			touchSprite.gameObject.SetActive(true);
 		}
