@@ -284,6 +284,10 @@ namespace Obnedor
 					{
 						OpenReleaseHardModePopup();
 					}
+					else if (showFriendSlotIncreacePopup)
+					{
+						OpenFriendSlotIncreacePopup();
+					}
 					else
 					{
 						areaClearPopupFinish = true;

@@ -220,6 +220,29 @@ namespace Shanghai.Tests
 			}
 		}
 
+		// A second area cleared in normal mode: back on the stage select, the friend-slot popup
+		// tells of one more friend slot, and the server raises the count.
+		[Fact]
+		public void SecondAreaClearRaisesTheFriendSlots()
+		{
+			using (var scope = new ServerScope())
+			{
+				PastTheBeginnerStages(scope);
+				ClearStages(1, 105);
+				ClearStages(2, 100);
+				// As the clear of an area's last stage leaves it.
+				FetchStatus().AreaClearFlg = true;
+				var data = UserDataUtil.GetDataManager();
+				bool fetched = false;
+				data.UpdateAllFriendInfo(() => fetched = true, null);
+				RunUntil(() => fetched);
+				int slots = data.FriendInfo.friend_slot_max;
+				Open<StageSelectVer2SceneManager>("StageSelectVer2");
+				RunUntil(() => Message() != null && Message().Title == Localization.Get("friend_increace_area_popup_title"));
+				Assert.Equal(slots + 1, data.FriendInfo.friend_slot_max);
+			}
+		}
+
 		// From Title's invite button: the popup leads to the code input; this player's own code is
 		// refused (4122), a friend's code is taken and the friend gets a present.
 		[Fact]
