@@ -66,7 +66,7 @@ namespace Obnedor
       if (data.ContainsKey("stacking_count"))
         StackingCount = ObnedorTools.ToInt(data["stacking_count"], 0);
       if (data.ContainsKey("set_24_rate"))
-        Set24Rate = ObnedorTools.ToInt(data["set_24_rate"], 0) * 1000;
+        Set24Rate = Convert.ToSingle(data["set_24_rate"]);
       if (data.ContainsKey("dat_file"))
       {
         List<object> datList = ShanghaiTools.ToList<object>(data["dat_file"]);
