@@ -6,7 +6,7 @@ using static Renvotor.DebugTool;
 namespace Obnedor
 {
 	/// <summary>
-	/// Shown while the wait between plays runs; spends stamina to skip the wait, or opens the shop
+	/// Shown while the wait between plays runs; spends a crystal to skip the wait, or opens the shop
 	/// when there is none.
 	/// </summary>
 	public class SurvivalFinishSendScorePopup : SimpleTwoButtonPopup
@@ -97,7 +97,7 @@ namespace Obnedor
 				return;
 			}
 			isPushButton = true;
-			// With stamina above 0 the player is asked to confirm; otherwise the shop opens to buy
+			// With crystals above 0 the player is asked to confirm; otherwise the shop opens to buy
 			// some.
 			if (CanShortTime())
 			{
@@ -123,7 +123,7 @@ namespace Obnedor
 		private bool CanShortTime()
 		{
 			ShanghaiStatus status = UserDataUtil.GetShanghaiStatus();
-			return status.StaminaCnt > 0;
+			return status.CrystalCnt > 0;
 		}
 
 		/// <summary>
