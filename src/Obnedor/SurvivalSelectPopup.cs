@@ -488,7 +488,7 @@ namespace Obnedor
 				{ "is_playing", 1 }
 			};
 
-			// On an error the popup shows the code, but isPushStart stays set.
+			// On an error the popup shows the code and isPushStart is cleared.
 			dataManager.SendEvent2Status("set", CommunicationUtil.CreateParam(paramDic),
 				()=>
 				{
@@ -498,6 +498,7 @@ namespace Obnedor
 				(MFResponseCode pesponseCode)=>
 				{
 					// エラー画面
+					isPushStart = false;
 					SimplePopup simple = PopupUtil.CreatePopup<SimplePopup>(true, true);
 					simple.Title = Localization.Get("popup_get_product_error_title");
 					simple.Body =  Localization.Get("error_code") + " : " + pesponseCode.code;
