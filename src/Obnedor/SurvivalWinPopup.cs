@@ -84,8 +84,12 @@ namespace Obnedor
 		/// </summary>
 		public void OnClickDisplay()
 		{
-            // Possible before the server calls finish; nothing here waits for
-            // isFinishedSendMessage.
+            // Waits for the server calls to finish, so the continue data is deleted only after
+            // the result is sent.
+            if (!isFinishedSendMessage)
+            {
+                return;
+            }
             allowShowSendDialog = false;
 
 			ShanghaiStatus shanghaiStatus = UserDataUtil.GetShanghaiStatus();
