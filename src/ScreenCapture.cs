@@ -31,9 +31,9 @@ public class ScreenCapture : MonoBehaviour
     void Update()
     {
         if ( Input.GetKeyDown(KeyCode.Space) ) {        
-            // The dataPath with "Assets/" removed is the project folder, so captures go into a
+            // The parent folder of dataPath is the project folder, so captures go into a
             // Capture folder beside Assets; e.g. count 7 gives Back_007.png.
-            string path = Application.dataPath.Replace("Assets/", string.Empty) + SavePath + FileNameFormat;
+            string path = System.IO.Path.GetDirectoryName(Application.dataPath) + SavePath + FileNameFormat;
             // count goes up on every press, so names never repeat within a run, and the format
             // pads to at least three digits.
             path = string.Format(path, (count++).ToString("000"));
