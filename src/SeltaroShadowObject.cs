@@ -233,6 +233,7 @@ public class SeltaroShadowObject : MonoBehaviour {
 		shadowSprites[SHADOW_D_ID].depth = depth;
 		shadowSprites[SHADOW_D_ID].alpha = 0;
 		shadowFlags[3] = true;
+		_alpha = 0;
 		
 		return seltaroDisplayObject;
 	}
@@ -240,10 +241,13 @@ public class SeltaroShadowObject : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		// Start runs after CreateShadows and any setTop or setRight calls made in the same frame.
-		// Resetting every flag to true here undoes those calls.
+		// Only flags of shadows not yet created are reset here, so those calls are kept.
 		for(int i = 0; i < 4; i++)
 		{
-			shadowFlags[i] = true;
+			if(shadowSprites[i] == null)
+			{
+				shadowFlags[i] = true;
+			}
 		}
 	}
 	
