@@ -128,9 +128,9 @@ namespace ShanghaiLib
 			if (list != null)
 			{
 				node = MakeSeltaroNode(new SeltaroObject[]{start, targetA, list[0], list[1]});
-				// The AABB label fits only when the four tiles sit at start.x, +1, +2 and start.x
-				// again; any other spacing is filed under the long pattern.
-				if (start.x != targetA.x-1 || start.x != list[0].x-2 || start.x != list[1].x)
+				// The AABB label fits only when the four tiles sit at start.x, +4, +8 and +12, side
+				// by side; any other spacing is filed under the long pattern.
+				if (start.x != targetA.x-4 || start.x != list[0].x-8 || start.x != list[1].x-12)
 				{
 					sType = StackingType.StripAAXXBB;
 				}
@@ -149,7 +149,7 @@ namespace ShanghaiLib
 			    )
 			{
 				node = MakeSeltaroNode(new SeltaroObject[]{start, targetA, list[0], list[1]});
-				if (start.x != targetA.x-1 || start.x != list[0].x-2 || start.x != list[1].x)
+				if (start.x != list[0].x-4 || start.x != targetA.x-8 || start.x != list[1].x-12)
 				{
 					sType = StackingType.StripABXXAB;
 				}
