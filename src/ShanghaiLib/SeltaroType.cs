@@ -71,9 +71,10 @@ namespace ShanghaiLib {
         /// IDが一致すればtrue
         /// </summary>
         public override bool Equals(object obj) {
-            // Casting any other object type throws here, and a null argument throws inside the
-            // operator.
-            return this == (SeltaroType)obj;
+            // Any other object type or a null argument is not equal.
+            SeltaroType other = obj as SeltaroType;
+            if ((object)other == null) return false;
+            return this.ID == other.ID;
         }
 
         public override int GetHashCode() {
@@ -89,13 +90,15 @@ namespace ShanghaiLib {
 
         public static bool operator ==(SeltaroType x, SeltaroType y)
         {
-            // Either side being null throws; comparison is by the packed ID only.
+            // Null equals only null; otherwise comparison is by the packed ID only.
+            if (ReferenceEquals(x, y)) return true;
+            if ((object)x == null || (object)y == null) return false;
             return x.ID == y.ID;
         }
 
         public static bool operator !=(SeltaroType x, SeltaroType y)
         {
-            return !(x.ID == y.ID);
+            return !(x == y);
         }
     }
 
