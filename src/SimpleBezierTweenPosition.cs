@@ -218,8 +218,8 @@ public class SimpleBezierTweenPosition : MonoBehaviour {
             return this.posList[this.posList.Count - 1];
         }
 
-        // Two points give no curve here, so the start position is returned.
-        if( this.posList.Count < 3 ) {
+        // A single point gives no curve here, so the start position is returned.
+        if( this.posList.Count < 2 ) {
             return this.posList[0];
         }
 
@@ -320,14 +320,15 @@ public class SimpleBezierTweenPosition : MonoBehaviour {
 
 
     /// <summary>
-    /// The callback is cleared after it runs, so it fires only once per Play.
+    /// The callback is cleared before it runs, so it fires only once per Play.
     /// </summary>
     protected virtual void OnFinish() {
-        if (onFinished != null) {
-            onFinished();
-        }
+        var callback = onFinished;
         onFinished = null;
         animFlg = false;
+        if (callback != null) {
+            callback();
+        }
     }
 
 
