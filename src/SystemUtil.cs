@@ -24,13 +24,26 @@ public sealed class SystemUtil
 			// Assumes the third space-separated word is the version; any failure, such as too few
 			// words, returns false.
 			string version = str[2];
-			// Ordinal string comparison, not numeric: "10.0" sorts below "4.3.0".
-			result = version.CompareTo(BORDER) >= 0 ? true : false;
+			// Numeric comparison of each dot-separated part: "10.0" sorts above "4.3.0".
+			result = CompareVersion(version, BORDER) >= 0 ? true : false;
 		}
 		catch(Exception)
 		{
 		}
 		return result;
+	}
+
+	private static int CompareVersion(string a, string b)
+	{
+		string[] x = a.Split('.');
+		string[] y = b.Split('.');
+		for (int i = 0; i < Math.Max(x.Length, y.Length); i++)
+		{
+			int p = i < x.Length ? int.Parse(x[i]) : 0;
+			int q = i < y.Length ? int.Parse(y[i]) : 0;
+			if (p != q) return p.CompareTo(q);
+		}
+		return 0;
 	}
 	#endregion
 
@@ -85,7 +98,10 @@ public sealed class SystemUtil
 				{
 					// ハイフン以外の場合、数字なら直前にハイフンを入れる
 					if (IsNumeric(s))
-						s = "-" + s;
+					{
+						tmp = tmp.Insert(i, "-");
+						s = "-";
+					}
 					else
 						s = "-";
 					isAvailable = true;
