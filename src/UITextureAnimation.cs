@@ -120,7 +120,7 @@ public class UITextureAnimation : MonoBehaviour
 
 			NextTexture();
 
-			if(callbackList.Count > 0){
+			if(playing && callbackList.Count > 0){
 				// Callbacks key on the texture index after advancing, so with loop on they fire
 				// again every cycle.
 				if(callbackList.ContainsKey(index)){
