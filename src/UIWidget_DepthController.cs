@@ -43,7 +43,7 @@ public class UIWidget_DepthController {
 			}
 			children.Sort(delegate (ObjectData A, ObjectData B) {
 				if (A.depth == B.depth) {
-					return -1;
+					return 0;
 				}
 				return A.depth - B.depth;
 			});
@@ -205,6 +205,9 @@ public class UIWidget_DepthController {
 
 		var widgets = root.GetComponentsInChildren<UIWidget>(true);
 		foreach (var child in widgets) {
+			if (child == widget) {
+				continue;
+			}
 			result.Add(new WidgetData(child));
 		}
 
