@@ -112,13 +112,13 @@ namespace Obnedor
         string GetFormatBodyText()
         {
             string deadlineText = Localization.Get("indefinite");
-            // With no end time the deadline reads as indefinite. Otherwise the span from
-            // registration to end is rounded up to days: for example 36 hours shows 2 days.
+            // With no end time the deadline reads as indefinite. Otherwise the span from now
+            // to the end is rounded up to days: for example 36 hours shows 2 days.
             if (!string.IsNullOrEmpty(Present.endTime))
             {
-                DateTime regist = DateUtil.ParseExact(Present.registTime, "yyyyMMddHHmmss", System.Globalization.DateTimeFormatInfo.InvariantInfo);
+                DateTime now = DateUtil.Now;
                 DateTime end = DateUtil.ParseExact(Present.endTime, "yyyyMMddHHmmss", System.Globalization.DateTimeFormatInfo.InvariantInfo);
-                TimeSpan diff = end - regist;
+                TimeSpan diff = end - now;
 
                 deadlineText = string.Format(Localization.Get("remaining_day"), Mathf.Ceil((float)diff.TotalDays));
             }
