@@ -85,7 +85,8 @@ namespace Obnedor
             },
             (code) =>
             {
-                // On failure the popup stays open, showing the error code.
+                // On failure the popup stays open, showing the error code, and takes taps again.
+                isPushButton = false;
                 var popup = PopupUtil.CreatePopup<SimplePopup>(true, true);
                 popup.Title = Localization.Get("popup_get_product_error_title");
                 popup.Body = Localization.Get("error_code") + " : " + code.code;
