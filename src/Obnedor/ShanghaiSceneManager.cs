@@ -2231,10 +2231,8 @@ namespace Obnedor
 				this.deletePairSeltaroLengthOfGuidePlay = ObnedorTools.ToInt(dict["delete_seltaro_guide_play"], 0);
 			}
 
-			// Unlike the two lists below, this one has no empty-string check, and Split on an
-			// empty string returns one empty element. An empty history therefore still pushes one
-			// entry.
-			var scores = strScoreHistory.Split(',');
+			// An empty history yields no entries, as the two lists below are skipped when empty.
+			var scores = strScoreHistory.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 			
 			foreach (var score1 in scores)
 			{
