@@ -1,4 +1,4 @@
-// Issue 9's tests: the board engine, its shipped layouts, and the hint and score code reading it.
+// The board engine, its shipped layouts, and the hint and score code reading it.
 using System;
 using System.Collections.Generic;
 using System.Linq;

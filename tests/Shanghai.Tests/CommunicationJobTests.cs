@@ -7,7 +7,7 @@ using static Shanghai.Tests.GameScene;
 
 namespace Shanghai.Tests
 {
-	// Issue 8: the game's server calls through CommunicationUtil and its popups, against the
+	// The game's server calls through CommunicationUtil and its popups, against the
 	// in-process server.
 	public class CommunicationJobTests
 	{

@@ -1,4 +1,4 @@
-// Issue 10's tests: the event modes' rounds through their scene managers.
+// The event modes' rounds through their scene managers.
 using System.Linq;
 using Obnedor;
 using UnityEngine;

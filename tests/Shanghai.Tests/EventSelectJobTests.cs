@@ -1,4 +1,4 @@
-// Issue 18's tests: the event select's columns and popups, and each event mode played from them.
+// The event select's columns and popups, and each event mode played from them.
 using System.Collections.Generic;
 using System.Linq;
 using Obnedor;

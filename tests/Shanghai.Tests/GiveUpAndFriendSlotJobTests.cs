@@ -1,4 +1,4 @@
-// Issue 11's tests: the give-up popups leading to the item guide, and the friend-slot purchase.
+// The give-up popups leading to the item guide, and the friend-slot purchase.
 using System.Collections.Generic;
 using System.Linq;
 using Obnedor;

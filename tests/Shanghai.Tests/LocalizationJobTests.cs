@@ -10,7 +10,7 @@ using static Shanghai.Tests.GameScene;
 
 namespace Shanghai.Tests
 {
-	// Issue 21: the lines of Resources/Localization.txt that the game's screens show.
+	// The lines of Resources/Localization.txt that the game's screens show.
 	public class LocalizationJobTests
 	{
 		// The folder of Shanghai.sln, above the test's output folder.

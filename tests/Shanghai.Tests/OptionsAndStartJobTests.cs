@@ -1,4 +1,4 @@
-// Issue 20's tests: the common menu and the help popups' options, the debug tool, stage data
+// The common menu and the help popups' options, the debug tool, stage data
 // delete, the takeover after a restore and the first "download all", through the game's screens.
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// Issue 17's tests: the constellation play path (title, stage select, play, clear, deadlock,
+// The constellation play path (title, stage select, play, clear, deadlock,
 // hint, resume, boss stages) through its scene managers and the popups they load.
 using System.Collections.Generic;
 using System.Linq;

@@ -5,7 +5,7 @@ using static Shanghai.Tests.GameScene;
 
 namespace Shanghai.Tests
 {
-	// Issue 6: the game's common popup over the maker's window (SceneBase.SceneChange with its fade
+	// The game's common popup over the maker's window (SceneBase.SceneChange with its fade
 	// is gone through by JoinsJobTests).
 	public class PopupJobTests
 	{

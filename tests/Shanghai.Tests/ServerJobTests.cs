@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Shanghai.Tests
 {
-	// Issue 8: requests through MFRequest to the in-process game server, read with the game's parsers.
+	// Requests through MFRequest to the in-process game server, read with the game's parsers.
 	public class ServerJobTests
 	{
 		static MFRequestData Send(string code, string param)

@@ -7,7 +7,7 @@ using static Shanghai.Tests.GameScene;
 
 namespace Shanghai.Tests
 {
-	// Issue 19: stamina, shop, ads and trade, login bonus, presents, friends, invites, my page,
+	// Stamina, shop, ads and trade, login bonus, presents, friends, invites, my page,
 	// hand-over and links, through the game's screens on the server, billing and ad stand-ins.
 	public class ServicesJobTests
 	{

@@ -5,7 +5,7 @@ using static Shanghai.Tests.GameScene;
 
 namespace Shanghai.Tests
 {
-	// Issue 5: the shop, its restore and the rewarded video, through the game's classes on the
+	// The shop, its restore and the rewarded video, through the game's classes on the
 	// billing and ad stand-ins (unpaid unless the test says otherwise).
 	public class ShopJobTests
 	{
