@@ -122,11 +122,11 @@ public class SeltaroShadowObject : MonoBehaviour {
 			topFlag = value;
 			if(_setTop)
 			{
-				shadowFlags[0] = false; //A
+				shadowFlags[SHADOW_A_ID] = false; //A
 			}
 			else
 			{
-				shadowFlags[0] = true; //A
+				shadowFlags[SHADOW_A_ID] = true; //A
 			}
 		}
 	}
@@ -137,13 +137,13 @@ public class SeltaroShadowObject : MonoBehaviour {
 			rightAFlag = value;
 			if(_setRightA)
 			{
-				shadowFlags[0] = false; //A
-				shadowFlags[1] = false; //B
+				shadowFlags[SHADOW_A_ID] = false; //A
+				shadowFlags[SHADOW_B_ID] = false; //B
 			}
 			else
 			{
-				shadowFlags[0] = true; //A
-				shadowFlags[1] = true; //B
+				shadowFlags[SHADOW_A_ID] = true; //A
+				shadowFlags[SHADOW_B_ID] = true; //B
 			}
 		}
 	}
@@ -154,15 +154,15 @@ public class SeltaroShadowObject : MonoBehaviour {
 			rightBFlag = value;
 			if(_setRightB)
 			{
-				shadowFlags[0] = false; //A
-				shadowFlags[1] = false; //B
-				shadowFlags[2] = false; //C
+				shadowFlags[SHADOW_A_ID] = false; //A
+				shadowFlags[SHADOW_B_ID] = false; //B
+				shadowFlags[SHADOW_C_ID] = false; //C
 			}
 			else
 			{
-				shadowFlags[0] = true; //A
-				shadowFlags[1] = true; //B
-				shadowFlags[2] = true; //C
+				shadowFlags[SHADOW_A_ID] = true; //A
+				shadowFlags[SHADOW_B_ID] = true; //B
+				shadowFlags[SHADOW_C_ID] = true; //C
 			}
 		}
 	}
@@ -211,28 +211,28 @@ public class SeltaroShadowObject : MonoBehaviour {
 		shadowSprites[SHADOW_A_ID].gameObject.name = string.Format ("seltaro{0:000}({1}:{2})", depth, seltaro.type.Category, seltaro.type.Value);
 		shadowSprites[SHADOW_A_ID].depth = depth;
 		shadowSprites[SHADOW_A_ID].alpha = 0;
-		shadowFlags[0] = true;
+		shadowFlags[SHADOW_A_ID] = true;
 		
 		shadowSprites[SHADOW_B_ID] = NGUITools.AddSprite(seltaroDisplayObject, atlas, "pai_shadow_b", int.MaxValue);
 		shadowSprites[SHADOW_B_ID].MarkAsChanged ();
 		shadowSprites[SHADOW_B_ID].gameObject.name = string.Format ("seltaro{0:000}({1}:{2})", depth, seltaro.type.Category, seltaro.type.Value);
 		shadowSprites[SHADOW_B_ID].depth = depth;
 		shadowSprites[SHADOW_B_ID].alpha = 0;
-		shadowFlags[1] = true;
+		shadowFlags[SHADOW_B_ID] = true;
 		
 		shadowSprites[SHADOW_C_ID] = NGUITools.AddSprite(seltaroDisplayObject, atlas, "pai_shadow_c", int.MaxValue);
 		shadowSprites[SHADOW_C_ID].MarkAsChanged ();
 		shadowSprites[SHADOW_C_ID].gameObject.name = string.Format ("seltaro{0:000}({1}:{2})", depth, seltaro.type.Category, seltaro.type.Value);
 		shadowSprites[SHADOW_C_ID].depth = depth;
 		shadowSprites[SHADOW_C_ID].alpha = 0;
-		shadowFlags[2] = true;
+		shadowFlags[SHADOW_C_ID] = true;
 		
 		shadowSprites[SHADOW_D_ID] = NGUITools.AddSprite(seltaroDisplayObject, atlas, "pai_shadow_d", int.MaxValue);
 		shadowSprites[SHADOW_D_ID].MarkAsChanged ();
 		shadowSprites[SHADOW_D_ID].gameObject.name = string.Format ("seltaro{0:000}({1}:{2})", depth, seltaro.type.Category, seltaro.type.Value);
 		shadowSprites[SHADOW_D_ID].depth = depth;
 		shadowSprites[SHADOW_D_ID].alpha = 0;
-		shadowFlags[3] = true;
+		shadowFlags[SHADOW_D_ID] = true;
 		_alpha = 0;
 		
 		return seltaroDisplayObject;

@@ -266,7 +266,7 @@ namespace Obnedor{
 			var st = UserDataUtil.GetShanghaiStatus();
 			// Requests a video only when stamina is 4 or less; higher stamina still marks the
 			// cool-down finished.
-			if(st.StaminaCnt <= 4){
+			if(st.StaminaCnt <= AD_VIDEO_ENABLE_STAMINA_COUNT){
 				//リクエスト
 				DeviceConsole.Log("MainTimerFinish VideoRequest");
 				RequestAdVideo();

@@ -135,7 +135,7 @@ namespace Obnedor
 				// ハートが足りない場合、ハート回復ポップアップを表示する
 				ShowStaminaRecoverPopup(tilesNum, data);
 			}
-			else if (status.StaminaCnt <= 4 && admanager.isReadyAdVideo && admanager.FinishAdCoolTime)
+			else if (status.StaminaCnt <= AdManager.AD_VIDEO_ENABLE_STAMINA_COUNT && admanager.isReadyAdVideo && admanager.FinishAdCoolTime)
 			{
 				// ハートが不足する状態からゲームスタートに進むときだけ、広告ダイアログを表示する	
 				ShowAdVideoPopup(tilesNum, data);

@@ -167,7 +167,7 @@ namespace Obnedor
             ShanghaiStatus shanghaiStatus = UserDataUtil.GetShanghaiStatus();
             // The ad button is only offered at 4 stamina or fewer, and only when a video is ready
             // and the cooldown has run out.
-            if (ShStatus.StaminaCnt <= 4 && admanager.isReadyAdVideo && admanager.FinishAdCoolTime)
+            if (ShStatus.StaminaCnt <= AdManager.AD_VIDEO_ENABLE_STAMINA_COUNT && admanager.isReadyAdVideo && admanager.FinishAdCoolTime)
             {
                 AdButtonInit();
             }

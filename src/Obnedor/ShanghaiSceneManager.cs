@@ -1149,7 +1149,7 @@ namespace Obnedor
 
 			// The ad retry is offered only on a locked stage that still has free retries, with
 			// stamina at 4 or less, an ad ready and the ad cooldown over.
-			if(!this.IsUnlockStage && this.Counter.Retry.RemainingFree > 0 && this.ShStatus.StaminaCnt <= 4 && this.admanager.isReadyAdVideo && this.admanager.FinishAdCoolTime)
+			if(!this.IsUnlockStage && this.Counter.Retry.RemainingFree > 0 && this.ShStatus.StaminaCnt <= AdManager.AD_VIDEO_ENABLE_STAMINA_COUNT && this.admanager.isReadyAdVideo && this.admanager.FinishAdCoolTime)
 			{
 				var adPopup = PopupUtil.CreatePopup<AdVideoRetryPopup>(true, true) as AdVideoRetryPopup;
 

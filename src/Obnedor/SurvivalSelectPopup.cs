@@ -334,7 +334,7 @@ namespace Obnedor
 			path.Add(end);
 
 			// ハートのアニメーション
-			for (int i = 0; i < 3; i++)
+			for (int i = 0; i < CAMMON_STAMINA_COST; i++)
 			{
 				staminaCountOverView.StaminaCount--;
 				staminaCountOverView.PlayAnimation();
