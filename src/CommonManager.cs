@@ -361,7 +361,7 @@ public class CommonManager : ManagerBase
     private Obnedor.CurrentTimeManager CreateCurrentTimeManager()
 	{
 		var obj = Resources.Load ("Lib/CurrentTimeManager")as GameObject;
-        var mgr = (GameObject.Instantiate(obj) as GameObject)
+        var mgr = GameObject.Instantiate(obj)
             .GetComponent<Obnedor.CurrentTimeManager>();
 		DontDestroyOnLoad (mgr.gameObject);
 		return mgr;
@@ -396,7 +396,7 @@ public class CommonManager : ManagerBase
         if (popupRoot == null)
         {
             var obj = Resources.Load("Lib/GamePopupUIRoot") as GameObject;
-            var go = GameObject.Instantiate(obj) as GameObject;
+            var go = GameObject.Instantiate(obj);
             popupRoot = go.GetComponentInChildren
                 <Obnedor.PopupRoot>().gameObject;
             DontDestroyOnLoad(go);

@@ -82,7 +82,7 @@ public static class GameObjectExtension
         this GameObject parent, GameObject prefab, bool reset_transform)
     {
         // The layer is set only on the root, not on its children.
-        GameObject go = MonoBehaviour.Instantiate(prefab) as GameObject;
+        GameObject go = MonoBehaviour.Instantiate(prefab);
 
         if (go != null && parent != null)
         {
@@ -103,7 +103,7 @@ public static class GameObjectExtension
     {
         if (source == null) { return null; }
 
-        var c = MonoBehaviour.Instantiate(source) as GameObject;
+        var c = MonoBehaviour.Instantiate(source);
         // Same parent as the source. World rotation is copied, while position and scale are copied
         // as local values.
         c.transform.parent = source.transform.parent;
@@ -123,7 +123,7 @@ public static class GameObjectExtension
     {
         if (source == null) { return null; }
 
-        var c = MonoBehaviour.Instantiate(source) as GameObject;
+        var c = MonoBehaviour.Instantiate(source);
         // The root must be non-null. Unlike the source, it is not checked.
         c.transform.parent = root.transform;
         CopyTransform(c.transform, source.transform);

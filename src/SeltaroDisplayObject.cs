@@ -785,19 +785,19 @@ System.Collections.IEnumerator TapAnimationSelectable()
 				}
 				base_id = spriteNameDictionary.Count;
 				for (ushort i = 1; i <= 4; ++i) {
-					spriteNameDictionary.Add(new SeltaroType (SeltaroTypeCategory.Kaze, i), (int)(i + base_id));
+					spriteNameDictionary.Add(new SeltaroType (SeltaroTypeCategory.Kaze, i), i + base_id);
 				}
 				base_id = spriteNameDictionary.Count;
 				for (ushort i = 1; i <= 3; ++i) {
-					spriteNameDictionary.Add(new SeltaroType (SeltaroTypeCategory.Sangenpai, i), (int)(i + base_id));
+					spriteNameDictionary.Add(new SeltaroType (SeltaroTypeCategory.Sangenpai, i), i + base_id);
 				}
 				base_id = spriteNameDictionary.Count;
 				for (ushort i = 1; i <= 4; ++i) {
-					spriteNameDictionary.Add(new SeltaroType (SeltaroTypeCategory.Hanafuda, i), (int)(i + base_id));
+					spriteNameDictionary.Add(new SeltaroType (SeltaroTypeCategory.Hanafuda, i), i + base_id);
 				}
 				base_id = spriteNameDictionary.Count;
 				for (ushort i = 1; i <= 4; ++i) {
-					spriteNameDictionary.Add(new SeltaroType (SeltaroTypeCategory.Undefined, i), (int)(i + base_id));
+					spriteNameDictionary.Add(new SeltaroType (SeltaroTypeCategory.Undefined, i), i + base_id);
 				}
 			}
 

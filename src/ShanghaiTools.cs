@@ -61,7 +61,7 @@ public static class ShanghaiTools
 	public static GameObject CreateFromResourcePrefab (string path)
 	{
 		GameObject prefab = LoadResourcePrefab (path);
-		GameObject go = UnityEngine.Object.Instantiate (prefab) as GameObject;
+		GameObject go = UnityEngine.Object.Instantiate (prefab);
 		if (go != null) {
 			Transform transform = go.transform;
 			transform.localPosition = Vector3.zero;
@@ -80,7 +80,7 @@ public static class ShanghaiTools
 	public static GameObject CreateFromResourcePrefabInParent (string path, GameObject parent)
 	{
 		GameObject prefab = LoadResourcePrefab (path);
-		GameObject go = UnityEngine.Object.Instantiate (prefab) as GameObject;
+		GameObject go = UnityEngine.Object.Instantiate (prefab);
 		if (go != null) {
 			if (parent != null) {
 				go.layer = parent.layer;

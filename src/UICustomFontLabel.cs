@@ -96,7 +96,7 @@ public class UICustomFontLabel : MonoBehaviour
 		GameObject go;
 		if (transform.childCount > 0 && transform.GetChild(0).GetComponent<UISprite>() != null)
 		{
-			go = (GameObject)Instantiate(transform.GetChild(0).gameObject);
+			go = Instantiate(transform.GetChild(0).gameObject);
 		}
 		else
 		{

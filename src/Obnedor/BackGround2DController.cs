@@ -97,7 +97,7 @@ public class BackGround2DController : MonoBehaviour
             }
             else if (backGroundArray[i] == null)
             {
-                GameObject go = Instantiate(backGroundBase) as GameObject;
+                GameObject go = Instantiate(backGroundBase);
                 go.transform.SetParent(transform, false);
                 backGroundArray[i] = go.GetComponent<UITexture>();
                 Debug.Log("i = " + i);

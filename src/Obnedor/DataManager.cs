@@ -663,7 +663,7 @@ namespace Obnedor
 							// 別処理コールバックはできないので、ここで直載せ
 							if( failedCallback != null )
 							{
-								failedCallback((MFResponseCode)result.responseCode);
+								failedCallback(result.responseCode);
 							}
 							// Nulling the captured callback stops a later invocation of the same
 							// closure from firing it a second time.
@@ -675,7 +675,7 @@ namespace Obnedor
 							{
 								if( failedCallback != null )
 								{
-									failedCallback((MFResponseCode)result.responseCode);
+									failedCallback(result.responseCode);
 								}
 								failedCallback = null;
 							};
@@ -701,7 +701,7 @@ namespace Obnedor
 							{
 								if( failedCallback != null )
 								{
-									failedCallback((MFResponseCode)result.responseCode);
+									failedCallback(result.responseCode);
 								}
 								failedCallback = null;
 							};
@@ -782,7 +782,7 @@ namespace Obnedor
 							{
 								if( failedCallback != null )
 								{
-									failedCallback((MFResponseCode)result.responseCode);
+									failedCallback(result.responseCode);
 								}
 								failedCallback = null;
 							};
@@ -795,7 +795,7 @@ namespace Obnedor
 						{
 							if( failedCallback != null )
 							{
-								failedCallback((MFResponseCode)result.responseCode);
+								failedCallback(result.responseCode);
 							}
 							failedCallback = null;
 						};
@@ -849,7 +849,7 @@ namespace Obnedor
 						{
 							if( failedCallback != null )
 							{
-								failedCallback((MFResponseCode)result.responseCode);
+								failedCallback(result.responseCode);
 							}
 							failedCallback = null;
 						};

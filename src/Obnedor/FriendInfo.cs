@@ -106,11 +106,11 @@ namespace Obnedor
                 return;
             }
 
-            item_body = (int)data.body;
-            item_head = (int)data.head;
-            item_tail = (int)data.tail;
-            item_accessory1 = (int)data.accessory1;
-            item_background = (int)data.background;
+            item_body = data.body;
+            item_head = data.head;
+            item_tail = data.tail;
+            item_accessory1 = data.accessory1;
+            item_background = data.background;
         }
 
         public string GetJson()

@@ -17,7 +17,7 @@ namespace Obnedor {
 
 		public void Show(GameObject scoreRoot, GameObject[] parents, int score, System.Action onFinish = null) {
 			foreach (var p in parents) {
-				var g = (GameObject)Instantiate(prefab, p.transform.position, Quaternion.identity);
+				var g = Instantiate(prefab, p.transform.position, Quaternion.identity);
 				// Setting parent keeps the world position, so scale is reset to 1 after
 				// reparenting.
 				g.transform.parent = scoreRoot.transform;

@@ -53,7 +53,7 @@ namespace Obnedor {
 			if (Shanghai.FileDownLoader.isLoading) {
 				GameObject fadeRootPanel = commonManager.fadeInOutRoot;
 				if (fadeRootPanel != null) {
-					UIPanel panel = (UIPanel)fadeRootPanel.GetComponentInChildren<UIPanel>();
+					UIPanel panel = fadeRootPanel.GetComponentInChildren<UIPanel>();
 					// Only a child panel named "Panel" under the fade root is used.
 					if (panel != null && panel.name.Equals("Panel")) {
 						progress = ShanghaiTools.CreateFromResourcePrefabInParent<AssetBundleDownloadProgress>(

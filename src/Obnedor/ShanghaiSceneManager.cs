@@ -1151,7 +1151,7 @@ namespace Obnedor
 			// stamina at 4 or less, an ad ready and the ad cooldown over.
 			if(!this.IsUnlockStage && this.Counter.Retry.RemainingFree > 0 && this.ShStatus.StaminaCnt <= AdManager.AD_VIDEO_ENABLE_STAMINA_COUNT && this.admanager.isReadyAdVideo && this.admanager.FinishAdCoolTime)
 			{
-				var adPopup = PopupUtil.CreatePopup<AdVideoRetryPopup>(true, true) as AdVideoRetryPopup;
+				var adPopup = PopupUtil.CreatePopup<AdVideoRetryPopup>(true, true);
 
 				adPopup.OnCloseFinish = () => { admanager.ResetMainTimer(); OnClickRetryButton(); };
 				adPopup.OnLeftButtonCloseFinish = () => { 
@@ -1196,7 +1196,7 @@ namespace Obnedor
 				}
 				else
 				{
-					var UnlimitedPopup = PopupUtil.CreatePopup<UnlimitedItemPopup>(true, true) as UnlimitedItemPopup;
+					var UnlimitedPopup = PopupUtil.CreatePopup<UnlimitedItemPopup>(true, true);
 					UnlimitedPopup.OnLeftButtonCloseFinish = () => 
 					{
 						this.UpdateButtonLabel();

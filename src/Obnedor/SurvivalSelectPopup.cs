@@ -338,7 +338,7 @@ namespace Obnedor
 			{
 				staminaCountOverView.StaminaCount--;
 				staminaCountOverView.PlayAnimation();
-				var heartAnim = GameObject.Instantiate(HeartAnimGO) as GameObject;
+				var heartAnim = GameObject.Instantiate(HeartAnimGO);
 				heartAnim.transform.parent = HeartAnimGO.transform.parent;
 				heartAnim.transform.position = Vector3.zero;
 				var heartTPCopy = heartAnim.GetComponent<SimpleBezierTweenPosition>();
@@ -384,7 +384,7 @@ namespace Obnedor
 				path.Add(middle);
 				path.Add(end);
 
-				var heartAnim = GameObject.Instantiate(HeartAnimGO) as GameObject;
+				var heartAnim = GameObject.Instantiate(HeartAnimGO);
 				heartAnim.transform.parent = HeartAnimGO.transform.parent;
 				heartAnim.transform.position = Vector3.zero;
 				var heartTPCopy = heartAnim.GetComponent<SimpleBezierTweenPosition>();
