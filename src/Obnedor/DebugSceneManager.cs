@@ -366,8 +366,7 @@ namespace Obnedor{
 			// If data is not a dictionary, the cast yields null, and that null is what gets passed
 			// to DumpJsonData.
 			var resultData = result.data as Dictionary<string,object>;
-			var log = CommunicationUtil.DumpJsonData(resultData);
-			Debug.Log(log);
+			Debug.Log(CommunicationUtil.DumpJsonData(resultData));
 		}
 	}
 }

@@ -33,8 +33,7 @@ namespace Obnedor
 		/// </summary>
 		public Event2RewardData Clone()
 		{
-			Event2RewardData newData = new Event2RewardData(this.border_ranking, this.item_id, this.quantity);
-			return newData;
+			return new Event2RewardData(this.border_ranking, this.item_id, this.quantity);
 		}
 	}
 }

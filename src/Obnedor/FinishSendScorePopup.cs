@@ -43,8 +43,7 @@ namespace Obnedor {
     void SetBody() {
       var rankingText = string.Format(Localization.Get("ranking_1"), RankingNumber.ToString());
       if (RankingNumber <= 0) {
-        string body = string.Empty;
-        rankingText = body + Localization.Get("out_range");
+        rankingText = Localization.Get("out_range");
       }
       rankingLabel.text = string.Format("{0} : {1}", Localization.Get("daily_current"), rankingText);
     }

@@ -112,8 +112,7 @@ namespace Obnedor
             /// </summary>
             public FriendUserData Clone()
             {
-                FriendUserData ret = new FriendUserData(member, friend_code, nickname, max_area, max_stage, ex_point, base_chara, item_body, item_head, item_tail, item_accessory1, item_background, regist_time);
-                return ret;
+                return new FriendUserData(member, friend_code, nickname, max_area, max_stage, ex_point, base_chara, item_body, item_head, item_tail, item_accessory1, item_background, regist_time);
             }
 
             /// <summary>

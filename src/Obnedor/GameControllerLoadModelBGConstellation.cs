@@ -111,8 +111,7 @@ namespace Obnedor
 		{
 			this.gameParameter.IsFinishLoadModelBg = false;
 			SceneLoader sceneLoadBg = SceneLoader.Create(loadSceneName, SceneLoader.LoadType.Additive);
-			SceneLoader sceneLoadBg2 = sceneLoadBg;
-			sceneLoadBg2.onFinished = (Action)Delegate.Combine(sceneLoadBg2.onFinished, new Action(delegate()
+			sceneLoadBg.onFinished += delegate()
 			{
 				this.modelBg = ShanghaiTools.FindObject<ModelBgSceneBase>();
 				if (this.modelBg != null)
@@ -132,7 +131,7 @@ namespace Obnedor
 					});
 					this.progress = this.CreateDownloadProgress();
 				}
-			}));
+			};
 		}
 
 		private IEnumerator LoadNormalStage()
@@ -235,11 +234,10 @@ namespace Obnedor
 				{
 					this.gameParameter.IsFinishLoadModelBg = false;
 					SceneLoader sceneLoadBg = SceneLoader.Create("ns_bg_boss_beginner", SceneLoader.LoadType.Additive);
-					SceneLoader sceneLoadBg2 = sceneLoadBg;
-					sceneLoadBg2.onFinished = (Action)Delegate.Combine(sceneLoadBg2.onFinished, new Action(delegate()
+					sceneLoadBg.onFinished += delegate()
 					{
 						this.gameParameter.IsFinishLoadModelBg = true;
-					}));
+					};
 				}
 				else
 				{
@@ -258,8 +256,7 @@ namespace Obnedor
 				{
 					this.gameParameter.IsFinishLoadModelBg = false;
 					SceneLoader sceneLoadBg = SceneLoader.Create("ns_bg_b_all", SceneLoader.LoadType.Additive);
-					SceneLoader sceneLoadBg2 = sceneLoadBg;
-					sceneLoadBg2.onFinished = (Action)Delegate.Combine(sceneLoadBg2.onFinished, new Action(delegate()
+					sceneLoadBg.onFinished += delegate()
 					{
 						this.modelBg = ShanghaiTools.FindObject<ModelBgSceneBase>();
 						if (this.modelBg != null)
@@ -278,7 +275,7 @@ namespace Obnedor
 								this.gameParameter.IsFinishLoadModelBg = true;
 							});
 						}
-					}));
+					};
 				}
 				else
 				{

@@ -148,8 +148,7 @@ namespace Obnedor
 				return null;
 			}
 			
-			Event2RewardData result = new Event2RewardData(UniLib.ObnedorTools.ToInt(data ["border_ranking"], 0), UniLib.ObnedorTools.ToInt(data ["item_id"], 0), UniLib.ObnedorTools.ToInt(data ["quantity"], 0));
-			return result;
+			return new Event2RewardData(UniLib.ObnedorTools.ToInt(data ["border_ranking"], 0), UniLib.ObnedorTools.ToInt(data ["item_id"], 0), UniLib.ObnedorTools.ToInt(data ["quantity"], 0));
 		}
 
 		public Event2Data GetEventData(int id)

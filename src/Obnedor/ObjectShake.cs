@@ -19,8 +19,7 @@ namespace Obnedor
 		/// </summary>
 		void Update ()
 		{
-			bool b = wiggler.Update(Time.deltaTime);
-			if (b)
+			if (wiggler.Update(Time.deltaTime))
 			{
 				OnFinished();
 			}

@@ -1459,8 +1459,7 @@ namespace Obnedor
 		private void DisableUnlockButton()
 		{
 			unlockButtonSprite.color = Consts.DISABLE_BUTTON_COLOR;
-			GameObject button = unlockButtonSprite.GetComponent<Collider>().gameObject;
-			button.GetComponent<Collider>().enabled = false;
+			unlockButtonSprite.GetComponent<Collider>().enabled = false;
 		}
 		
 		private IEnumerator BossStageChange()
@@ -1473,8 +1472,7 @@ namespace Obnedor
 			// The extra 0.05 seconds lets the fade finish before the model is replaced.
 			yield return new WaitForSeconds(fadeSpeed + 0.05f);
 			
-			var goDes = GameObject.Find("GameBg3d");
-			NGUITools.Destroy(goDes);
+			NGUITools.Destroy(GameObject.Find("GameBg3d"));
 			stageData = null;
 			// BossStageCnt is 1-based, so indexing with it before the increment picks the next
 			// round. For example, after round 1 of 5 this loads column 1, which is round 2, and
