@@ -17,7 +17,7 @@ public class CountUpTimer2 : MonoBehaviour {
 	public CountUpTimerEvent onComplete;
 	public CountUpTimerEvent onUpdate;
 	
-	private long oldMilliSecond;
+	private long oldTicks;
 	private float targetTime;
 
 
@@ -37,7 +37,7 @@ public class CountUpTimer2 : MonoBehaviour {
 	void Start()
 	{
 		Debug.Log("生成");
-		oldMilliSecond = System.DateTime.Now.Ticks;
+		oldTicks = System.DateTime.Now.Ticks;
 	}
 	
 	
@@ -55,10 +55,10 @@ public class CountUpTimer2 : MonoBehaviour {
 			break;
 			case TimeMode.DeltaTimeWithSuspend:
 				
-				long nowMilliSecond = System.DateTime.Now.Ticks;
-				long deltaMilliSecond = nowMilliSecond - oldMilliSecond;
-				timeCount += deltaMilliSecond / (float) System.TimeSpan.TicksPerSecond;
-				oldMilliSecond = nowMilliSecond;
+				long nowTicks = System.DateTime.Now.Ticks;
+				long deltaTicks = nowTicks - oldTicks;
+				timeCount += deltaTicks / (float) System.TimeSpan.TicksPerSecond;
+				oldTicks = nowTicks;
 				break;
 			}
 
@@ -77,7 +77,7 @@ public class CountUpTimer2 : MonoBehaviour {
 	public void Reset()
 	{
 		timeCount = 0;
-		oldMilliSecond = System.DateTime.Now.Ticks;
+		oldTicks = System.DateTime.Now.Ticks;
 	}
 
 	public void TimerReStart()
@@ -90,7 +90,7 @@ public class CountUpTimer2 : MonoBehaviour {
 	{
 		targetTime = target_time;
 		timeCount = start_time;
-		oldMilliSecond = System.DateTime.Now.Ticks;
+		oldTicks = System.DateTime.Now.Ticks;
 		isTimer = true;
 	}
 	

@@ -14,7 +14,7 @@ public class DateWatch : MonoBehaviour {
 		DeltaTimeWithSuspend
 	}
 	
-	protected long oldMilliSecond;
+	protected long oldTicks;
 	protected double deltaTime;
 	
 	public TimeMode timeMode = TimeMode.DeltaTimeWithSuspend;
@@ -36,7 +36,7 @@ public class DateWatch : MonoBehaviour {
 		_startDate = new System.DateTime(startDate.Ticks);
 		// The baseline is the current DateUtil.Now ticks, so suspend-mode updates add only the
 		// time elapsed since this call.
-		oldMilliSecond = Obnedor.DateUtil.Now.Ticks;
+		oldTicks = Obnedor.DateUtil.Now.Ticks;
 		deltaTime = 0;
 		if(autoStart){
 			OnStart();
@@ -66,10 +66,10 @@ public class DateWatch : MonoBehaviour {
 		break;
 		case TimeMode.DeltaTimeWithSuspend:
 			
-			long nowMilliSecond = Obnedor.DateUtil.Now.Ticks;
+			long nowTicks = Obnedor.DateUtil.Now.Ticks;
 			// Ticks to milliseconds: e.g. 20,000 ticks / 10,000 = 2 ms.
-			deltaTime += (nowMilliSecond - oldMilliSecond) / (double) System.TimeSpan.TicksPerMillisecond;
-			oldMilliSecond = nowMilliSecond;
+			deltaTime += (nowTicks - oldTicks) / (double) System.TimeSpan.TicksPerMillisecond;
+			oldTicks = nowTicks;
 			break;
 		}
 	}

@@ -19,7 +19,7 @@ namespace Obnedor{
 		public CountDownTimerEvent onComplete;
 		public CountDownTimerEvent onUpdate;
 
-		private long oldMilliSecond;
+		private long oldTicks;
 
 		public float countDown{
 			get;
@@ -45,12 +45,12 @@ namespace Obnedor{
 					countDown -= Time.smoothDeltaTime;
 					break;
 				case TimeMode.DeltaTimeWithSuspend:
-					// DateTime ticks are 100 ns units despite the name; e.g. 5,000,000 ticks over
+					// DateTime ticks are 100 ns units; e.g. 5,000,000 ticks over
 					// TicksPerSecond is 0.5 s. A clock change alters the result.
-					long nowMilliSecond = System.DateTime.Now.Ticks;
-					long deltaMilliSecond = nowMilliSecond - oldMilliSecond;
-					countDown -= deltaMilliSecond / (float) System.TimeSpan.TicksPerSecond;
-					oldMilliSecond = nowMilliSecond;
+					long nowTicks = System.DateTime.Now.Ticks;
+					long deltaTicks = nowTicks - oldTicks;
+					countDown -= deltaTicks / (float) System.TimeSpan.TicksPerSecond;
+					oldTicks = nowTicks;
 					break;
 				}
 				
@@ -77,14 +77,14 @@ namespace Obnedor{
 
 		public void Reset(){
 			countDown = startTime;
-			oldMilliSecond = System.DateTime.Now.Ticks;
+			oldTicks = System.DateTime.Now.Ticks;
 		}
 
 		public void TimerStart(){
 			// Restarts from startTime and resets the wall-clock baseline so suspended time before
 			// this call is not counted.
 			countDown = startTime;
-			oldMilliSecond = System.DateTime.Now.Ticks;
+			oldTicks = System.DateTime.Now.Ticks;
 			isTimer = true;
 		}
 

@@ -25,7 +25,7 @@ namespace Obnedor{
 		public CountUpTimerEvent onComplete;
 		public CountUpTimerEvent onUpdate;
 
-		private long oldMilliSecond;
+		private long oldTicks;
 
 		public float countUp{
 			get;
@@ -51,10 +51,10 @@ namespace Obnedor{
 					countUp += Time.smoothDeltaTime;
 					break;
 				case TimeMode.DeltaTimeWithSuspend:
-					long nowMilliSecond = System.DateTime.Now.Ticks;
-					long deltaMilliSecond = nowMilliSecond - oldMilliSecond;
-					countUp += deltaMilliSecond / (float) System.TimeSpan.TicksPerSecond;
-					oldMilliSecond = nowMilliSecond;
+					long nowTicks = System.DateTime.Now.Ticks;
+					long deltaTicks = nowTicks - oldTicks;
+					countUp += deltaTicks / (float) System.TimeSpan.TicksPerSecond;
+					oldTicks = nowTicks;
 					break;
 				}
 				
@@ -71,14 +71,14 @@ namespace Obnedor{
 		public void Reset(){
 			countUp = startTime;
 			if(isTimer) callTime = SaveTime;
-			oldMilliSecond = System.DateTime.Now.Ticks;
+			oldTicks = System.DateTime.Now.Ticks;
 		}
 
 		public void TimerStart(){
 			// Captures the interval once; changing callTime later shifts only the next trigger.
 			SaveTime = callTime;
 			countUp = startTime;
-			oldMilliSecond = System.DateTime.Now.Ticks;
+			oldTicks = System.DateTime.Now.Ticks;
 			isTimer = true;
 		}
 
