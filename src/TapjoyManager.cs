@@ -348,10 +348,10 @@ public class TapjoyManager : MonoBehaviour
 	/// </summary>
 	public void EventUseAutoPlay( int count )
 	{
-		string s_count = "First";
-		if(count >= 2){s_count = "Repeat";}
+		string repeatLabel = "First";
+		if(count >= 2){repeatLabel = "Repeat";}
 
-		TapjoyUnity.Tapjoy.TrackEvent ("GAME_EVENT", string.Format("UseAutoPlay[{0}]", s_count), null, null, 0);
+		TapjoyUnity.Tapjoy.TrackEvent ("GAME_EVENT", string.Format("UseAutoPlay[{0}]", repeatLabel), null, null, 0);
 	}
 
 	public void EventUseAutoPlayFrom( string from )

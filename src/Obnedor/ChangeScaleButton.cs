@@ -29,17 +29,16 @@ namespace Obnedor
         {
             // The saved seltaro scale option is applied at start so the lever matches it.
             isEnableScale = OptionManager.Instance.IsSeltaroScale;
-            SetEnable3d(isEnableScale);
+            SetEnableScale(isEnableScale);
         }
 
         private void OnClickChangeBackgroundButton()
         {
-            SetEnable3d(!isEnableScale);
+            SetEnableScale(!isEnableScale);
         }
 
-        private void SetEnable3d(bool enable)
+        private void SetEnableScale(bool enable)
         {
-            // Despite its name, this sets the scale option, not the 3D view.
             isEnableScale = enable;
             OptionManager.Instance.IsSeltaroScale = isEnableScale;
 

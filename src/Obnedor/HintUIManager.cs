@@ -99,14 +99,14 @@ namespace Obnedor
 			Vertical = useVerticalWindow;
 
 			// アバター作成
-			var aituData = new AvatarItemData(userData);
+			var avatarItemData = new AvatarItemData(userData);
 			if (avatar == null)
 			{
 				avatar = AvatarSpriteManager.CreateFriendIcon(iconAnchor);
 			}
-			if (aituData != null)
+			if (avatarItemData != null)
 			{
-				avatar.SetIcon(aituData);
+				avatar.SetIcon(avatarItemData);
 			}
 			avatar.OnStart();
 			avatar.SetSize(iconSize);

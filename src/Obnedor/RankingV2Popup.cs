@@ -99,11 +99,11 @@ namespace Obnedor {
         }
 
         /// <summary>
-        /// This returns a tile count, not a string. Values of 72 or more are treated as an already
+        /// Values of 72 or more are treated as an already
         /// resolved tile count. Smaller values are an index into EVENT_TIME_ATTACK_TILES_NUM, and
         /// the 72, 108 and 144 handlers pass 0, 1 and 2.
         /// </summary>
-        private int tiles_num_str {
+        private int resolvedTilesNum {
             get {
                 if (tiles_num >= 72) {
                     return tiles_num;
@@ -145,7 +145,7 @@ namespace Obnedor {
             sendParam.category = category_str;
             sendParam.tense = tense_str;
             sendParam.kind = kind_str;
-            sendParam.tiles_num = tiles_num_str;
+            sendParam.tiles_num = resolvedTilesNum;
         }
 
 
@@ -439,7 +439,7 @@ namespace Obnedor {
             UpdateTimeAttackBackgroundColor();
             UpdateRewardLabel();
 
-            if (dataManager.EventRanking.ContainsDataTimeAttack(tiles_num_str, kind_str, tense_str))
+            if (dataManager.EventRanking.ContainsDataTimeAttack(resolvedTilesNum, kind_str, tense_str))
             {
                 _InitTimeAttack();
             }
@@ -455,7 +455,7 @@ namespace Obnedor {
         {
             EndListChange();
 
-            rankingList = dataManager.EventRanking.GetTimeAttackRankingList(tiles_num_str, kind_str, tense_str);
+            rankingList = dataManager.EventRanking.GetTimeAttackRankingList(resolvedTilesNum, kind_str, tense_str);
             if (rankingList == null)
             {
                 noRankingData.Activate();
@@ -544,7 +544,7 @@ namespace Obnedor {
         {
             StartListChange();
 
-            if (dataManager.EventRanking.ContainsDataTimeAttack(tiles_num_str, kind_str, tense_str))
+            if (dataManager.EventRanking.ContainsDataTimeAttack(resolvedTilesNum, kind_str, tense_str))
             {
                 _TimeAttackChangeList();
             }
@@ -557,7 +557,7 @@ namespace Obnedor {
 
         private void _TimeAttackChangeList()
         {
-            rankingList = dataManager.EventRanking.GetTimeAttackRankingList(tiles_num_str, kind_str, tense_str);
+            rankingList = dataManager.EventRanking.GetTimeAttackRankingList(resolvedTilesNum, kind_str, tense_str);
             ChangeList();
         }
 
@@ -580,7 +580,7 @@ namespace Obnedor {
                 backgroundSprite.spriteName = "muji";
                 // The colour key is built from the resolved tile count, for example
                 // "TimeAttack_Tiles_108".
-                Color color = dataManager.ColorData.GetColor("TimeAttack_Tiles_" + tiles_num_str);
+                Color color = dataManager.ColorData.GetColor("TimeAttack_Tiles_" + resolvedTilesNum);
                 color.a = backgroundAlpha;
                 backgroundSprite.color = color;
             }
@@ -792,7 +792,7 @@ namespace Obnedor {
             {
                 // Kind 0 uses the "daily" key segment, and every other kind uses "score".
                 titleLabel = string.Format("title_{0}_{1}_timeattack", tense_str, kind == 0 ? "daily" : "score");
-                titleSubStr = string.Format("({0})", Localization.Get("tiles_num_" + tiles_num_str));
+                titleSubStr = string.Format("({0})", Localization.Get("tiles_num_" + resolvedTilesNum));
             }
 
 

@@ -212,8 +212,8 @@ namespace Obnedor
 			// ChangeResource must not be null here; names are compared without the ".unity3d"
 			// suffix, e.g. "stage_bg.unity3d" matches "stage_bg".
 			foreach( string data in ResourceList.ChangeResource ){
-				string unityvemove = data.Replace(".unity3d", string.Empty);
-				if( name == unityvemove ){
+				string bundleName = data.Replace(".unity3d", string.Empty);
+				if( name == bundleName ){
 					return true;
 				}
 			}

@@ -76,9 +76,9 @@ namespace Obnedor
 		
 		bool OnPress(SeltaroDisplayObject seltaro)
 		{
-			string reserveSeltaroFlag = sm.hint.GetSeltaroDebugInfo(seltaro.seltaroObject);
-			reserveSeltaroFlag += ":" + seltaro.seltaroObject.ToString();
-			selectSeltaroInfoLabel.text = reserveSeltaroFlag;
+			string debugInfo = sm.hint.GetSeltaroDebugInfo(seltaro.seltaroObject);
+			debugInfo += ":" + seltaro.seltaroObject.ToString();
+			selectSeltaroInfoLabel.text = debugInfo;
 			return true;
 		}
 		

@@ -430,19 +430,19 @@ namespace Obnedor
 
 		public override bool CreateSeltaroView (int rand)
 		{
-			int stericnum = 0;
+			int stackingCount = 0;
 			float rate = 0.0f;
 
 			if (this.stageData != null)
 			{
-				stericnum = this.stageData.StackingCount;
+				stackingCount = this.stageData.StackingCount;
 				rate = this.stageData.Set24Rate;
 
 				this.datFile = this.stageData.DatFile.bytes;
 				this.SeltaroKazu = ShanghaiLib.ShanghaiManager.getSeltaroNumFromDatFile(this.stageData.DatFile.bytes);
 			}
 			this.sm.SetRandomSeed(rand);
-			bool success = LoadNewMat (this.datFile, rate, stericnum, true);
+			bool success = LoadNewMat (this.datFile, rate, stackingCount, true);
 
 			if (!success)
 			{
@@ -1550,7 +1550,7 @@ namespace Obnedor
 
 		private int GetBorderScore(STAGE_RANK stageRank)
 		{
-			var diction = new Dictionary<int, Dictionary<STAGE_RANK, int>>()
+			var borderScores = new Dictionary<int, Dictionary<STAGE_RANK, int>>()
 			{
 				{ 48, new Dictionary<STAGE_RANK, int>() { { STAGE_RANK.A, 3000 }, { STAGE_RANK.S, 4100 } } },
 				{ 72, new Dictionary<STAGE_RANK, int>() { { STAGE_RANK.A, 7000 }, { STAGE_RANK.S, 8500 } } },
@@ -1559,7 +1559,7 @@ namespace Obnedor
 			};
 			
 			// The table is keyed by tile count; any other count throws KeyNotFoundException.
-			return diction[SeltaroKazu][stageRank];
+			return borderScores[SeltaroKazu][stageRank];
 		}
 		
 		private void ShowStageClearWindow()

@@ -11,8 +11,8 @@ namespace Obnedor
 		void OnClick ()
 		{
 			// Every target gets the same state, so this button only shows or only hides.
-			foreach(GameObject hoge in target){
-				NGUITools.SetActive(hoge, state);
+			foreach(GameObject targetObject in target){
+				NGUITools.SetActive(targetObject, state);
 			}
 		}
 	}

@@ -370,7 +370,7 @@ namespace ShanghaiLib
 
 			deadlockMessage = string.Empty;
 			
-			DeadlockType dow = DeadlockType.None;
+			DeadlockType worstType = DeadlockType.None;
 			DeadlockType type = DeadlockType.None;
 
 			// Overlap > StripAABB > StripABAB > StripAAXXBB > StripABXXAB > StripABAO(Lmodel)
@@ -378,45 +378,45 @@ namespace ShanghaiLib
 			if (type != DeadlockType.None)
 			{
 				deadlockMessage += "Overlap:" + type.ToString() + "\n";
-				dow = GetDeadlockType(dow, type);
+				worstType = GetDeadlockType(worstType, type);
 			}
 			
 			type = dlcStripNormal.DeadlockCheck( stackingList[StackingType.StripAABB].nodes );
 			if (type != DeadlockType.None)
 			{
 				deadlockMessage += "AABB:" + type.ToString() + "\n";
-				dow = GetDeadlockType(dow, type);
+				worstType = GetDeadlockType(worstType, type);
 			}
 			
 			type = dlcStripNormal.DeadlockCheck( stackingList[StackingType.StripABAB].nodes );
 			if (type != DeadlockType.None)
 			{
 				deadlockMessage += "ABAB:" + type.ToString() + "\n";
-				dow = GetDeadlockType(dow, type);
+				worstType = GetDeadlockType(worstType, type);
 			}
 			
 			type = dlcStripLong.DeadlockCheck( stackingList[StackingType.StripAAXXBB].nodes );
 			if (type != DeadlockType.None)
 			{
 				deadlockMessage += "AAXXBB:" + type.ToString() + "\n";
-				dow = GetDeadlockType(dow, type);
+				worstType = GetDeadlockType(worstType, type);
 			}
 			
 			type = dlcStripLong.DeadlockCheck( stackingList[StackingType.StripABXXAB].nodes );
 			if (type != DeadlockType.None)
 			{
 				deadlockMessage += "ABXXAB:" + type.ToString() + "\n";
-				dow = GetDeadlockType(dow, type);
+				worstType = GetDeadlockType(worstType, type);
 			}
 			
 			type = dlcLmodel.DeadlockCheck( stackingList[StackingType.StripABAO].nodes );
 			if (type != DeadlockType.None)
 			{
 				deadlockMessage += "ABAO(Lmodel):" + type.ToString() + "\n";
-				dow = GetDeadlockType(dow, type);
+				worstType = GetDeadlockType(worstType, type);
 			}
 			
-			return dow;
+			return worstType;
 		}
 
 		private void MakeStackingSeltaroList()
