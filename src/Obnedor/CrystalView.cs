@@ -20,8 +20,6 @@ namespace Obnedor
 
         private Vector3 defaultColliderCenter;
 
-        private bool hasDefaultColliderValues;
-
 
         public int CrystalCount
         {
@@ -52,6 +50,11 @@ namespace Obnedor
             if (this.defaultCrystalFrameWidth == 0)
             {
                 this.defaultCrystalFrameWidth = crystalFrameSprite.width;
+                if (this.buttonCollider != null)
+                {
+                    this.defaultColliderSize = this.buttonCollider.size;
+                    this.defaultColliderCenter = this.buttonCollider.center;
+                }
             }
 
             //拡張する
@@ -63,12 +66,6 @@ namespace Obnedor
                 //拡張される幅は右側だけだから、半分しかチェンジしません。原点の座標もズレがちなのでこれもズラさないと、スプライト枠の右にまで
                 float addCristalSize = stretchWidthCrystalFrame * (digit - 1);
                 // Growth is applied to the collider's initial size and center, so repeated updates do not build up.
-                if (!this.hasDefaultColliderValues)
-                {
-                    this.defaultColliderSize = buttonCollider.size;
-                    this.defaultColliderCenter = buttonCollider.center;
-                    this.hasDefaultColliderValues = true;
-                }
                 this.buttonCollider.size = new Vector3(defaultColliderSize.x + addCristalSize, defaultColliderSize.y, defaultColliderSize.z);
                 this.buttonCollider.center = new Vector3(defaultColliderCenter.x + (addCristalSize * 0.5f), defaultColliderCenter.y, defaultColliderCenter.z);
             }
