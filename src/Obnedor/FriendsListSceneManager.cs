@@ -92,6 +92,7 @@ namespace Obnedor
                     ,(MFResponseCode code) =>
                     {
                         DeviceConsole.Log("-SH-:UpdateAllFriendInfo Failed:"+ code);
+                        OnBackScene();
                     }
                 );
             }

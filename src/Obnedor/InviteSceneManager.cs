@@ -31,12 +31,13 @@ namespace Obnedor
 			m_inviteButton.ChangeEnable(false, true);
 
 			// Friend info may not be loaded yet; the invited list is shown only after it arrives,
-			// and on failure the list is never shown or faded in.
+			// and on failure the screen goes back as its back button does.
 			if(dataManager.FriendInfo == null){
 				dataManager.UpdateAllFriendInfo(delegate {
 					ShowInvitedList();
 				},delegate(MFResponseCode code){
 					DeviceConsole.Log("-SH-:UpdateAllFriendInfo Failded:" + code.ToString());
+					OnBackScene();
 				});
 			}else{
 				ShowInvitedList();

@@ -92,7 +92,7 @@ namespace Obnedor
 			PlayBGM ();
 
 			// Init needs FriendInfo, so it runs only after the fetch succeeds; on failure the page
-			// is never initialised.
+			// goes back as its back button does.
 			if (dataManager.FriendInfo == null)
 			{
 				dataManager.UpdateAllFriendInfo(
@@ -103,6 +103,7 @@ namespace Obnedor
 					(code) =>
 					{
 						DeviceConsole.Log("-SH-:UpdateAllFriendInfo Failed:" + code.ToString());
+						OnBackScene();
 					}
 				);
 			}
