@@ -486,9 +486,9 @@ public class TapjoyManager : MonoBehaviour
 		if (IsEquals(placement, VideoPlacement))
 		{
 			if (OnVideoPlayResult != null) {
-				// Dismissing the video reports success. If HandleVideoComplete already fired, the
-				// callback has been cleared and nothing fires twice.
-				OnVideoPlayResult(true);
+				// Dismissed before HandleVideoComplete, which clears the callback: the video was
+				// not played to its end.
+				OnVideoPlayResult(false);
 				OnVideoPlayResult = null;
 			}
 			VideoPlacement = null;	// SDKの仕様に従い、1回限り
