@@ -178,9 +178,8 @@ namespace Obnedor
 		}
 
 		/// <summary>
-		/// Returns null when no event has this id or the type or category is absent. This method
-		/// dereferences current.reward without a check, so an event whose reward map parsed as null
-		/// will throw here.
+		/// Returns null when no event has this id or the type or category is absent, including an
+		/// empty reward map or type map, which parse as null.
 		/// </summary>
 		public List<Event2RewardData> GetRewardList(int id, string type, string category)
 		{
@@ -188,8 +187,8 @@ namespace Obnedor
 				while (enumerator.MoveNext()) {
 					Event2Data current = enumerator.Current;
 					if(current.id == id)
-						if(current.reward.ContainsKey(type))
-							if(current.reward[type].ContainsKey(category))
+						if(current.reward != null && current.reward.ContainsKey(type))
+							if(current.reward[type] != null && current.reward[type].ContainsKey(category))
 								return current.reward[type][category];
 				}
 			}

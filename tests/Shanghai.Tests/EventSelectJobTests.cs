@@ -109,6 +109,15 @@ namespace Shanghai.Tests
 				RunUntil(() => Find<RankingV2Popup>() == null);
 				Tap(TimeAttackColumn, "DetailButton");
 				RunUntil(() => Find<BlackholeTimeAttackHelpPopup>() != null);
+
+				// An event whose reward map, or its type's map, came empty has no reward list.
+				var events = new Event2List();
+				foreach (var reward in new[] { new Dictionary<string, object>(), new Dictionary<string, object> { { "infinity", new Dictionary<string, object>() } } })
+				{
+					events.SetData(new Dictionary<string, object> { { "9", new Dictionary<string, object> {
+						{ "type", "infinity" }, { "version", "1.0.0" }, { "start_time", "" }, { "end_time", "" }, { "reward", reward } } } });
+					Assert.Null(events.GetRewardList(9, "infinity", "daily"));
+				}
 			}
 		}
 
