@@ -68,8 +68,8 @@ public class CountUpTimer2 : MonoBehaviour {
 			if (targetTime > 0 && timeCount >= targetTime) {
 				timeCount = targetTime;
 			
-				if(onComplete != null) onComplete(this);
 				isTimer = false;
+				if(onComplete != null) onComplete(this);
 			}
 		}
 	}
