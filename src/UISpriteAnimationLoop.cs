@@ -123,6 +123,8 @@ public class UISpriteAnimationLoop : MonoBehaviour
 		if (update){
 			if(onetime){
 				state = 0;
+				// Starting one before the first lets NextSpriteOneTime show index 0.
+				index = -1;
 				NextSpriteOneTime();
 			}
 			else if(loop){
@@ -175,8 +177,8 @@ public class UISpriteAnimationLoop : MonoBehaviour
 
 	protected virtual void NextSpriteOneTime()
 	{
-		// The first one-shot sprite is index 1, since index starts at 0 and is incremented before
-		// use.
+		// Index is incremented before use: a fresh play goes on from index 0, the sprite at rest,
+		// whose depth Init sets.
 		index++;
 		frame++;
 		if (index == firstOneTimeSprites.Length)
