@@ -299,6 +299,11 @@ namespace Obnedor {
 				for (var i = 0; i < playList.Count; ++i) {
 					var seltaroObject = playList[i];
 					if (seltaroObject.isSelectable == false || seltaroObject.isAlive == false) continue;
+					// Autoplay holds before its next tile while its tool bar is paused; guided play
+					// has no tool bar.
+					while (isAutoplay && autoPlayTools.IsPlaying == false) {
+						yield return null;
+					}
 					// playCount is shared with GetCurrentPlayAmount, so it is advanced before
 					// moving; a run ends once it has clicked as many tiles as the list holds.
 					++playCount;

@@ -67,7 +67,8 @@ namespace Shanghai.Tests
 			}
 		}
 
-		// Autoplay from the give-up popup plays the board through to its clear.
+		// Autoplay from the give-up popup plays the board through to its clear; the tool bar's
+		// pause holds it until play is pressed again.
 		[Fact]
 		public void AutoplayClearsTheBoard()
 		{
@@ -89,6 +90,13 @@ namespace Shanghai.Tests
 				scene.SendMessage("OnClickExitButton");
 				Frames(10);
 				UICamera.Tap(Object.FindObjectOfType<GiveUpUseAutoplayPopup>().transform.Find("Contents/AutoplayButton").gameObject);
+				Wait(() => Object.FindObjectOfType<GiveUpUseAutoplayPopup>() == null && Shown("PlayButton"));
+				Tap("PlayButton");
+				Frames(10);
+				int rest = scene.RestSeltaroAmount;
+				Frames(300);
+				Assert.Equal(rest, scene.RestSeltaroAmount);
+				Tap("PlayButton");
 				Wait(() => Object.FindObjectOfType<AutoplayQuitPopup>() != null);
 				Assert.Equal(0, scene.RestSeltaroAmount);
 				var replay = Object.FindObjectOfType<AutoplayQuitPopup>().transform.Find("Contents/ReplayButton/Label").GetComponent<UILabel>();
