@@ -554,7 +554,7 @@ namespace Obnedor
 					{
 						PopupUtil.CommunicationError(result, false,() =>
 						{
-							var popup = PopupUtil.CreatePopup<BlackholeTimeAttackSelectPopup>(true,true);
+							var popup = PopupUtil.CreatePopup<SurvivalSelectPopup>(true,true);
 							popup.Init(sceneManager, eventData);
 							front.ForceFront(false);
 							popup.OnCloseFinish = sendCloseFinish;
@@ -579,7 +579,7 @@ namespace Obnedor
 					{
 						PopupUtil.CommunicationError(result, false, () =>
 						{
-							var popup = PopupUtil.CreatePopup<BlackholeTimeAttackSelectPopup>(true, true);
+							var popup = PopupUtil.CreatePopup<SurvivalSelectPopup>(true, true);
 							popup.Init(sceneManager, eventData);
 							front.ForceFront(false);
 							popup.OnCloseFinish = sendCloseFinish;
