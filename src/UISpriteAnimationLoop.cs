@@ -183,9 +183,8 @@ public class UISpriteAnimationLoop : MonoBehaviour
 		frame++;
 		if (index == firstOneTimeSprites.Length)
 		{
-			// After the one-shot part, state moves to loop even if there is no loop, so playback
-			// then does nothing.
-			state = 1;
+			// After the one-shot part, state moves to loop, or to finished when there is no loop.
+			state = loop ? 1 : 2;
 			if(loop){
 				index = secondLoopSprites.Length - 1;
 				NextSpriteLoop();
